@@ -1,0 +1,38 @@
+using UnityEngine;
+using System.Collections;
+
+public class PrizeWheelController : MonoBehaviour
+{
+    [SerializeField]
+    private Transform wheelObject;
+
+    private HingeJoint2D wheelJoint;
+
+    private void Start()
+    {
+        wheelJoint = wheelObject.GetComponent<HingeJoint2D>();
+    }
+
+    private void Update()
+    {
+        if (Input.GetMouseButtonUp(0))
+        {
+            Vector3 mousePosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            // Casts down from the click; the first collider at or below the point is the hit.
+            RaycastHit2D hit = Physics2D.Raycast(mousePosition, -Vector2.up);
+            if (hit && hit.collider.tag == "StartButton")
+            {
+                Debug.Log("Start");
+                StartCoroutine(StartMotor());
+            }
+        }
+    }
+
+    private IEnumerator StartMotor()
+    {
+        wheelJoint.useMotor = true;
+        // Runs the motor 1 to 1.2 seconds; the coast afterwards decides the prize.
+        yield return new WaitForSeconds(Random.Range(1f, 1.2f));
+        wheelJoint.useMotor = false;
+    }
+}
