@@ -1,0 +1,13 @@
+public enum GameType
+{
+	PlayLocal,
+	PlayRemote,
+	Server,
+	Uber,
+	Unfair,
+	Watch,
+	Insurance,
+	InsuranceDealer21,
+	InsurancePlayer21,
+	Splitsville
+}

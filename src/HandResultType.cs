@@ -1,0 +1,10 @@
+public enum HandResultType
+{
+	Win,
+	Loss,
+	Push,
+	Bust,
+	Blackjack,
+	Insurance,
+	EvenMoney
+}

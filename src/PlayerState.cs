@@ -1,0 +1,5 @@
+public enum PlayerState
+{
+	Active = 0,
+	Eliminated
+}

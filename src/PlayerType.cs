@@ -1,0 +1,7 @@
+public enum PlayerType
+{
+	None,
+	Dealer,
+	AI,
+	Interactive
+}

@@ -1,0 +1,6 @@
+public enum TurnOrderType
+{
+	SeatOrder,
+	Rotating,
+	LowestBalanceFirst
+}

@@ -1,0 +1,116 @@
+// Stand-in for the Unity engine: Component, Behaviour and MonoBehaviour with their coroutines.
+using System;
+using System.Collections;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        internal GameObject m_gameObject;
+
+        public GameObject gameObject { get { return m_gameObject; } }
+
+        public Transform transform { get { return m_gameObject.transform; } }
+
+        public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
+
+        public bool CompareTag(string t) { return m_gameObject.tag == t; }
+
+        public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
+
+        public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
+
+        public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
+
+        public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
+
+        public T GetComponentInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentInChildren<T>(includeInactive); }
+
+        public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(); }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
+
+        public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
+
+        public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName, null); }
+
+        public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
+
+        public void BroadcastMessage(string methodName, object value) { m_gameObject.BroadcastMessage(methodName, value); }
+    }
+
+    public class Behaviour : Component
+    {
+        bool m_enabled = true;
+
+        public bool enabled
+        {
+            get { return m_enabled; }
+            set
+            {
+                if (m_enabled == value) return;
+                m_enabled = value;
+                if (m_gameObject != null && m_gameObject.activeInHierarchy) EngineLoop.EnabledChanged(this, value);
+            }
+        }
+
+        public bool isActiveAndEnabled { get { return m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy; } }
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        internal bool m_awoken, m_started;
+
+        public bool useGUILayout { get; set; }
+
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (routine == null) throw new NullReferenceException("routine is null");
+            if (!gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                return new Coroutine(this, null);
+            }
+            var co = new Coroutine(this, routine);
+            EngineLoop.s_coroutines.Add(co);
+            co.Step();
+            return co;
+        }
+
+        public Coroutine StartCoroutine(string methodName) { return StartCoroutine((IEnumerator)EngineLoop.Invoke(this, methodName, null)); }
+
+        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_done = true; }
+
+        public void StopCoroutine(IEnumerator routine)
+        {
+            foreach (Coroutine co in EngineLoop.s_coroutines.Where(c => c.m_owner == this && c.m_root == routine)) co.m_done = true;
+        }
+
+        public void StopAllCoroutines()
+        {
+            foreach (Coroutine co in EngineLoop.s_coroutines.Where(c => c.m_owner == this)) co.m_done = true;
+        }
+
+        public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, -1f); }
+
+        public void InvokeRepeating(string methodName, float time, float repeatRate)
+        {
+            var timed = new EngineLoop.Timed { at = Time.time + time, owner = this, method = methodName, repeat = repeatRate };
+            timed.action = () =>
+            {
+                EngineLoop.Invoke(this, methodName, null);
+                if (repeatRate > 0f) { timed.at += repeatRate; EngineLoop.s_timed.Add(timed); }
+            };
+            EngineLoop.s_timed.Add(timed);
+        }
+
+        public void CancelInvoke() { EngineLoop.s_timed.RemoveAll(t => t.owner == this); }
+
+        public void CancelInvoke(string methodName) { EngineLoop.s_timed.RemoveAll(t => t.owner == this && t.method == methodName); }
+
+        public bool IsInvoking(string methodName) { return EngineLoop.s_timed.Any(t => t.owner == this && t.method == methodName); }
+
+        public static void print(object message) { Debug.Log(message); }
+    }
+}
