@@ -1279,7 +1279,7 @@ public class AnalyticsManager : MonoBehaviour
         SafeInvoke(delegate
         {
             string eventName = "Offer_Purchased";
-            int chips = CurrencyManager.GetBalance("SC") / 10000 * 10000;
+            int chips = PlayFabManager.GetCurrencyBalance("SC") / 10000 * 10000;
             string grantTrigger = null;
             if (offerItem.CustomData != null)
             {

@@ -81,6 +81,7 @@ public class AppController : MonoBehaviour {
         sharedController = this;
 
         DontDestroyOnLoad (this);
+        gameObject.AddComponent<LocalNotificationManager>();
 
         DebugListener.Start();
         StoreManager.Load();
@@ -110,6 +111,7 @@ public class AppController : MonoBehaviour {
 
     void Start () {
         OneSignal.StartInit("YOUR_ONESIGNAL_APP_ID").EndInit();
+        SessionManager.StartSession();
 
         // Players who have not done the tutorial are not marked as in it until StartFTUE runs.
         if (!LocalUserSettings.HasRunFTUE) {
@@ -182,6 +184,7 @@ public class AppController : MonoBehaviour {
     }
 
     IEnumerator OnApplicationPause(bool paused) {
+        SessionManager.Pause(paused);
         if (paused) {
             AnalyticsManager.Log_Launch_Background();
             // Sent to the background counts as having launched, so later launch steps are no

@@ -586,7 +586,7 @@ public class ClientController : MonoBehaviour
         reconnectInfo.Clear();
 
 
-        _network.connection.Send(1012, new NetworkSystem.EmptyMessage());
+        _network.connection.Send(1012, new EmptyMessage());
     }
 
     public static void ReconnectToPreviousGame()
@@ -1020,7 +1020,7 @@ public class ClientController : MonoBehaviour
     {
         if (isConnected)
         {
-            sharedController._network.Send(1007, new NetworkSystem.EmptyMessage());
+            sharedController._network.Send(1007, new EmptyMessage());
         }
         else
         {
@@ -1030,7 +1030,7 @@ public class ClientController : MonoBehaviour
 
     private void OnClientNetworkingError(NetworkMessage netMsg)
     {
-        var error = netMsg.ReadMessage<NetworkSystem.ErrorMessage>();
+        var error = netMsg.ReadMessage<ErrorMessage>();
         Debug.LogErrorFormat("Oops Something went wrong. ErrorCode:{0}", error.errorCode);
         var errorText = (NetworkError)error.errorCode;
 

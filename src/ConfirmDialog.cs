@@ -2,7 +2,7 @@ using UnityEngine;
 using TMPro;
 using System;
 
-public class ConfirmDialog : PresentableCanvas
+public class ConfirmDialog : PresentableGameObject
 {
   private Action<bool> completionHandler;
 

@@ -14,12 +14,12 @@ public class DebugConsolePurchasesTab : MonoBehaviour {
     {
         StringBuilder sb = new StringBuilder();
 
-        if (PurchaseManager.PurchasedItems.Count > 0)
+        if (PlayFabManager.PurchasedItems.Count > 0)
         {
             sb.AppendLine("Purchases:");
-            for (int i = 0; i < PurchaseManager.PurchasedItems.Count; i++)
+            for (int i = 0; i < PlayFabManager.PurchasedItems.Count; i++)
             {
-                string item = PurchaseManager.PurchasedItems[i];
+                string item = PlayFabManager.PurchasedItems[i];
                 sb.Append("    ");
                 sb.AppendLine(item);
             }

@@ -2,7 +2,7 @@ using UnityEngine;
 using TMPro;
 using System;
 
-public class ErrorDialog : PresentableCanvas
+public class ErrorDialog : PresentableGameObject
 {
   [SerializeField]
   private TMP_Text buttonTitle;

@@ -109,7 +109,7 @@ public class GameController : MonoBehaviour {
 
         // Only a local player gets controls. For any other player the bar is idled and betting
         // hidden.
-        if (nextPlayer != null && nextPlayer.playerType == PlayerType.Local) {
+        if (nextPlayer != null && nextPlayer.playerType == PlayerType.Interactive) {
             Debug.LogFormat("queue player turn {0}", nextPlayer.playerId);
             StartCoroutine(HandleNextMove());
         } else {

@@ -2,7 +2,7 @@ using System.Collections;
 using PlayFab.ClientModels;
 using UnityEngine;
 
-public class GameOverDialog : PresentableCanvas
+public class GameOverDialog : PresentableGameObject
 {
   public const string DismissedNotification = "GameOverDialog.DimissedNotification";
 

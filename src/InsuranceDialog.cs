@@ -6,7 +6,7 @@ using UnityEngine;
 /// Asks whether to take insurance (or even money) and reports the choice through the completion
 /// handler exactly once, via Dismiss.
 /// </summary>
-public class InsuranceDialog : PresentableCanvas {
+public class InsuranceDialog : PresentableGameObject {
 
     [SerializeField]
     private TMPro.TMP_Text costLabel;

@@ -64,7 +64,7 @@ public class LeagueManager : MonoBehaviour
             return false;
         }
 
-        double scBalalance = CurrencyManager.GetBalance("SC");
+        double scBalalance = PlayFabManager.GetCurrencyBalance("SC");
         // Affordable when cost is at most the balance, so an exact match counts; the buy-in must
         // carry an "SC" cost entry.
         return (!(buyin.cost["SC"] > scBalalance));

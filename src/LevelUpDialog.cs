@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// Returns a waiter so a coroutine can yield until the player closes the level-up popup.
 /// </summary>
-public class LevelUpDialog : PresentableCanvas {
+public class LevelUpDialog : PresentableGameObject {
     private WaitForEffectCompletion waiter;
     private Action completionHandler;
 

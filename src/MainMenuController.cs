@@ -12,7 +12,7 @@ public class MainMenuController : MonoBehaviour
 	private static MainMenuController sharedController = null;
 
 	[SerializeField]
-	private BuyinSelection leagueSelectionCanvas;
+	private LeagueSelectionCanvas leagueSelectionCanvas;
 
 	[SerializeField]
 	private float popUpDelay = 0.1f;
@@ -128,7 +128,7 @@ public class MainMenuController : MonoBehaviour
 		// type makes data null.
 		var data = n.data as CurrencyUpdatedNotification;
 		if (data.IsSC)
-			leagueSelectionCanvas.RefreshBuyins();
+			leagueSelectionCanvas.RefreshLeagues();
 	}
 
 	private void OnDestroy()
@@ -217,7 +217,7 @@ public class MainMenuController : MonoBehaviour
 
 	public static void HandlePurchase()
 	{
-		sharedController.leagueSelectionCanvas.RefreshBuyins();
+		sharedController.leagueSelectionCanvas.RefreshLeagues();
 	}
 
 
@@ -261,7 +261,7 @@ public class MainMenuController : MonoBehaviour
 		if (rewards.buyin != null)
 		{
 			rewardApplied = true;
-			leagueSelectionCanvas.RefreshBuyins();
+			leagueSelectionCanvas.RefreshLeagues();
 			yield return new WaitForSeconds(1f);
 		}
 	}

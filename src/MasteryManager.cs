@@ -173,7 +173,7 @@ public class MasteryManager : MonoBehaviour
                 // Assumes the callback always receives an item that has a bundle.
                 if (catalogItem.Bundle.BundledVirtualCurrencies.ContainsKey("SC"))
                 {
-                    rewardTable[location] = catalogItem.Bundle.BundledVirtualCurrencies["SC"];
+                    rewardTable[location] = (int)catalogItem.Bundle.BundledVirtualCurrencies["SC"];
                 }
 
                 if (catalogItem.CustomData != null && !string.IsNullOrEmpty(catalogItem.CustomData))

@@ -10,7 +10,7 @@ using UnityEngine.UI;
 /// Ends with Lobby from GoToLobby or Watch from any other dismissal, and the handler runs after the
 /// canvas is dismissed.
 /// </summary>
-public class PlayerEliminatedDialog : PresentableCanvas {
+public class PlayerEliminatedDialog : PresentableGameObject {
     public enum Result {
         Watch,
         Lobby,

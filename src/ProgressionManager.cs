@@ -107,7 +107,7 @@ public class ProgressionManager : MonoBehaviour
             // the highest; null if none.
             for (int i = buyins.Length - 1; i >= 0; i--)
             {
-                if (buyins[i].cost["SC"] <= CurrencyManager.GetBalance("SC"))
+                if (buyins[i].cost["SC"] <= PlayFabManager.GetCurrencyBalance("SC"))
                 {
                     highestAffordableBuyin = buyins[i].id;
                     break;

@@ -6,7 +6,7 @@ using UnityEngine;
 /// Offered after a failed social login: reset the account or retry the login. The handler is
 /// required despite its null default, since every close path invokes it.
 /// </summary>
-public class ResetDialog : PresentableCanvas {
+public class ResetDialog : PresentableGameObject {
     private Action<bool> completionHandler;
 
     public static void Show(Action<bool> handler = null) {

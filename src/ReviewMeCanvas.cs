@@ -6,7 +6,7 @@ using PlayFab.ClientModels;
 /// Two-step prompt: a greeting panel branches to a review request or a survey request, and each
 /// final button reports one result and closes.
 /// </summary>
-public class ReviewMeCanvas : PresentableCanvas
+public class ReviewMeCanvas : PresentableGameObject
 {
     public enum ReviewResult
     {

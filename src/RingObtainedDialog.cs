@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 /// Shown when a ring is earned; offers to jump to the next unlocked location that has no mastery
 /// yet.
 /// </summary>
-public class RingObtainedDialog : PresentableCanvas {
+public class RingObtainedDialog : PresentableGameObject {
     public const string DismissedNotification = "RingObtainedDialog.DimissedNotification";
 
     [SerializeField]

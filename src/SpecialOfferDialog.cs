@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using PlayFab;
 using PlayFab.ClientModels;
 using TMPro;
 using UnityEngine;
@@ -9,7 +10,7 @@ using UnityEngine.SceneManagement;
 /// Timed store offer loaded from an asset bundle. Its text comes from the offer's custom data, and
 /// the soft-currency amount comes from the bundle's "SC" entry.
 /// </summary>
-public class SpecialOfferDialog : PresentableCanvas {
+public class SpecialOfferDialog : PresentableGameObject {
     [SerializeField]
     private TMP_Text offerBodyText;
     [SerializeField]

@@ -80,6 +80,9 @@ public abstract class StoreManager : MonoBehaviour
 
             // One branch above always assigned s_sharedManager, so it is non-null here.
             Debug.Log("Store Manager initialized: " + s_sharedManager.GetType().Name);
+
+            // The products are asked for once the player has logged in.
+            PurchaseManager.Load();
         }
         else
         {
@@ -211,7 +214,7 @@ public abstract class StoreManager : MonoBehaviour
 
     protected virtual bool IsAvailable { get { return true; } }
 
-    protected void SignalProductDataUpdated(string error)
+    protected void SignalProductDataUpdated(string error = null)
     {
         if (productListReceivedAction != null)
         {

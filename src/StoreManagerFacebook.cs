@@ -202,13 +202,19 @@ public class StoreManagerFacebook : StoreManager {
                 context.facebookPaymentId = paymentResponse.payment_id;
                 // A pending payment still has a payment id and goes on to PayForPurchase, but it
                 // is marked asynchronous so the confirm step is skipped.
-                if (paymentResponse.status == FacebookPaymentStatus.PENDING)
+                if (paymentResponse.status == FacebookPurchaseResponse.PurchaseStatus.initiated)
                 {
                     context.isAsynchronous = true;
                 }
             }
             handler();
         });
+    }
+
+    public override void restoreCompletedTransactions(Action<StorePurchaseResult> completionHandler)
+    {
+        // Facebook payments are consumed when made, so there is nothing to restore.
+        completionHandler(StorePurchaseResult.GetUserCancelledResult(null));
     }
 
     public override void purchaseConsumableProduct(string purchaseId, Action<StorePurchaseResult> completionHandler)

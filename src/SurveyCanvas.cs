@@ -5,7 +5,7 @@ using PlayFab.ClientModels;
 /// <summary>
 /// Survey-only prompt; reports whether the player agreed or declined, then closes.
 /// </summary>
-public class SurveyCanvas : PresentableCanvas
+public class SurveyCanvas : PresentableGameObject
 {
     public enum SurveyResult
     {

@@ -35,7 +35,7 @@ namespace Progression
             foreach (var entry in lookupTable) {
                 // The match is case-sensitive, so any id containing "ftue" is always excluded from
                 // the unlockable set.
-                if (!entry.Key.Contains ("ftue") && Progression.ProgressionManager.IsBuyinUnlockable (entry.Value)) {
+                if (!entry.Key.Contains ("ftue") && ProgressionManager.IsBuyinUnlockable (entry.Value)) {
                     result.Add (entry.Key, entry.Value);
                 }
             }

@@ -120,6 +120,11 @@ namespace UnityEngine
         public static int maxTextureSize { get { return 8192; } }
     }
 
+    public static class GUIUtility
+    {
+        public static string systemCopyBuffer { get; set; } = "";
+    }
+
     public static class Input
     {
         public static Vector3 mousePosition { get { return Vector3.zero; } }

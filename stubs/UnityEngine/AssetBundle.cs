@@ -51,3 +51,15 @@ namespace UnityEngine
         public override bool keepWaiting { get { return false; } }
     }
 }
+
+namespace UnityEngine
+{
+    public class WWWForm
+    {
+        internal readonly System.Collections.Generic.Dictionary<string, object> m_fields = new System.Collections.Generic.Dictionary<string, object>();
+
+        public void AddField(string fieldName, string value) { m_fields[fieldName] = value; }
+
+        public void AddBinaryData(string fieldName, byte[] contents, string fileName) { m_fields[fieldName] = contents; }
+    }
+}

@@ -25,6 +25,23 @@ namespace UnityEngine
         }
     }
 
+    static class Init
+    {
+        // Unity's serializer creates the null serialized fields of a new component: [Serializable] classes, arrays, lists, strings.
+        internal static void Fields(Component c)
+        {
+            foreach (FieldInfo f in Serialized.Fields(c.GetType()))
+            {
+                Type t = f.FieldType;
+                if (f.GetValue(c) != null || typeof(Object).IsAssignableFrom(t)) continue;
+                if (t.IsArray) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t == typeof(string)) f.SetValue(c, "");
+                else if (!t.IsAbstract && !t.IsInterface && (t.IsSerializable && t.Assembly != typeof(object).Assembly || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) && t.GetConstructor(Type.EmptyTypes) != null)
+                    f.SetValue(c, Activator.CreateInstance(t));
+            }
+        }
+    }
+
     static class Cloner
     {
         internal static GameObject Clone(GameObject source, Transform parent)
@@ -64,6 +81,7 @@ namespace UnityEngine
                 var cc = (Component)Activator.CreateInstance(c.GetType(), true);
                 cc.m_gameObject = copy;
                 cc.name = c.name;
+                Init.Fields(cc);
                 if (c is Behaviour b) ((Behaviour)cc).enabled = b.enabled;
                 copy.m_components.Add(cc);
                 map[c] = cc;
@@ -144,16 +162,13 @@ namespace UnityEngine
                 {
                     if (f.GetValue(c) != null) continue;
                     Type t = f.FieldType;
-                    if (t.IsArray) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
-                    else if (t == typeof(string)) f.SetValue(c, "");
-                    else if (t == typeof(GameObject)) f.SetValue(c, Child(c, f.Name));
+                    if (t == typeof(GameObject)) f.SetValue(c, Child(c, f.Name));
                     else if (typeof(Component).IsAssignableFrom(t))
                     {
                         t = Concrete(t);
                         if (t != null) f.SetValue(c, t == typeof(Transform) ? Child(c, f.Name).transform : Child(c, f.Name).AddComponent(t));
                     }
                     else if (typeof(Object).IsAssignableFrom(t)) f.SetValue(c, Blank(t, f.Name));
-                    else if (t.IsGenericType && typeof(IList).IsAssignableFrom(t)) f.SetValue(c, Activator.CreateInstance(t));
                 }
             }
             finally { s_depth--; }

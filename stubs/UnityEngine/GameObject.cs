@@ -80,6 +80,7 @@ namespace UnityEngine
             c.m_gameObject = this;
             c.name = name;
             m_components.Add(c);
+            Init.Fields(c);
             if (m_placeholder) Placeholders.Fill(c);
             EngineLoop.ComponentAdded(c);
             return c;

@@ -76,6 +76,13 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
 
+        public Vector3 InverseTransformVector(Vector3 v)
+        {
+            Vector3 s = lossyScale;
+            v = Quaternion.Inverse(rotation) * v;
+            return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
+        }
+
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 s = lossyScale;

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: the math and value types.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -22,6 +23,8 @@ namespace UnityEngine
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
 
         public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
+
+        public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
 
         public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
 
@@ -215,17 +218,17 @@ namespace UnityEngine
 
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 
-        public float xMin { get { return x; } }
+        public float xMin { get { return x; } set { width += x - value; x = value; } }
 
-        public float yMin { get { return y; } }
+        public float yMin { get { return y; } set { height += y - value; y = value; } }
 
-        public float xMax { get { return x + width; } }
+        public float xMax { get { return x + width; } set { width = value - x; } }
 
-        public float yMax { get { return y + height; } }
+        public float yMax { get { return y + height; } set { height = value - y; } }
 
         public Vector2 size { get { return new Vector2(width, height); } }
 
-        public Vector2 center { get { return new Vector2(x + width / 2, y + height / 2); } }
+        public Vector2 center { get { return new Vector2(x + width / 2, y + height / 2); } set { x = value.x - width / 2; y = value.y - height / 2; } }
     }
 
     public struct Bounds
@@ -262,6 +265,10 @@ namespace UnityEngine
         public static float Min(float a, float b) { return a < b ? a : b; }
 
         public static int Min(int a, int b) { return a < b ? a : b; }
+
+        public static float Min(params float[] values) { return values.Length == 0 ? 0 : values.Min(); }
+
+        public static int Min(params int[] values) { return values.Length == 0 ? 0 : values.Min(); }
 
         public static float Max(float a, float b) { return a > b ? a : b; }
 

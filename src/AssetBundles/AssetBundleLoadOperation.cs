@@ -1,0 +1,6 @@
+namespace AssetBundles
+{
+	public abstract class AssetBundleLoadOperation
+	{
+	}
+}

@@ -1,0 +1,7 @@
+public class DebugConsole : PresentableGameObject
+{
+    public static void Show()
+    {
+        LoadPrefab<DebugConsole>();
+    }
+}

@@ -1,0 +1,8 @@
+using Newtonsoft.Json;
+
+[JsonObject(MemberSerialization.OptIn)]
+public class LeagueDefinition
+{
+	[JsonProperty]
+	public string id;
+}

@@ -1,0 +1,7 @@
+// Why a store was opened; sent with the store analytics.
+public enum StoreTrigger
+{
+	CannotAfford,
+	Skyscraper,
+	Debug
+}
