@@ -11,6 +11,7 @@ public abstract class GameTest
     protected GameTest()
     {
         EngineLoop.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
+        PlayFab.PlayFabServer.Reset();
     }
 
     protected static void RunUntil(Func<bool> done, float seconds = 30f)

@@ -92,13 +92,14 @@ namespace PlayFab
                 return s == null ? null : JsonConvert.DeserializeObject<T>(new StreamReader(s).ReadToEnd());
         }
 
-        // Runs one call on the state, saves it, and hands out a copy so the caller never shares the server's objects.
+        // Runs one call on the state and saves it. Request and result cross as JSON copies, as on the wire,
+        // so the caller and the server never share objects.
         internal static TResult Answer<TRequest, TResult>(TRequest request, Func<TRequest, TResult> handler)
         {
             if (s_state == null) Load();
             if (s_session == null && !(request is LoginWithCustomIDRequest) && !(request is LoginWithFacebookRequest))
                 throw new Failure(NotAuthenticated, "Must be logged in to call this method");
-            TResult result = handler(request);
+            TResult result = handler(Clone(request));
             File.WriteAllText(s_path, JsonConvert.SerializeObject(s_state));
             return Clone(result);
         }

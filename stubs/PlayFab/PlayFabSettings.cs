@@ -1,4 +1,4 @@
-// Stand-in for the PlayFab client SDK: its settings, error type and the Android push plug-in.
+// Stand-in for the PlayFab client SDK: settings, errors, the global error event and the Android push plug-in.
 using System;
 using System.Collections.Generic;
 
