@@ -147,6 +147,7 @@ public class ABTestManager : MonoBehaviour
         var json = GetTestValue(key);
 
         // value can be bool or int
+        if (json is bool) return (bool)json ? 1 : 0;
         if (json != null && int.TryParse(json.ToString(), out returnValue))
         {
             return returnValue;

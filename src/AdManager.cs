@@ -367,7 +367,7 @@ public class AdManager : MonoBehaviour
 				if (force) {
 					// A forced show with no ad ready starts a load for later but still returns
 					// false for this call.
-					AdManager.PrepareInterstitial ();
+					AdManager.PrepareInterstitial (force);
 				}
 				DebugLog ("No display ads available");
 				return false;

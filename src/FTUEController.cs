@@ -179,18 +179,20 @@ public class FTUEController : MonoBehaviour {
 
     void RegisterForNotifications() {
 
-        NotificationManager.AddObserver("GameController.RoundCompletedNotification", delegate(Notification n) {
-            // Round-completed data is the round number; only rounds 4 and 5 are logged here, the
-            // rest in Start.
-            int i = (int)n.data;
-            int rank = GameBoardManager.gameBoard.myRank;
-            if (i == 4) {
-                AnalyticsManager.Log_FTUE_PlayerFourthRoundComplete(rank);
-            }
-            else if (i == 5) {
-                AnalyticsManager.Log_FTUE_PlayerFifthRoundComplete(rank);
-            }
-        });
+        NotificationManager.AddObserver("GameController.RoundCompletedNotification", OnRoundCompleted);
+    }
+
+    void OnRoundCompleted(Notification n) {
+        // Round-completed data is the round number; only rounds 4 and 5 are logged here, the
+        // rest in Start.
+        int i = (int)n.data;
+        int rank = GameBoardManager.gameBoard.myRank;
+        if (i == 4) {
+            AnalyticsManager.Log_FTUE_PlayerFourthRoundComplete(rank);
+        }
+        else if (i == 5) {
+            AnalyticsManager.Log_FTUE_PlayerFifthRoundComplete(rank);
+        }
     }
 
     private void OnDestroy() {

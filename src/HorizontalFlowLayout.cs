@@ -46,7 +46,7 @@ public class HorizontalFlowLayout : FlowLayout
     {
       // Right alignment, and the fallback when no horizontal flag is set, ends the row at the
       // right padding.
-      return flow.rect.width / 2f - padding.right - CalculateRequiredWidth();
+      return flow.rect.width / 2f - CalculateRequiredWidth() + padding.left;
     }
   }
 

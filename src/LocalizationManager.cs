@@ -226,7 +226,7 @@ public class LocalizationManager : MonoBehaviour
         if(sharedManager.currentLocale == null) { return originalFont; }
 
         //if were pseudolocing missing language use the global psudoloc font
-        if(sharedManager.pseudolocLevel == PseudolocLevels.PSEUDOLOC_MISSING_LANGUAGES && isMissingCurrentLanguage)
+        if(sharedManager.pseudolocLevel >= PseudolocLevels.PSEUDOLOC_MISSING_LANGUAGES && isMissingCurrentLanguage)
         {
             return sharedManager.pseudolocFont;
         }

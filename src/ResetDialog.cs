@@ -19,7 +19,6 @@ public class ResetDialog : PresentableGameObject {
         // Nothing happens unless the player confirms in a second dialog.
         ConfirmDialog.Show((confirmed) => {
             if (confirmed) {
-                completionHandler(true);
                 Dismiss(true);
                 AnalyticsManager.Health_FB_Login_InvalidTokenDialog("Reset");
             }

@@ -40,7 +40,7 @@ public static class SurveyManager
         set { PlayFabManager.SetValue(string.Format("sm:gameCount_{0}", SurveyURL), value); }
     }
 
-    public static bool hasDoneSurvey { get { return PlayFabManager.HasValue(LastReviewedVersionKey); } }
+    public static bool hasDoneSurvey { get { return !string.IsNullOrEmpty(LastReviewedVersion); } }
 
     public static string LastReviewedVersion { 
         get { return PlayFabManager.GetStringValue(LastReviewedVersionKey); } 
