@@ -289,7 +289,7 @@ public class AppController : MonoBehaviour {
                         return;
                     }
                     else {
-                        for (int i = 0; i < items.Length; i++) {
+                        for (int i = 0; items != null && i < items.Length; i++) {
                             Debug.LogFormat("CancelBuyins: Successfully refunded buyin {0}", items[i].ItemId);
                         }
                     }
@@ -326,8 +326,7 @@ public class AppController : MonoBehaviour {
                 Debug.LogErrorFormat("CancelMatchmaking: {0}", error.ErrorMessage);
             }
 
-            // This loop runs even when CancelBuyins returns an error.
-            for (int i = 0; i < items.Length; i++) {
+            for (int i = 0; items != null && i < items.Length; i++) {
                 Debug.LogFormat("CancelMatchmaking: Successfully refunded buyin {0}", items[i].ItemId);
             }
 
@@ -386,6 +385,13 @@ public class AppController : MonoBehaviour {
             yield return StartCoroutine(LoginUser());       // login
         }
 
+        // A reset request from the cancelled Facebook prompt clears all saved settings and quits
+        // instead of going on.
+        if (isAppResetRequired) {
+            ResetApplication();
+            yield break;
+        }
+
         if (IsCurrentStateLogin) {
             // A failed login retries after 1 second and raises launchRetryCount, which is sent
             // with the launch events.
@@ -413,26 +419,20 @@ public class AppController : MonoBehaviour {
             }
 
             if (IsCurrentStateLogin) {
-                // A reset request from the cancelled Facebook prompt clears all saved settings and
-                // quits instead of going on.
-                if (isAppResetRequired) {
-                    ResetApplication();
+                yield return StartCoroutine(CheckReconnect());
+
+                NotificationManager.PostNotification(LoginCompleteNotification);
+                RegisterForNotifications();
+
+                // After a rejoined game only the ready signal is sent, and the main menu is
+                // never shown.
+                if (reconnectSuccessful) {
+                    ClientController.SendReady();
                 } else {
-                    yield return StartCoroutine(CheckReconnect());
-
-                    NotificationManager.PostNotification(LoginCompleteNotification);
-                    RegisterForNotifications();
-
-                    // After a rejoined game only the ready signal is sent, and the main menu is
-                    // never shown.
-                    if (reconnectSuccessful) {
-                        ClientController.SendReady();
-                    } else {
-                        ShowMainMenu();
-                    }
-
-                    hasLaunched = true;
+                    ShowMainMenu();
                 }
+
+                hasLaunched = true;
             }
         }
     }
@@ -451,10 +451,7 @@ public class AppController : MonoBehaviour {
     }
 
     void RegisterForNotifications() {
-        NotificationManager.AddObserver("UserSwitchedNotification", (n) => { 
-            PlayerPrefs.DeleteAll(); 
-            NotificationManager.PostNotification(PlayerChangedNotification);
-        });
+        NotificationManager.AddObserver("UserSwitchedNotification", OnUserSwitched);
 
         NotificationManager.AddObserver("sim:ReachabilityUpdatedNotification", (n) => {
             if (currentState == ApplicationState.Login || 
@@ -469,6 +466,11 @@ public class AppController : MonoBehaviour {
                 RestartLoginProcess(0f);
             }
         });
+    }
+
+    void OnUserSwitched(Notification n) {
+        PlayerPrefs.DeleteAll(); 
+        NotificationManager.PostNotification(PlayerChangedNotification);
     }
 
     void ClearNotifications() {
@@ -671,8 +673,8 @@ public class AppController : MonoBehaviour {
 
         // Waits until the player answers so that the retry in StartLoginProcess starts only after
         // the alert is closed. The offline choice also starts practice, which moves the state out
-        // of Login.
-        if (error != null) {
+        // of Login. A reset request skips the alert: the app quits instead.
+        if (error != null && !isAppResetRequired) {
             done = false;
             if (!banned) {
                 GameAlert.Show(LocalizationManager.GetLocalizedString("STRING_ERROR_LOAD", error), 
@@ -927,11 +929,11 @@ public class AppController : MonoBehaviour {
 
         FacebookManager.ShowLoginUI((loginResult) => {
 
-            AnalyticsManager.LogCompletedRegistration(source, loginResult == null);
+            AnalyticsManager.LogCompletedRegistration(source, loginResult != null && loginResult.IsSuccess);
 
-            if (loginResult.IsSuccess) {
+            if (loginResult != null && loginResult.IsSuccess) {
             }
-            else if (loginResult.IsCancelled) {
+            else if (loginResult == null || loginResult.IsCancelled) {
                 cancelled = true;
             }
             else {

@@ -67,7 +67,11 @@ public class BankrollLabel : MonoBehaviour
 			UpdateLabel(value, false);
 			yield return null;
 		}
-		UpdateLabel(finalValue);
+		UpdateLabel(finalValue, false);
+		if (finalValue > curValue && UpdateSound != null)
+		{
+			UpdateSound.Play();
+		}
 	}
 
 	void UpdateLabel(int value, bool playSound = true)

@@ -136,7 +136,7 @@ public class CardCollection : IEnumerable<Card>, ICollection<Card> {
 		CardCollection last = CardCollection.Get();
 
 		for (int i = 0; i < count; i++) {
-			last.Add(this[Count-1-i]);
+			last.Add(i < Count ? this[Count-1-i] : null);
 		}
 		return last;
 	}

@@ -262,6 +262,8 @@ public class CardController : MonoBehaviour {
     card.state = CardState.FaceUp;
     container.localRotation = Quaternion.identity;
     CardStateUpdated();
+    cardBack.gameObject.SetActive(false);
+    cardFace.gameObject.SetActive(true);
   }
 
   /// <summary>

@@ -357,6 +357,7 @@ public class ClientController : MonoBehaviour
     private bool initialConnectionSucceeded;
     private bool authenticationSucceeded;
     private bool isReconnect;
+    private bool matchmakingCancelled;
     private float AuthStartTime;
     private float ReadyTime;
 
@@ -443,6 +444,7 @@ public class ClientController : MonoBehaviour
         sharedController.serverMoveCounter      = 0;
         sharedController.netMoveQueue           = new Queue<Move>();
         sharedController.retryCount             = 0;
+        sharedController.LastReward             = null;
 
         //Connect
         sharedController.SessionTicket          = PlayFabManager.SessionTicket;
@@ -555,6 +557,7 @@ public class ClientController : MonoBehaviour
         if (!isConnected)
         {
             Debug.Log("Not connected yet, stop matchmaking immediately");
+            sharedController.matchmakingCancelled = true;
             Leave();
             return true;
         }
@@ -686,6 +689,7 @@ public class ClientController : MonoBehaviour
         }
 
         UserInitiatedDisconnect = false;
+        matchmakingCancelled = false;
 
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
@@ -708,6 +712,10 @@ public class ClientController : MonoBehaviour
             PlayFabClientAPI.Matchmake(request,
                 matchMakeResult =>
                 {
+                    // A cancel while the matchmaker was answering leaves its answer unused.
+                    if (matchmakingCancelled)
+                        return;
+
                     // If the matchmaker gives no port, 7777 is used.
                     var port = matchMakeResult.ServerPort ?? 7777;
                     GameServerAuthTicket = matchMakeResult.Ticket;
@@ -718,6 +726,9 @@ public class ClientController : MonoBehaviour
                 },
                     error =>
                 {
+                    if (matchmakingCancelled)
+                        return;
+
                     Debug.LogErrorFormat("{0}: {1} - {2}", error.HttpCode, error.Error, error.ErrorMessage);
                     var code = ClientError.MatchmakeFailed;
                     
@@ -1036,7 +1047,7 @@ public class ClientController : MonoBehaviour
 
         if (isReconnect)
         {
-            InstrumentationManager.Log_Client_FailedToReconnectToServer(reconnectInfo.url, reconnectInfo.port, LeagueManager.currentMode, null);
+            InstrumentationManager.Log_Client_FailedToReconnectToServer(reconnectInfo.url, reconnectInfo.port, LeagueManager.currentMode, error.errorCode);
         }
         else if (!initialConnectionSucceeded)
         {
@@ -1049,6 +1060,11 @@ public class ClientController : MonoBehaviour
         }
 
         Disconnect();
+
+        if (OnError != null)
+        {
+            OnError(initialConnectionSucceeded ? ClientError.ServerDisconnected : ClientError.ServerConnectFailed);
+        }
 
         if (OnDisconnected != null)
         {

@@ -37,7 +37,10 @@ public class CurrencyDripManager : MonoBehaviour
             {
                 GetCurrencyDripItem((item) =>
                 {
-                    _currencyDripItem.SoftCurrencyAmount = item.SoftCurrency;
+                    if (item != null)
+                    {
+                        _currencyDripItem.SoftCurrencyAmount = item.SoftCurrency;
+                    }
                     UpdateState();
                 });
             }
@@ -258,8 +261,8 @@ public class CurrencyDripManager : MonoBehaviour
                     Debug.LogError(error);
                     return;
                 }
-                if (result.IsError) {
-                    Debug.LogError(result.error);
+                if (result == null || result.IsError) {
+                    Debug.LogError(result == null ? "CDM: Collect failed" : result.error);
                     return;
                 }
                     
@@ -290,7 +293,7 @@ public class CurrencyDripManager : MonoBehaviour
                 PlayFabManager.CollectCurrencyDripCVA(sharedManager.currencyDripItem.itemInstance.ItemInstanceId, (result, collectError) => {
                     // The overlay is dismissed before either outcome is handled.
                     overlay.Dismiss();
-                    if (collectError == null && !result.IsError) {
+                    if (collectError == null && result != null && !result.IsError) {
                         Debug.Log("CDM.ShowCVA: Rewarding CVA");
                         var rewards = Rewards.Parse(result.VirtualCurrencies);
                         sharedManager.currencyDripItem = new CurrencyDripInventoryItem(result.UpdatedCurrencyDrip);
@@ -302,7 +305,7 @@ public class CurrencyDripManager : MonoBehaviour
                     else {
                         if (collectError != null) {
                             Debug.LogErrorFormat("CDM.ShowCVA: playfab error: {0}", collectError.ErrorMessage);
-                        } else {
+                        } else if (result != null) {
                             Debug.LogErrorFormat("CDM.ShowCVA: cloudscript error: {0}", result.error);
                         }
                         AnalyticsManager

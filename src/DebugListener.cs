@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public class DebugListener 
 {
-    static List<string> loggedStatements;
+    static List<string> loggedStatements = new List<string>();
     static int characterCount = 0;
     static StringBuilder sb = new StringBuilder();
 
@@ -17,7 +17,7 @@ public class DebugListener
 
     public static void Start() 
     {      
-        // The list exists only after Start in a debug build. Clear and Console need it to exist.
+        // Lines are collected only after Start in a debug build; otherwise the console stays empty.
         if (AppController.IsDebug)
         {
             loggedStatements = new List<string>();

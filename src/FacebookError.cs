@@ -40,8 +40,7 @@ public class FacebookError
     }
 
     /// <summary>
-    /// Returns null on success. Only the code is filled, and Convert.ToInt32 gives zero when
-    /// ErrorCode is null.
+    /// Returns null on success. Convert.ToInt32 gives a zero code when ErrorCode is null.
     /// </summary>
     public static FacebookError FromResult(Facebook.Unity.IPayResult result)
     {
@@ -50,6 +49,7 @@ public class FacebookError
         {
             error = new FacebookError();
             error.code = Convert.ToInt32(result.ErrorCode);
+            error.message = result.Error;
         }
 
         return error;

@@ -401,7 +401,7 @@ public class FacebookManager : DebuggableMonoBehavior {
 					SetCurrentState(ManagerState.Initialized);
 					if (IsFacebookRequired())
 					{
-						LoginToFacebook(scope, handler);
+						StartCoroutine(LoginToFacebook(scope, handler));
 					}
 					else
 					{

@@ -530,6 +530,7 @@ public class GameBoard
 		{
 			Player player = players[i];
 			player.ClearHands();
+			player.insurance = 0;
 		}
 	}
 
@@ -1327,10 +1328,11 @@ public class GameBoard
 			}
 
 			ClearAllCards ();
+			// As in ApplyEndRoundMove, the final round ends the game; it is read before the finished
+			// round is recorded, which makes CurrentRound count the next one.
+			bool isFinalRound = IsFinalRound;
 			completedRounds.Add (currentRound);
-			// The finished round is recorded before this check so CurrentRound counts it when the
-			// next RoundInfo is created.
-			if (CountOfPlayersNotEliminated <= 1) {
+			if (isFinalRound || CountOfPlayersNotEliminated <= 1) {
 				state = GameBoardState.GameOver;
 				move.isGameOver = true;
 				return;

@@ -87,7 +87,7 @@ public static class GameBoardManager {
 		sharedGameBoard = new PracticeGameBoard (practice.gameMode);
 
 		// Set player 2 (bottom player) to be interactive
-		if (gameType != GameType.PlayLocal) {
+		if (gameType != GameType.Watch) {
 			gameBoard.players [2].playerType = PlayerType.Interactive;
 		}
 		if (gameType == GameType.Uber) {

@@ -191,7 +191,10 @@ public class GameOverDialog : PresentableGameObject
   public override void Dismiss()
   {
     // Logs, calls the handler, then posts the notification, all before the object is destroyed.
-    AnalyticsManager.Log_FTUE_GameOverDismiss(GameBoardManager.gameBoard.myRank);
+    if (GameBoardManager.gameBoard.myPlayerId >= 0)
+    {
+      AnalyticsManager.Log_FTUE_GameOverDismiss(GameBoardManager.gameBoard.myRank);
+    }
 
     if (completionHandler != null)
     {

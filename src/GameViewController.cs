@@ -791,7 +791,7 @@ public class GameViewController : MonoBehaviour {
                 // A local player ranked below second whose interactive seat was eliminated stops
                 // receiving moves. The level-up check and elimination dialog then follow, and
                 // SignalMoveComplete still runs afterwards.
-                if (gameBoard.myPlayer.rank > 2 && interativePlayerEliminated)
+                if (interativePlayerEliminated && gameBoard.myPlayer.rank > 2)
                 {
                     gameBoard.OnMoveApplied -= ApplyMove;
                     yield return StartCoroutine(AttemptLevelUp());
@@ -861,7 +861,7 @@ public class GameViewController : MonoBehaviour {
 					break;
 				}
 			}
-            if (gameBoard.myPlayer.rank > 2 && interativePlayerEliminated)
+            if (interativePlayerEliminated && gameBoard.myPlayer.rank > 2)
             {
                 gameBoard.OnMoveApplied -= ApplyMove;
                 yield return StartCoroutine(AttemptLevelUp());
@@ -904,7 +904,7 @@ public class GameViewController : MonoBehaviour {
     /// </summary>
     private IEnumerator HandleEndRound()
     {
-        if (gameBoard.isGameOver || gameBoard.myPlayer.isEliminated)
+        if (gameBoard.isGameOver || (gameBoard.myPlayerId >= 0 && gameBoard.myPlayer.isEliminated))
         {
             gameBoard.timerEnabled = false;
             yield break;

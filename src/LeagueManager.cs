@@ -112,7 +112,7 @@ public class LeagueManager : MonoBehaviour
                 // ranks.
                 rewards.Sort((CatalogItem a, CatalogItem b) =>
                 {
-                    return a.ItemId.CompareTo(b.ItemId);
+                    return string.CompareOrdinal(a.ItemId, b.ItemId);
                 });
             }
 

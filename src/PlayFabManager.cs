@@ -694,6 +694,8 @@ public class PlayFabManager : MonoBehaviour
           Debug.LogErrorFormat("ERROR: {0}", JsonConvert.SerializeObject(error));
         }
         handler(error);
+        PlayFabDataStore.receiptQueue.Remove(receipt);
+        PlayFabDataStore.MarkDirty(PlayFabDataStore.receiptQueue);
       });
     }
   }
@@ -769,6 +771,7 @@ public class PlayFabManager : MonoBehaviour
         PlayFabDataStore.currencies[key] = virtualCurrencies[key];
         CurrencyUpdatedNotification.Post(key);
       }
+      PlayFabDataStore.MarkDirty(PlayFabDataStore.currencies);
     }
   }
   
@@ -2008,9 +2011,9 @@ public class PlayFabManager : MonoBehaviour
   /// payload. The payload must contain every part requested by StandardInfoRequestParameters.
   /// </summary>
   void UpdatePlayerInfo(GetPlayerCombinedInfoResultPayload payload) {
+    userData = payload.UserData;
     titleData = TitleData.Parse(payload.TitleData);
     titleData.LoadVariants();
-    userData = payload.UserData;
     UpdateInventoryItems(payload.UserInventory.ToArray());
     UpdateCurrencies(payload.UserVirtualCurrency);
     UpdateStatistics(payload.PlayerStatistics);
@@ -2617,6 +2620,7 @@ public class PlayFabManager : MonoBehaviour
             PlayFabDataStore.currencies[item.Key] = balance + (int)item.Value;
             CurrencyUpdatedNotification.Post(null, item.Key);
           }
+          PlayFabDataStore.MarkDirty(PlayFabDataStore.currencies);
         }
         handler(result, null);
       },

@@ -80,8 +80,7 @@ public static class PurchaseManager
 			if (result.isSuccess) {
 				AnalyticsManager.Log_Offer_Purchased(offer, customData, trigger);
 				PurchaseCompletedNotification.Post(true, catalogItem, null, "SpecialOffer", trigger);
-				// A bought offer is used up on the server and dropped from the active offers.
-				PlayFabManager.ConsumeOffer(offer);
+				// SpecialOfferManager uses the bought offer up on the server and drops it.
 				NotificationManager.PostNotification(null, SpecialOfferPurchaseNotification, offer);
 			}
 			handler(result);

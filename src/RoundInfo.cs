@@ -64,9 +64,10 @@ public class RoundInfo
     {
         get
         {
-            // Seeded with the highest so the Min pass needs no sentinel.
+            // Seeded with the highest so the Min pass needs no sentinel; the zeros of the dealer and
+            // eliminated seats are skipped.
             int lowest = highestStartingBankroll;
-            bankRollAtRoundStart.each( ( int b ) => { lowest = Mathf.Min( lowest, b ); } );
+            bankRollAtRoundStart.each( ( int b ) => { if ( b != 0 ) lowest = Mathf.Min( lowest, b ); } );
             return lowest;
         }
     }

@@ -72,9 +72,13 @@ public static class ServerLogManager
             methodCall = stack[1];
         }
 
-        // When "(at " is missing, IndexOf gives -1 and adding its length of 4 gives 3, so the -1
-        // test below never matches and short lines take the engine branch.
-        var atIndex = methodCall.IndexOf( "(at " ) + "(at ".Length;
+        // A frame without "(at " is returned trimmed.
+        var atIndex = methodCall.IndexOf( "(at " );
+        if ( atIndex == -1 )
+        {
+            return methodCall.Trim();
+        }
+        atIndex += "(at ".Length;
         if(atIndex >= methodCall.Length)
         {
             return "Unity Engine: " + methodCall;
@@ -82,7 +86,7 @@ public static class ServerLogManager
         else
         {
             var firstIndexOfClose = methodCall.IndexOf( ")", atIndex );
-            if ( atIndex == -1 || firstIndexOfClose == -1 )
+            if ( firstIndexOfClose == -1 )
             {
                 return methodCall.Trim();
             }
@@ -138,7 +142,7 @@ public static class ServerLogManager
             {
                 // Indents each following stack line by four spaces; a final newline at the very
                 // end is not indented.
-                var modifiedStackTrace = Regex.Replace( stackTrace, @"\r\n?|\n(?!\z)", "\n    " );
+                var modifiedStackTrace = Regex.Replace( stackTrace, @"(?:\r\n?|\n)(?!\z)", "\n    " );
                 var stackTraceLines = modifiedStackTrace.Split( '\n' );
 
                 // Asserts, errors and exceptions get a framed block with the full stack; other

@@ -62,9 +62,9 @@ public class SpecialOfferManager : MonoBehaviour
             string knownOffers = LocalUserSettings.knownOffers;
             var retval = new List<string> ();
             if (!string.IsNullOrEmpty (knownOffers)) {
-                var jsonObject = JsonConvert.DeserializeObject (knownOffers);
-                if (jsonObject != null && jsonObject is List<string>) {
-                    retval = (List<string>)jsonObject;
+                var jsonObject = JsonConvert.DeserializeObject<List<string>> (knownOffers);
+                if (jsonObject != null) {
+                    retval = jsonObject;
                 }
             }
 
@@ -145,9 +145,11 @@ public class SpecialOfferManager : MonoBehaviour
         RefreshActiveOffers ();
         var activeOffers = ActiveOffers;
         var activeOffersHash = new Dictionary<string, bool>();
+        var knownOffers = this.knownOffers;
         foreach (var offer in activeOffers) {
             if (!knownOffers.Contains (offer.ItemInstanceId)) {
                 knownOffers.Add (offer.ItemInstanceId);
+                this.knownOffers = knownOffers;
                 NotificationManager.PostNotification (this, OfferCreatedNotification, offer);
             }
 
@@ -164,6 +166,7 @@ public class SpecialOfferManager : MonoBehaviour
 
             foreach (var offerId in toRemove) {
                 knownOffers.Remove (offerId);
+                this.knownOffers = knownOffers;
                 // Find returns null if PlayFabManager.Offers no longer holds the offer, and the
                 // expiry notification then carries null.
                 var offerItem = PlayFabManager.Offers.Find (delegate(ItemInstance instance) {
@@ -212,10 +215,11 @@ public class SpecialOfferManager : MonoBehaviour
     private static void RefreshActiveOffers()
     {
         var shouldReloadInventory = false;
+        var offersToRemove = new List<ItemInstance> ();
         List<ItemInstance> allActiveOffers = PlayFabManager.Offers.FindAll(delegate(ItemInstance item) {
             var o = PlayFabManager.GetOfferCustomData(item);
             if (o == null) {
-                RemoveSpecialOffer (item);
+                offersToRemove.Add (item);
                 return false;
             } else if (String.IsNullOrEmpty (o.purchaseItem)) {
                 shouldReloadInventory = true;
@@ -232,6 +236,10 @@ public class SpecialOfferManager : MonoBehaviour
 
             return false;
         });
+
+        foreach (var item in offersToRemove) {
+            RemoveSpecialOffer (item);
+        }
 
         // Push the expiring offers to the front of the list, newest first
         allActiveOffers.Sort(delegate( ItemInstance a, ItemInstance b ) {

@@ -34,7 +34,6 @@ public class StoreManagerFacebook : StoreManager {
                 }
 
                 SignalProductDataUpdated();
-                completionHandler(null, storeProducts);
             }
         });
 

@@ -15,6 +15,10 @@ public class StoreManagerTest : StoreManager
     public override void requestProductData(CatalogItem[] iaps, Action<string, System.Collections.Generic.List<StoreProduct>> completionHandler)
     {
         base.requestProductData(iaps, completionHandler);
+        foreach (var item in iaps)
+        {
+            storeProducts.Add(new StoreProduct(item));
+        }
 
         SignalProductDataUpdated();
     }

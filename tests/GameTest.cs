@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using PlayFab;
 using UnityEngine;
 using Xunit;
 
@@ -11,7 +13,25 @@ public abstract class GameTest
     protected GameTest()
     {
         EngineLoop.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
-        PlayFab.PlayFabServer.Reset();
+        PlayFabServer.Reset();
+        ForgetProcess();
+    }
+
+    // A new process: the game's static caches and the ad SDK's listeners start empty.
+    protected static void ForgetProcess()
+    {
+        foreach (FieldInfo f in typeof(PlayFabDataStore).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+            if (f.Name.StartsWith("s_")) f.SetValue(null, null);
+        foreach (FieldInfo f in typeof(MoPubManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+            f.SetValue(null, null);
+        Forget(typeof(NotificationManager), "__sharedManager");
+        Forget(typeof(GameBoardManager), "sharedGameBoard");
+        Forget(typeof(ClientController), "_reconnectInfo");
+    }
+
+    static void Forget(Type type, string field)
+    {
+        type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
     }
 
     protected static void RunUntil(Func<bool> done, float seconds = 30f)

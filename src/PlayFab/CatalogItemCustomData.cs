@@ -26,7 +26,7 @@ namespace PlayFab
 		/// </summary>
 		public static CatalogItemCustomData Parse(string json)
 		{
-			return JsonConvert.DeserializeObject<CatalogItemCustomData>(json);
+			return (json == null) ? null : JsonConvert.DeserializeObject<CatalogItemCustomData>(json);
 	 	}
 	}
 }

@@ -80,7 +80,7 @@ namespace PlayFab
 		public string eventName;
 
 		[JsonProperty]
-		public int? value;
+		public float? value;
 
 		[JsonProperty]
 		public List<string> targets;

@@ -23,10 +23,12 @@ namespace Progression
         }
 
         /// <summary>
-        /// Throws KeyNotFoundException for an unknown id.
+        /// Returns null for an unknown id.
         /// </summary>
         public BuyinDefinition Get(string id) {
-            return lookupTable[id];
+            BuyinDefinition buyin;
+            lookupTable.TryGetValue(id, out buyin);
+            return buyin;
         }
 
         public Dictionary<string, BuyinDefinition> GetAllUnlockable() {

@@ -53,17 +53,24 @@ namespace UnityEngine.Networking
         public int serverPort { get; private set; }
         public bool isConnected { get { return connection != null && connection.isConnected; } }
 
-        public bool Configure(ConnectionConfig config, int maxConnections) { return config != null; }
+        float connectTimeout = 2f;
+
+        public bool Configure(ConnectionConfig config, int maxConnections)
+        {
+            if (config != null && config.ConnectTimeout > 0) connectTimeout = config.ConnectTimeout / 1000f;
+            return config != null;
+        }
 
         public void RegisterHandler(short msgType, NetworkMessageDelegate handler) { handlers[msgType] = handler; }
 
-        // No foreign address is ever contacted, and no game server listens on this machine: the attempt times out.
+        // No foreign address is ever contacted, and no game server listens on this machine: the attempt times out
+        // after the configured ConnectTimeout.
         public void Connect(string serverIp, int serverPort)
         {
             this.serverIp = serverIp;
             this.serverPort = serverPort;
             var conn = connection = new NetworkConnection();
-            EngineLoop.Defer(() => {
+            EngineLoop.s_timed.Add(new EngineLoop.Timed { at = Time.time + connectTimeout, action = () => {
                 if (connection != conn) return;
                 conn.lastError = NetworkError.Timeout;
                 conn.lastMessageTime = Time.unscaledTime;
@@ -72,7 +79,7 @@ namespace UnityEngine.Networking
                 NetworkMessageDelegate handler;
                 if (handlers.TryGetValue(MsgType.Error, out handler))
                     handler(new NetworkMessage { msgType = MsgType.Error, conn = conn, reader = new NetworkReader(writer.ToArray()) });
-            });
+            } });
         }
 
         public bool Send(short msgType, MessageBase msg) { return connection != null && connection.Send(msgType, msg); }
