@@ -32,8 +32,6 @@ namespace UnityEngine
 
         public static bool isEditor { get { return false; } }
 
-        public static bool isMobilePlatform { get { return true; } }
-
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 
         public static string persistentDataPath { get { Directory.CreateDirectory(s_persistentDataPath); return s_persistentDataPath; } }
@@ -41,8 +39,6 @@ namespace UnityEngine
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 
         public static string temporaryCachePath { get { return Path.Combine(Path.GetTempPath(), "unity-cache"); } }
-
-        public static int targetFrameRate { get; set; }
 
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 
@@ -84,8 +80,6 @@ namespace UnityEngine
         public static void LogException(Exception exception) { Application.Log(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception); }
 
         public static void LogException(Exception exception, Object context) { LogException(exception); }
-
-        public static void Assert(bool condition) { if (!condition) Application.Log("Assertion failed", Environment.StackTrace, LogType.Assert); }
 
         static string Str(object o) { return o == null ? "Null" : o.ToString(); }
     }
@@ -173,7 +167,5 @@ namespace UnityEngine
     public static class JsonUtility
     {
         public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json); }
-
-        public static string ToJson(object obj) { return JsonConvert.SerializeObject(obj); }
     }
 }

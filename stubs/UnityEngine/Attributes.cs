@@ -17,12 +17,6 @@ namespace UnityEngine
 
     public class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
 
-    public class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
-
-    public class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-
-    public class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
-
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
@@ -33,10 +27,6 @@ namespace UnityEngine
     public sealed class DisallowMultipleComponent : Attribute { }
 
     public sealed class ExecuteInEditMode : Attribute { }
-
-    public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
-
-    public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
 
     public sealed class CreateAssetMenuAttribute : Attribute
     {

@@ -15,8 +15,6 @@ namespace UnityEngine
 
         public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
 
-        public bool CompareTag(string t) { return m_gameObject.tag == t; }
-
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
 
         public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
@@ -37,7 +35,6 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
 
-        public void BroadcastMessage(string methodName, object value) { m_gameObject.BroadcastMessage(methodName, value); }
     }
 
     public class Behaviour : Component
@@ -62,8 +59,6 @@ namespace UnityEngine
     {
         internal bool m_awoken, m_started;
 
-        public bool useGUILayout { get; set; }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
@@ -78,39 +73,11 @@ namespace UnityEngine
             return co;
         }
 
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine((IEnumerator)EngineLoop.Invoke(this, methodName, null)); }
-
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_done = true; }
 
         public void StopCoroutine(IEnumerator routine)
         {
             foreach (Coroutine co in EngineLoop.s_coroutines.Where(c => c.m_owner == this && c.m_root == routine)) co.m_done = true;
         }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine co in EngineLoop.s_coroutines.Where(c => c.m_owner == this)) co.m_done = true;
-        }
-
-        public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, -1f); }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            var timed = new EngineLoop.Timed { at = Time.time + time, owner = this, method = methodName, repeat = repeatRate };
-            timed.action = () =>
-            {
-                EngineLoop.Invoke(this, methodName, null);
-                if (repeatRate > 0f) { timed.at += repeatRate; EngineLoop.s_timed.Add(timed); }
-            };
-            EngineLoop.s_timed.Add(timed);
-        }
-
-        public void CancelInvoke() { EngineLoop.s_timed.RemoveAll(t => t.owner == this); }
-
-        public void CancelInvoke(string methodName) { EngineLoop.s_timed.RemoveAll(t => t.owner == this && t.method == methodName); }
-
-        public bool IsInvoking(string methodName) { return EngineLoop.s_timed.Any(t => t.owner == this && t.method == methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public static class EngineLoop
     {
-        internal class Timed { public float at; public Action action; public MonoBehaviour owner; public string method; public float repeat; }
+        internal class Timed { public float at; public Action action; }
 
         internal static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
         internal static readonly List<Timed> s_timed = new List<Timed>();
@@ -63,7 +63,6 @@ namespace UnityEngine
             foreach (Timed t in s_timed.Where(t => t.at <= Time.time).ToArray())
             {
                 s_timed.Remove(t);
-                if (t.owner == null && t.method != null) continue;
                 Guard(t.action);
             }
             foreach (Coroutine co in s_coroutines.ToArray()) if (!co.m_done && co.Ready()) co.Step();

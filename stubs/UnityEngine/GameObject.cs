@@ -62,8 +62,6 @@ namespace UnityEngine
             if (was != activeInHierarchy) EngineLoop.ActivationChanged(this, !was);
         }
 
-        public bool CompareTag(string t) { return tag == t; }
-
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
         public Component AddComponent(Type type)
@@ -95,8 +93,6 @@ namespace UnityEngine
             if (m_placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract) return AddComponent(type);
             return null;
         }
-
-        public Component GetComponent(string type) { return m_components.FirstOrDefault(c => c.GetType().Name == type); }
 
         public T[] GetComponents<T>() { return m_components.Where(c => c is T && !c.m_destroyed).Cast<T>().ToArray(); }
 
@@ -140,27 +136,14 @@ namespace UnityEngine
                 if (c is MonoBehaviour) EngineLoop.SendMessageTo(c, methodName, value);
         }
 
-        public void BroadcastMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value);
-            foreach (Transform child in m_transform.m_children.ToArray()) child.m_gameObject.BroadcastMessage(methodName, value);
-        }
-
         public static GameObject Find(string name)
         {
             return s_all.FirstOrDefault(g => !g.m_destroyed && !g.m_asset && g.activeInHierarchy && g.name == name);
         }
 
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return s_all.FirstOrDefault(g => !g.m_destroyed && !g.m_asset && g.activeInHierarchy && g.tag == tag);
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return s_all.Where(g => !g.m_destroyed && !g.m_asset && g.activeInHierarchy && g.tag == tag).ToArray();
         }
     }
 }

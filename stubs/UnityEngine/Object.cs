@@ -13,8 +13,6 @@ namespace UnityEngine
 
         public string name { get; set; }
 
-        public int GetInstanceID() { return m_id; }
-
         public override string ToString() { return (name ?? GetType().Name) + " (" + GetType().Name + ")"; }
 
         public static bool operator ==(Object a, Object b)

@@ -9,7 +9,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get; private set; }
 
-        public bool IsValid() { return name != null; }
     }
 
     public static class SceneManager

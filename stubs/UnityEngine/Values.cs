@@ -67,13 +67,7 @@ namespace UnityEngine
 
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
 
-        public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-
         public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-
-        public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
-
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 
@@ -96,13 +90,6 @@ namespace UnityEngine
         public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2 ^ z.GetHashCode() >> 2; }
 
         public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
-    }
-
-    public struct Vector4
-    {
-        public float x, y, z, w;
-
-        public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
     }
 
     public struct Quaternion
@@ -176,8 +163,6 @@ namespace UnityEngine
 
         public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
 
-        public static Color grey { get { return gray; } }
-
         public static Color magenta { get { return new Color(1, 0, 1); } }
 
         public static Color clear { get { return new Color(0, 0, 0, 0); } }
@@ -196,20 +181,6 @@ namespace UnityEngine
 
         public override int GetHashCode() { return r.GetHashCode() ^ g.GetHashCode() << 2 ^ b.GetHashCode() >> 2 ^ a.GetHashCode() >> 1; }
 
-        public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
-    }
-
-    public struct Color32
-    {
-        public byte r, g, b, a;
-
-        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-
-        public static implicit operator Color32(Color c)
-        {
-            return new Color32((byte)Mathf.RoundToInt(Mathf.Clamp01(c.r) * 255), (byte)Mathf.RoundToInt(Mathf.Clamp01(c.g) * 255),
-                (byte)Mathf.RoundToInt(Mathf.Clamp01(c.b) * 255), (byte)Mathf.RoundToInt(Mathf.Clamp01(c.a) * 255));
-        }
     }
 
     public struct Rect
@@ -237,11 +208,9 @@ namespace UnityEngine
 
         public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
 
-        public Vector3 extents { get { return size * 0.5f; } }
+        public Vector3 min { get { return center - size * 0.5f; } }
 
-        public Vector3 min { get { return center - extents; } }
-
-        public Vector3 max { get { return center + extents; } }
+        public Vector3 max { get { return center + size * 0.5f; } }
     }
 
     [Serializable]
@@ -260,8 +229,6 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
-
         public static float Min(float a, float b) { return a < b ? a : b; }
 
         public static int Min(int a, int b) { return a < b ? a : b; }
@@ -290,26 +257,17 @@ namespace UnityEngine
 
         public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
 
-        public static float Floor(float f) { return (float)Math.Floor(f); }
-
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 
         public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 
-        public static float Sin(float f) { return (float)Math.Sin(f); }
-
-        public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-
-        public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
     }
 
     public static class Random
     {
         static System.Random s_random = new System.Random();
-
-        public static void InitState(int seed) { s_random = new System.Random(seed); }
 
         public static int Range(int min, int max) { return max <= min ? min : s_random.Next(min, max); }
 
