@@ -14,7 +14,7 @@ public static class Program
 
     public static void Boot()
     {
-        Create<PlayFabManager>();
+        Create<PlayFabManager>().googleProjectId = "YOUR_GOOGLE_PROJECT_ID";
         Create<FacebookManager>();
         Create<AnalyticsManager>();
         Create<InstrumentationManager>();

@@ -17,6 +17,8 @@ namespace PlayFab
             PlayFabError error = null;
             try { result = PlayFabServer.Answer(request, handler); }
             catch (PlayFabServer.Failure e) { error = e.Error; }
+            var script = request as ExecuteCloudScriptRequest;
+            Debug.Log("PlayFab: " + handler.Method.Name + (script != null ? " " + script.FunctionName : "") + (error != null ? " -> " + error.Error : ""));
             EngineLoop.Defer(() => {
                 if (error == null) { resultCallback?.Invoke(result); return; }
                 PlayFabEvents.RaiseError(request, error);
