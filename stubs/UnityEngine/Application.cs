@@ -50,7 +50,7 @@ namespace UnityEngine
 
         internal static void Log(string condition, string stackTrace, LogType type)
         {
-            Console.WriteLine((type == LogType.Log ? "" : type + ": ") + condition);
+            Console.WriteLine((type == LogType.Log ? "" : type + ": ") + condition + (type == LogType.Exception ? "\n" + stackTrace : ""));
             logMessageReceived?.Invoke(condition, stackTrace, type);
         }
     }

@@ -81,7 +81,11 @@ namespace UnityEngine
         // Forgets every object and pending work, resets the clock and points persistent data at a folder (tests).
         public static void Reset(string persistentDataPath)
         {
-            foreach (GameObject go in GameObject.s_all.ToArray()) go.m_destroyed = true;
+            foreach (GameObject go in GameObject.s_all.ToArray())
+            {
+                go.m_destroyed = true;
+                foreach (Component c in go.m_components) c.m_destroyed = true;
+            }
             GameObject.s_all.Clear();
             s_coroutines.Clear(); s_timed.Clear(); s_destroyQueue.Clear();
             lock (s_deferred) s_deferred.Clear();
