@@ -176,6 +176,7 @@ namespace UnityEngine
 
         internal static Type Concrete(Type t)
         {
+            if (t.IsInterface) return null;
             return t.IsAbstract ? t.Assembly.GetTypes().FirstOrDefault(x => !x.IsAbstract && t.IsAssignableFrom(x)) : t;
         }
 

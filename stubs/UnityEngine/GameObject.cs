@@ -90,8 +90,8 @@ namespace UnityEngine
         {
             foreach (Component c in m_components)
                 if (type.IsInstanceOfType(c) && !c.m_destroyed) return c;
-            if (m_placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract) return AddComponent(type);
-            return null;
+            Type concrete = m_placeholder && typeof(Component).IsAssignableFrom(type) ? Placeholders.Concrete(type) : null;
+            return concrete != null ? AddComponent(concrete) : null;
         }
 
         public T[] GetComponents<T>() { return m_components.Where(c => c is T && !c.m_destroyed).Cast<T>().ToArray(); }
@@ -106,8 +106,7 @@ namespace UnityEngine
         {
             var list = new List<T>();
             Collect(this, list, includeInactive);
-            if (list.Count == 0 && m_placeholder && typeof(Component).IsAssignableFrom(typeof(T)) && !typeof(T).IsAbstract)
-                list.Add(GetComponent<T>());
+            if (list.Count == 0 && m_placeholder && GetComponent<T>() != null) list.Add(GetComponent<T>());
             return list.ToArray();
         }
 
