@@ -80,7 +80,6 @@ namespace UnityEngine
             {
                 var cc = (Component)Activator.CreateInstance(c.GetType(), true);
                 cc.m_gameObject = copy;
-                cc.name = c.name;
                 Init.Fields(cc);
                 if (c is Behaviour b) ((Behaviour)cc).enabled = b.enabled;
                 copy.m_components.Add(cc);
@@ -180,10 +179,12 @@ namespace UnityEngine
             return t.IsAbstract ? t.Assembly.GetTypes().FirstOrDefault(x => !x.IsAbstract && t.IsAssignableFrom(x)) : t;
         }
 
+        // A field named for a prefab holds an asset: outside the scene, it gets no messages.
         static GameObject Child(Component owner, string name)
         {
-            var go = new GameObject(name) { m_placeholder = true, m_asset = owner.m_gameObject.m_asset };
-            go.transform.SetParent(owner.transform, false);
+            bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+            var go = new GameObject(name) { m_placeholder = true, m_asset = prefab || owner.m_gameObject.m_asset };
+            if (!prefab) go.transform.SetParent(owner.transform, false);
             return go;
         }
     }

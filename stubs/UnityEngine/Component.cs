@@ -11,6 +11,8 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return m_gameObject; } }
 
+        public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
+
         public Transform transform { get { return m_gameObject.transform; } }
 
         public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }

@@ -76,7 +76,6 @@ namespace UnityEngine
             }
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_gameObject = this;
-            c.name = name;
             m_components.Add(c);
             Init.Fields(c);
             if (m_placeholder) Placeholders.Fill(c);

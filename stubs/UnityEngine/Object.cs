@@ -11,7 +11,7 @@ namespace UnityEngine
         readonly int m_id = ++s_nextId;
         internal bool m_destroyed;
 
-        public string name { get; set; }
+        public virtual string name { get; set; }
 
         public override string ToString() { return (name ?? GetType().Name) + " (" + GetType().Name + ")"; }
 
