@@ -167,13 +167,14 @@ public class SpecialOfferManager : MonoBehaviour
             foreach (var offerId in toRemove) {
                 knownOffers.Remove (offerId);
                 this.knownOffers = knownOffers;
-                // Find returns null if PlayFabManager.Offers no longer holds the offer, and the
-                // expiry notification then carries null.
+                // An offer PlayFabManager.Offers no longer holds was bought, not expired.
                 var offerItem = PlayFabManager.Offers.Find (delegate(ItemInstance instance) {
                     return instance.ItemInstanceId == offerId;
                 });
 
-                NotificationManager.PostNotification (this, OfferExpiredNotification, offerItem);
+                if (offerItem != null) {
+                    NotificationManager.PostNotification (this, OfferExpiredNotification, offerItem);
+                }
             }
         }
 

@@ -162,6 +162,11 @@ public class EconomyTests : GameTest, IDisposable
         RunUntil(() => SpecialOfferManager.GetActiveOffer() != null);
         ItemInstance offer = SpecialOfferManager.GetActiveOffer();
         OfferCustomData data = PlayFabManager.GetOfferCustomData(offer);
+        int expired = 0;
+        var exceptions = new List<string>();
+        NotificationManager.AddObserver(SpecialOfferManager.OfferExpiredNotification, n => expired++);
+        Application.LogCallback onLog = (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message); };
+        Application.logMessageReceived += onLog;
 
         UnityPurchasing.TestPurchasesSucceed = true;
         PurchaseResult result = Wait<PurchaseResult>(h => PurchaseManager.MakeSpecialOfferPurchase("Debug", offer, data, h));
@@ -172,5 +177,8 @@ public class EconomyTests : GameTest, IDisposable
         Assert.Empty(PlayFabManager.Offers);
         Assert.Null(SpecialOfferManager.GetActiveOffer());
         Assert.Empty(playFabErrors);
+        Application.logMessageReceived -= onLog;
+        Assert.Empty(exceptions);
+        Assert.Equal(0, expired);
     }
 }
