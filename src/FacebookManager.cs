@@ -175,8 +175,8 @@ public class FacebookManager : DebuggableMonoBehavior {
 	}
 	
 	/// <summary>
-	/// Returns true only when a previous id was stored and differs from userId. On the very first
-	/// call nothing is stored, so a later switch is never reported.
+	/// Stores userId and returns true only when a different id was stored before, so the very first
+	/// call reports no switch.
 	/// </summary>
 	bool UpdateUserId(string userId)
 	{
@@ -186,9 +186,7 @@ public class FacebookManager : DebuggableMonoBehavior {
 			hasChanged = PlayerPrefs.GetString ("fm:lastUserId") != userId;
 		}
 		
-		if (hasChanged) {
-			PlayerPrefs.SetString ("fm:lastUserId", userId);
-		}
+		PlayerPrefs.SetString ("fm:lastUserId", userId);
 		
 		return hasChanged;
 	}
@@ -268,6 +266,10 @@ public class FacebookManager : DebuggableMonoBehavior {
 				UserProfileResult userProfileResult = Newtonsoft.Json.JsonConvert.DeserializeObject<UserProfileResult>(result.RawResult);
 
                 loggedInUser = new UserProfile(userProfileResult);
+
+                if (UpdateUserId(loggedInUser.id)) {
+                    NotificationManager.PostNotification(UserSwitchedNotification);
+                }
 			}
 
 			done = true;

@@ -1,4 +1,5 @@
 using System;
+using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -16,6 +17,8 @@ public class AppFlowTests : GameTest, IDisposable
     public void Dispose()
     {
         Application.logMessageReceived -= OnLog;
+        FB.TestAnswer = null;
+        FB.LogOut();
     }
 
     void OnLog(string message, string stack, LogType type)
@@ -89,6 +92,29 @@ public class AppFlowTests : GameTest, IDisposable
         playerChanges = 0;
         NotificationManager.PostNotification(FacebookManager.UserSwitchedNotification);
         Assert.Equal(answersPerSwitch, playerChanges);
+    }
+
+    [Fact]
+    public void ASecondFacebookUserIsReportedAsASwitchAndTheFirstIsNot()
+    {
+        BootToMainMenu();
+        string user = "1001";
+        FB.TestAnswer = request => request == "login" ? "{\"user_id\":\"" + user + "\",\"access_token\":\"token-" + user + "\"}"
+            : request.StartsWith("/me?") ? "{\"id\":\"" + user + "\",\"name\":\"Player\",\"permissions\":{\"data\":[]}}" : null;
+        int switches = 0;
+        NotificationManager.AddObserver(FacebookManager.UserSwitchedNotification, n => switches++);
+
+        Panel<SettingsPanel>().LoginToFacebook();
+        RunUntil(() => FacebookManager.IsSignedIn && AppController.State == AppController.ApplicationState.MainMenu);
+        Assert.Equal("1001", FacebookManager.CurrentUser.id);
+        Assert.Equal(0, switches);
+
+        FacebookManager.Signout();
+        user = "1002";
+        Panel<SettingsPanel>().LoginToFacebook();
+        RunUntil(() => FacebookManager.IsSignedIn && AppController.State == AppController.ApplicationState.MainMenu);
+        Assert.Equal("1002", FacebookManager.CurrentUser.id);
+        Assert.Equal(1, switches);
     }
 
     [Fact]
