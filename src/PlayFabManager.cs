@@ -1291,6 +1291,38 @@ public class PlayFabManager : MonoBehaviour
   
   Coroutine syncCoroutine = null;
   
+  /// <summary>
+  /// Sends the sessions, settings and flags queued on this device by cloud script; the server's
+  /// totals then replace the local ones. The state reads Syncing until the answer comes. A failed
+  /// sync keeps the queues for the next login, and the handler runs either way.
+  /// </summary>
+  private IEnumerator Sync(Action handler) {
+    var done = false;
+    ExecuteCloudScriptResult syncResult = null;
+    var parameters = Parameters("sessions", PlayFabDataStore.sessionQueue, "settings", PlayFabDataStore.settingsQueue, "flags", PlayFabDataStore.userFlagQueue);
+    ExecuteCloudScript("onSyncClient", parameters, (result, error) => {
+      if (error != null) {
+        Debug.LogErrorFormat("onSyncClient error: {0}", error.ErrorMessage);
+      } else if (result.Error != null) {
+        Debug.LogErrorFormat("onSyncClient error: {0}", result.Error.Message);
+      } else {
+        syncResult = result;
+      }
+      done = true;
+    });
+    UpdateCurrentState(State.Syncing);
+    while (!done) { yield return null; }
+    syncCoroutine = null;
+    if (syncResult != null) {
+      OnSyncClientResult onSyncClientResult = JsonConvert.DeserializeObject<OnSyncClientResult>(syncResult.FunctionResult.ToString());
+      UpdateSessions(onSyncClientResult.sessions);
+      UpdateSettings(onSyncClientResult.settings);
+      UpdateFlags(onSyncClientResult.flags);
+      NotificationManager.PostNotification(SyncCompletedNotification);
+    }
+    handler();
+  }
+  
   #endregion
   
   #region Responses
@@ -1344,22 +1376,23 @@ public class PlayFabManager : MonoBehaviour
           if (handler != null) { handler(PlayFabSigninResult.ResultWithError(error)); }
           return;
         }
-        LoadOfferCatalog();
-        UpdatePlayerInfo(loginResult.InfoResultPayload);
-        // currentState is already LoggedIn at this point, so this call finds no change and posts
-        // no StateChangedNotification.
-        UpdateCurrentState(State.LoggedIn);
-        FlushEventQueue();
-        GetPlayerTags();
-        GetPlayerEvents();
-        if (handler != null) { handler(PlayFabSigninResult.ResultWithSuccess()); }
-        NotificationManager.PostNotification(LoginNotification);
-        if (onLogin != null) {
-          onLogin();
-          // Handlers are cleared after one call, so anything that subscribes to onLogin runs at
-          // most once per subscription, even across later logins.
-          onLogin = null; // this should only ever be fired once
-        }
+        syncCoroutine = StartCoroutine(Sync(() => {
+          LoadOfferCatalog();
+          UpdatePlayerInfo(loginResult.InfoResultPayload);
+          // The sync left the state at Syncing, so this posts a StateChangedNotification.
+          UpdateCurrentState(State.LoggedIn);
+          FlushEventQueue();
+          GetPlayerTags();
+          GetPlayerEvents();
+          if (handler != null) { handler(PlayFabSigninResult.ResultWithSuccess()); }
+          NotificationManager.PostNotification(LoginNotification);
+          if (onLogin != null) {
+            onLogin();
+            // Handlers are cleared after one call, so anything that subscribes to onLogin runs at
+            // most once per subscription, even across later logins.
+            onLogin = null; // this should only ever be fired once
+          }
+        }));
       });
     }
   }

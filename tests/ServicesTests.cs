@@ -57,11 +57,20 @@ public class ServicesTests : AppTest
         EngineLoop.SendApplicationPause(false);
         Assert.Equal(2, SessionManager.SessionCount);
         Assert.Equal(2, started);
+        ReviewManager.DeclinedCount = 2;
+        PurchaseManager.PreviousPurchaseId();   // flags the previous purchase as logged
         EngineLoop.Frame(0.1f);   // the session is saved on the next frame
 
         Relaunch();
         Assert.Equal(3, SessionManager.SessionCount);
         Assert.False(SessionManager.IsFirstSession);
+        // The login synced the device's queues: the server holds them and answered the totals.
+        Assert.Equal(3, PlayFabDataStore.sessionInfo.count);
+        Assert.Empty(PlayFabDataStore.sessionQueue);
+        Assert.Equal(2, ReviewManager.DeclinedCount);
+        Assert.Empty(PlayFabDataStore.settingsQueue);
+        Assert.Empty(PlayFabDataStore.userFlagQueue);
+        Assert.True(PurchaseManager.HasLoggedPreviousPurchase);
     }
 
     [Fact]

@@ -523,9 +523,30 @@ namespace PlayFab
                     return new JObject();
                 case "onSendTestNotification":
                     return new JObject();
+                case "onSyncClient":
+                    return SyncClient(a, p);
                 default:
                     throw new Failure(InvalidParams, "No cloud script function " + name);
             }
+        }
+
+        // The player's data keeps the session count, settings and flags: a sync adds what the device queued and answers the totals.
+        static JToken SyncClient(Account a, JObject p)
+        {
+            string saved;
+            JObject sync = JObject.Parse(a.Data.TryGetValue("sync", out saved) ? saved : "{\"sessions\":{\"sessionCount\":0},\"settings\":{},\"flags\":[]}");
+            JToken[] dates = p["sessions"]?.Select(s => s["date"]).ToArray() ?? new JToken[0];
+            if (dates.Length > 0)
+            {
+                sync["sessions"]["sessionCount"] = (int)sync["sessions"]["sessionCount"] + dates.Length;
+                sync["sessions"]["firstSession"] = sync["sessions"]["firstSession"] ?? dates.First();
+                sync["sessions"]["lastSession"] = dates.Last();
+            }
+            ((JObject)sync["settings"]).Merge(p["settings"]);
+            var set = ((JObject)p["flags"] ?? new JObject()).Properties().Where(f => (bool)f.Value).Select(f => f.Name);
+            sync["flags"] = new JArray(sync["flags"].Values<string>().Union(set));
+            a.Data["sync"] = sync.ToString(Formatting.None);
+            return sync;
         }
 
         // The drip pays the SC bundle of the CurrencyDrip item for the player's level (LV), from the default cohort
