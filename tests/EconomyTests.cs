@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using PlayFab;
 using PlayFab.ClientModels;
 using PlayFab.Events;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -42,6 +45,11 @@ public class EconomyTests : GameTest, IDisposable
         call(a => answer = a);
         RunUntil(() => answer != null, seconds);
         return answer;
+    }
+
+    static FieldInfo Field(object owner, string name)
+    {
+        return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
     }
 
     // The balance the next start finds in what PlayFabDataStore saved.
@@ -126,6 +134,29 @@ public class EconomyTests : GameTest, IDisposable
         Assert.True(paid.isSuccess);
         Assert.Equal(5000u, paid.bundleInfo.BundledVirtualCurrencies["SC"]);
         RunUntil(() => PlayFabManager.GetCurrencyBalance("SC") == 7000);
+        Assert.Equal(7000, PlayFabManager.GetCurrencyBalance("SC"));
+    }
+
+    [Fact]
+    public void SoftStoreListsTheChipPacksAndAPaidClickAddsTheChips()
+    {
+        BootToMainMenu();
+        // The dialog's prefab (not written) holds the soft store's page, which names its store, and
+        // the item button's blank flag art.
+        var prefab = Resources.Load<GameObject>("Prefabs/Dialogs/StoreDialog").GetComponent<StoreDialog>();
+        var page = ((GameObject)Field(prefab, "softCurrencyStore").GetValue(prefab)).AddComponent<StorePage>();
+        Field(page, "storeId").SetValue(page, "softCurrency");
+        object button = Field(page, "itemButtonPrefab").GetValue(page);
+        ((Stores.StoreItemButtonConfig)Field(button, "config").GetValue(button)).flagPrefabs = new[] { Resources.Load<StoreItemButtonFlag>("flag") };
+
+        StoreDialog.Show(StoreType.Soft, StoreTrigger.Skyscraper);
+        RunUntil(() => Object.FindObjectsOfType<StoreItemButton>().Length > 0, 5);
+        StoreItemButton[] buttons = Object.FindObjectsOfType<StoreItemButton>();
+        Assert.Equal(new[] { "sc.small", "sc.medium", "sc.large" }, buttons.Select(b => b.storeItem.ItemId));
+
+        UnityPurchasing.TestPurchasesSucceed = true;
+        buttons[0].GetComponent<Button>().onClick.Invoke();
+        RunUntil(() => PlayFabManager.GetCurrencyBalance("SC") == 7000, 5);
         Assert.Equal(7000, PlayFabManager.GetCurrencyBalance("SC"));
     }
 
