@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -10,32 +9,6 @@ using Object = UnityEngine.Object;
 // finishes (its animator enters no state), so the view stops at the first effect it awaits.
 public class GameSceneTests : GameTest
 {
-    static T Create<T>() where T : Component
-    {
-        return Object.Instantiate(Resources.Load<GameObject>(typeof(T).Name)).GetComponent<T>();
-    }
-
-    static FieldInfo Field(object owner, string name)
-    {
-        return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-    }
-
-    // GameScene's objects: effects, turn spotlight, the controller with its view and AI, and four
-    // seats (dealer first).
-    static GameViewController LoadGameScene()
-    {
-        RunUntil(() => SceneManager.GetActiveScene().name == "GameScene");
-        Create<InGameVfxManager>();
-        Create<TurnSpotlight>();
-        GameController game = Create<GameController>();
-        var view = (GameViewController)Field(game, "gameView").GetValue(game);
-        Field(view, "playerProfiles").SetValue(view, Enumerable.Range(0, 4).Select(i => Create<PlayerProfileController>()).ToArray());
-        Field(view, "playerHandControllers").SetValue(view, Enumerable.Range(0, 4).Select(i => Create<PlayerHandsController>()).ToArray());
-        object ai = Field(game, "aIController").GetValue(game);
-        Field(ai, "gameView").SetValue(ai, view);
-        return view;
-    }
-
     // The effect the view waits on: the only one in the scene, never finished.
     static VisualEffect AwaitedEffect()
     {
@@ -51,7 +24,7 @@ public class GameSceneTests : GameTest
         Program.Boot();
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
         AppController.StartPracticeGame();
-        GameViewController view = LoadGameScene();
+        var view = (GameViewController)GameScene.Get(GameScene.Load(), "gameView");
         RunUntil(() => view.ReadyForMove, 10);
 
         // Load has laid out the table (one empty fan a seat) and shows the game start notice; the
@@ -67,8 +40,8 @@ public class GameSceneTests : GameTest
     public void TutorialWaitsForItsIntroThenOnTheRoundStartEffect()
     {
         Program.Boot();
-        GameViewController view = LoadGameScene();
-        FTUEController ftue = Create<FTUEController>();
+        var view = (GameViewController)GameScene.Get(GameScene.Load(), "gameView");
+        FTUEController ftue = GameScene.Create<FTUEController>();
         RunUntil(() => false, 2);
         Assert.Empty(Object.FindObjectsOfType<VisualEffect>());
 
