@@ -45,10 +45,8 @@ public class ComputerPlayer {
 	}
 	
 	/// <summary>
-	/// Weighted pick. With weights 3 and 1 the roll is 0..3; a roll of 0..3 minus 3 is at most 0,
-	/// so the first profile covers rolls 0-3 and the second is never chosen unless the first weight
-	/// is smaller than the roll. A roll of 0 always returns the first profile. A single profile
-	/// skips the roll, and an empty array throws.
+	/// Weighted pick. With weights 3 and 1 the roll is 0..3: rolls 0-2 pick the first profile and
+	/// roll 3 the second. A single profile skips the roll, and an empty array throws.
 	/// </summary>
 	T GetRandomProfile<T>(T[] profiles) where T: AIProfile {
 		if (profiles.Length > 1) {
@@ -59,12 +57,12 @@ public class ComputerPlayer {
 			int roll = UnityEngine.Random.Range(0, totalWeight);
 			for(int i=0;i<profiles.Length;i++) {
 				roll -= profiles[i].weight;
-				if (roll <= 0) {
+				if (roll < 0) {
 					return profiles[i];
 				}
 			}
 		}
-		// Also reached when every roll stays positive, for example when all weights are zero.
+		// Also reached when the roll never drops below zero, for example when all weights are zero.
 		return profiles[0];
 	}
 	
@@ -536,7 +534,7 @@ public class ComputerPlayer {
 				for(int j=2;j<row.Length;j++) {
 					string rawWeight = row[j];
 					roll -= Convert.ToInt32(rawWeight);
-					if (roll <= 0) {
+					if (roll < 0) {
 						return (float)Convert.ToDouble(delayTable.cols[j]);
 					}
 				}

@@ -797,9 +797,10 @@ public class GameBoard
 						if(player.insurance == 0){
 							results.Add(new HandResult{ playerId = i, handId = 0, amount = hand.currentBet, type = HandResultType.Push});
 						} else {
-							// A blackjack with insurance against a dealer blackjack returns the
-							// bet plus twice the insurance.
-							results.Add(new HandResult{ playerId = i, handId = 0, amount = hand.currentBet + (player.insurance * 2), type = HandResultType.EvenMoney});
+							// A blackjack with insurance against a dealer blackjack pushes and the
+							// insurance pays 2:1, so even money returns the bet plus three times
+							// the insurance.
+							results.Add(new HandResult{ playerId = i, handId = 0, amount = hand.currentBet + (player.insurance * 3), type = HandResultType.EvenMoney});
 						}
 					}else{
 						if(player.insurance == 0){

@@ -141,7 +141,7 @@ public class GameViewController : MonoBehaviour {
 
     /// <summary>
     /// Picks a ring for an AI seat by weighted random choice over the title data. With weights 2
-    /// and 3, rolls 0 to 4 are possible: rolls 0, 1 and 2 pick the first ring and rolls 3 and 4
+    /// and 3, rolls 0 to 4 are possible: rolls 0 and 1 pick the first ring and rolls 2, 3 and 4
     /// pick the second.
     /// </summary>
     private void AssignAIMastery(PlayerProfileController profile)
@@ -159,7 +159,7 @@ public class GameViewController : MonoBehaviour {
         for (int i = 0; i < rings.Length; i++)
         {
             weight -= rings[i].weight;
-            if (weight <= 0)
+            if (weight < 0)
             {
                 id = rings[i].id;
                 break;
@@ -788,17 +788,18 @@ public class GameViewController : MonoBehaviour {
 						break;
 					}
 				}               
-                // A local player ranked below second whose interactive seat was eliminated stops
-                // receiving moves. The level-up check and elimination dialog then follow, and
+                // A local player ranked below second whose interactive seat was eliminated gets
+                // the level-up check and the elimination dialog; the view stops receiving moves
+                // only when the player leaves for the lobby, so Watch follows the table.
                 // SignalMoveComplete still runs afterwards.
                 if (interativePlayerEliminated && gameBoard.myPlayer.rank > 2)
                 {
-                    gameBoard.OnMoveApplied -= ApplyMove;
                     yield return StartCoroutine(AttemptLevelUp());
                     PlayerEliminatedDialog.Show(false, (result) => 
                     {
                         if (result == PlayerEliminatedDialog.Result.Lobby)
                         {
+                            gameBoard.OnMoveApplied -= ApplyMove;
                             AppController.ExitGame();
                         }
                     });
@@ -863,12 +864,12 @@ public class GameViewController : MonoBehaviour {
 			}
             if (interativePlayerEliminated && gameBoard.myPlayer.rank > 2)
             {
-                gameBoard.OnMoveApplied -= ApplyMove;
                 yield return StartCoroutine(AttemptLevelUp());
                 PlayerEliminatedDialog.Show(move.isEliminationRound, (result) => 
                 {
                     if (result == PlayerEliminatedDialog.Result.Lobby)
                     {
+                        gameBoard.OnMoveApplied -= ApplyMove;
                         AppController.ExitGame();
                     }
                 });
