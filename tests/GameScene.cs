@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -9,10 +10,10 @@ using Object = UnityEngine.Object;
 // GameScene for any test that plays a game through it. The scene and its art are not written, so
 // this does the engine's part and no more: Load creates the scene's objects blank and sets the
 // references the scene would hold (the seat arrays, the AI's view, the player bar's buttons to
-// GameController, each seat's rank sprites); Frame runs one engine frame and then plays every
-// effect's blank, zero-length animation: for each live VisualEffect that does not end by itself it
-// calls the game's own VfxCompleteOnEnterAnimationBehavior, as the effect's animator state would.
-// Use RunUntil in place of GameTest.RunUntil once the scene is loaded.
+// GameController, each seat's rank sprites and split layout); Frame runs one engine frame, then
+// plays every effect's blank, zero-length animation: for each live VisualEffect that does not end
+// by itself it calls the game's own VfxCompleteOnEnterAnimationBehavior, as the effect's animator
+// state would. Once the scene is loaded, use RunUntil or Frame in place of GameTest.RunUntil.
 public static class GameScene
 {
     // These end themselves after their display time; the others end from their animator.
@@ -48,7 +49,18 @@ public static class GameScene
         foreach (PlayerProfileController seat in seats)
             Set(Get(seat, "playerRank"), "positionImages", new[] { new Sprite(), new Sprite(), new Sprite() });
         Set(view, "playerProfiles", seats);
-        Set(view, "playerHandControllers", Enumerable.Range(0, 4).Select(i => Create<PlayerHandsController>()).ToArray());
+        PlayerHandsController[] hands = Enumerable.Range(0, 4).Select(i => Create<PlayerHandsController>()).ToArray();
+        foreach (PlayerHandsController seat in hands)
+        {
+            // The layout of a split into two hands (maxHands is 2): two blank hand positions.
+            Type layoutType = typeof(PlayerHandsController).GetNestedType("SplitConfig", BindingFlags.NonPublic);
+            object layout = Activator.CreateInstance(layoutType, true);
+            layoutType.GetField("handPositions").SetValue(layout, new List<Transform> { new GameObject().transform, new GameObject().transform });
+            Array split = Array.CreateInstance(layoutType, 1);
+            split.SetValue(layout, 0);
+            Set(seat, "SplitConfigurations", split);
+        }
+        Set(view, "playerHandControllers", hands);
         Set(Get(game, "aIController"), "gameView", view);
         object bar = Get(game, "playerBar");
         ((Button)Get(bar, "submitBetButton")).onClick.AddListener(() => game.SubmitBet());
