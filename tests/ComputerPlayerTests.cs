@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 // Decisions from the AI title data (the bundled title-data, as PlayFabManager.TitleData serves it
@@ -35,5 +36,14 @@ public class ComputerPlayerTests : GameTest
         Assert.Equal(MoveType.Double, player.GetMoveType(soft18, new PlayerHand("3C")));
         Assert.Equal(MoveType.Stand, player.GetMoveType(soft18, new PlayerHand("3C"), true, false));
         Assert.Equal(MoveType.Hit, player.GetMoveType(soft18, new PlayerHand("9C")));
+    }
+
+    [Fact]
+    public void EveryBetProfileOfTheWeightedPickIsDrawn()
+    {
+        GameBoard board = GameBoardTests.Start(GameType.Watch);
+        // Three bet profiles of weight 1: sixty seats miss one with odds of about 1e-10.
+        var drawn = Enumerable.Range(0, 60).Select(i => ComputerPlayer.PlayerForBoard(board).Identifier).Distinct().OrderBy(id => id);
+        Assert.Equal(new[] { "basic-b1", "basic-b2", "basic-b3" }, drawn);
     }
 }
