@@ -28,12 +28,14 @@ namespace PlayFab
             public string PlayFabId, CustomId, FacebookId, DisplayName, AvatarUrl;
             public DateTime Created;
             public bool FacebookRewarded;
+            public bool Banned;
             public Dictionary<string, int> Currency = new Dictionary<string, int>(), Statistics = new Dictionary<string, int>();
             public List<ItemInstance> Inventory = new List<ItemInstance>();
             public Dictionary<string, string> Data = new Dictionary<string, string>();
             public List<string> Tags = new List<string>();
             public List<WriteClientPlayerEventRequest> Events = new List<WriteClientPlayerEventRequest>();
             public Dictionary<string, Order> Orders = new Dictionary<string, Order>();
+            public List<JObject> EventsToRecord = new List<JObject>();
         }
 
         class Order
@@ -48,6 +50,7 @@ namespace PlayFab
         {
             public Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
             public HashSet<string> Receipts = new HashSet<string>();
+            public List<TitleNewsItem> News = new List<TitleNewsItem>();
         }
 
         class StoreData { public string CatalogVersion, StoreId; public List<StoreItem> Store = new List<StoreItem>(); }
@@ -83,7 +86,7 @@ namespace PlayFab
             string titleData = Path.Combine(AppContext.BaseDirectory, "Resources", "title-data.json");
             s_titleData = File.Exists(titleData) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(titleData)) : new Dictionary<string, string>();
             s_path = FilePath;
-            s_state = File.Exists(s_path) ? JsonConvert.DeserializeObject<State>(File.ReadAllText(s_path)) : new State();
+            s_state = File.Exists(s_path) ? JsonConvert.DeserializeObject<State>(File.ReadAllText(s_path)) : new State { News = Resource<List<TitleNewsItem>>("news.json") };
         }
 
         static T Resource<T>(string name) where T : class
@@ -213,6 +216,7 @@ namespace PlayFab
                 StartOver(a);
                 s_state.Accounts[a.PlayFabId] = a;
             }
+            if (a.Banned) throw new Failure(AccountBanned, "The account making this request is currently banned");
             s_session = a;
             return new LoginResult { PlayFabId = a.PlayFabId, SessionTicket = a.PlayFabId + "-" + NewId(), NewlyCreated = created, InfoResultPayload = Payload(a, parameters) };
         }
@@ -303,7 +307,7 @@ namespace PlayFab
 
         internal static GetTitleNewsResult GetTitleNews(GetTitleNewsRequest r)
         {
-            return new GetTitleNewsResult { News = new List<TitleNewsItem>() };
+            return new GetTitleNewsResult { News = s_state.News };
         }
 
         internal static GetPlayerTagsResult GetPlayerTags(GetPlayerTagsRequest r)
@@ -493,7 +497,10 @@ namespace PlayFab
                 case "loadStartupData":
                     return JToken.FromObject(new { catalogs = p["catalogVersions"].Select(v => new { CatalogVersion = (string)v, Result = new GetCatalogItemsResult { Catalog = Catalog((string)v) } }) });
                 case "getEventsToRecord":
-                    return JToken.FromObject(new { events = new object[0] });
+                    // The events queued for the player in the saved state are handed over once.
+                    JToken events = JToken.FromObject(new { events = a.EventsToRecord });
+                    a.EventsToRecord = new List<JObject>();
+                    return events;
                 case "cancelBuyins":
                     List<ItemInstance> buyins = a.Inventory.FindAll(i => i.ItemClass == "Buyin");
                     foreach (ItemInstance b in buyins)

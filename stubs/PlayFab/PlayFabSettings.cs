@@ -29,17 +29,26 @@ namespace PlayFab
         public override string ToString() { return Error + ": " + ErrorMessage; }
     }
 
-    // There is no Google Cloud Messaging on this machine: registration never becomes ready.
+    // Google Cloud Messaging on this device: registration becomes ready after Init, and the token is one made here.
     public static class PlayFabGoogleCloudMessaging
     {
+        static readonly string s_token = Guid.NewGuid().ToString("N");
+
         public static event Action<bool> _RegistrationReadyCallback;
         public static event Action<string, string> _RegistrationCallback;
-        public static void GetToken() { }
+
+        public static void GetToken() { UnityEngine.EngineLoop.Defer(() => _RegistrationCallback?.Invoke(s_token, null)); }
+
+        internal static void Ready() { UnityEngine.EngineLoop.Defer(() => _RegistrationReadyCallback?.Invoke(true)); }
     }
 
     public static class PlayFabAndroidPlugin
     {
-        public static void Init(string googleProjectId) { UnityEngine.Debug.Log("PlayFabAndroidPlugin.Init: no push service here"); }
+        public static void Init(string googleProjectId)
+        {
+            UnityEngine.Debug.Log("PlayFabAndroidPlugin.Init: " + googleProjectId);
+            PlayFabGoogleCloudMessaging.Ready();
+        }
     }
 }
 
