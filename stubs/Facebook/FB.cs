@@ -1,4 +1,5 @@
-// Stand-in for the Facebook Unity SDK's FB: Init succeeds, login answers cancelled, Graph calls an error, Canvas.Pay unpaid.
+// Stand-in for the Facebook Unity SDK's FB: Init succeeds, login answers cancelled, Graph calls an error, Canvas.Pay unpaid;
+// app events are logged.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -35,9 +36,17 @@ namespace Facebook.Unity
             Answer(callback, new Result(Ask(query) ?? "{\"error\":{\"message\":\"Graph API unavailable\",\"type\":\"OAuthException\",\"code\":2500}}"));
         }
 
-        public static void ActivateApp() { }
-        public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null) { }
-        public static void LogPurchase(float amount, string currency, Dictionary<string, object> parameters) { }
+        public static void ActivateApp() { Debug.Log("FB: activate app"); }
+
+        public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
+        {
+            Debug.Log("FB: " + logEvent + " " + valueToSum + " " + string.Join(", ", parameters ?? new Dictionary<string, object>()));
+        }
+
+        public static void LogPurchase(float amount, string currency, Dictionary<string, object> parameters)
+        {
+            Debug.Log("FB: purchase " + amount + " " + currency + " " + string.Join(", ", parameters ?? new Dictionary<string, object>()));
+        }
 
         public static class Canvas
         {

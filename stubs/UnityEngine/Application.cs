@@ -38,7 +38,7 @@ namespace UnityEngine
 
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 
-        public static string temporaryCachePath { get { return Path.Combine(Path.GetTempPath(), "unity-cache"); } }
+        public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "Cache"); } }
 
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 
@@ -86,9 +86,10 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get { return 1080; } }
+        // A phone held in the game's landscape.
+        public static int width { get { return 1920; } }
 
-        public static int height { get { return 1920; } }
+        public static int height { get { return 1080; } }
 
         public static int sleepTimeout { get; set; }
     }

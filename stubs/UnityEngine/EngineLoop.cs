@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -19,6 +20,9 @@ namespace UnityEngine
         static readonly List<Action> s_deferred = new List<Action>();
         static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
         internal static bool s_quitRequested;
+
+        // The game's code runs in the device's culture (an en-US phone) from the first message on.
+        static EngineLoop() { CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("en-US"); }
 
         internal static void Defer(Action a) { lock (s_deferred) s_deferred.Add(a); }
 

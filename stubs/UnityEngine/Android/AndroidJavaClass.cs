@@ -12,6 +12,8 @@ namespace UnityEngine
         public void CallStatic(string methodName, params object[] args)
         {
             Debug.Log("AndroidJavaClass: " + className + "." + methodName);
+            // The device's clipboard is the one the engine reads.
+            if (methodName == "SetClipboardString") GUIUtility.systemCopyBuffer = (string)args[0];
             // The plugin reports the network state back to the system-info object on a later frame.
             if (methodName == "Initialize") {
                 EngineLoop.Defer(() => {
