@@ -92,7 +92,7 @@ public class AppController : MonoBehaviour {
             // Tags the user in OneSignal after each PlayFab login; the Facebook first name is
             // added only while signed in.
             theDataDictionary.Add("user_type", StatisticsManager.TotalDollarsSpent == 0 ? "Nonpayer" : "Payer");
-            theDataDictionary.Add("tutorial_status", LocalUserSettings.isRunningFTUE ? "Incomplete" : "Complete");
+            theDataDictionary.Add("tutorial_status", LocalUserSettings.HasRunFTUE ? "Complete" : "Incomplete");
             theDataDictionary.Add("user_id", PlayFabManager.PlayFabId);
 
             if (FacebookManager.IsSignedIn) {
@@ -743,10 +743,9 @@ public class AppController : MonoBehaviour {
 
         if (bundleVersion < minBundleVersion) {
 
-            // This loop never exits on its own, so an outdated build stays on the update prompt.
-            // Choosing offline starts a practice game, and the loop still shows the alert again
-            // after each answer.
-            while (true) {
+            // An outdated build stays on the update prompt until offline play starts a practice
+            // game, which leaves Login.
+            while (IsCurrentStateLogin) {
                 var done = false;
 
                 var buttons = new string[] { UpdateButtonText, PlayOfflineButtonText };
