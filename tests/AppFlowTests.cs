@@ -1,10 +1,11 @@
 using System;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class AppFlowTests : GameTest, IDisposable
+public class AppFlowTests : AppTest, IDisposable
 {
     bool quit;
 
@@ -91,13 +92,18 @@ public class AppFlowTests : GameTest, IDisposable
         Assert.Equal(answersPerSwitch, playerChanges);
     }
 
-    [Fact]
-    public void DebugConsoleOfAPlayerNotTaggedDebugIsEmpty()
+    // The tags are fetched at login and kept, so the console collects from the next start on.
+    [Theory]
+    [InlineData("Debug", true)]
+    [InlineData("Tester", false)]
+    public void DebugConsoleCollectsTheLogOfAPlayerTaggedDebugInTheSavedState(string tag, bool collects)
     {
-        BootToMainMenu();
+        SavePlayer(new JObject { ["Tags"] = new JArray(tag) });
+        Launch();
+        EngineLoop.Run(1f);
+        Relaunch();
 
-        Assert.False(AppController.IsDebug);
-        DebugListener.Clear();
-        Assert.Equal("", DebugListener.Console);
+        Assert.Equal(collects, AppController.IsDebug);
+        Assert.Equal(collects, DebugListener.Console != "");
     }
 }

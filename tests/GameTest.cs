@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using PlayFab;
 using UnityEngine;
 using Xunit;
@@ -27,11 +29,27 @@ public abstract class GameTest
         Forget(typeof(NotificationManager), "__sharedManager");
         Forget(typeof(GameBoardManager), "sharedGameBoard");
         Forget(typeof(ClientController), "_reconnectInfo");
+        DebugListener.Stop();
+        DebugListener.Clear();
     }
 
     static void Forget(Type type, string field)
     {
         type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+    }
+
+    // The PlayFab stand-in's saved state before the start, as one edits it by hand.
+    protected static void SaveServerState(object state)
+    {
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "playfab-server.json"), JsonConvert.SerializeObject(state));
+    }
+
+    // A saved state that holds this device's player, with the given fields.
+    protected static void SavePlayer(JObject fields)
+    {
+        fields["PlayFabId"] = "P1";
+        fields["CustomId"] = PlayFabManager.LoginIdentifier;
+        SaveServerState(new { Accounts = new JObject { ["P1"] = fields } });
     }
 
     protected static void RunUntil(Func<bool> done, float seconds = 30f)
