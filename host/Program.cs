@@ -33,6 +33,8 @@ public static class Program
         Create<MasteryManager>();
         Create<LocationManager>();
         Create<AppController>();
+        // The game server stand-in, on the port the matchmaker answers.
+        Create<GameServer>().Listen(int.Parse(System.Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "7777"));
     }
 
     // A boot scene object: the scene is not written, so it loads blank and holds its component.

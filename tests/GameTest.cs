@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using PlayFab;
 using UnityEngine;
+using UnityEngine.Networking;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -27,6 +28,7 @@ public abstract class GameTest
         Forget(typeof(NotificationManager), "__sharedManager");
         Forget(typeof(GameBoardManager), "sharedGameBoard");
         Forget(typeof(ClientController), "_reconnectInfo");
+        NetworkServer.Shutdown();
     }
 
     static void Forget(Type type, string field)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -7,10 +8,11 @@ using Object = UnityEngine.Object;
 public class MatchmakingTests : GameTest
 {
     // Boots to the main menu and presses Play on a buy-in the new player can afford, as BuyinPanel does.
-    static void PlayBuyin(string buyinId)
+    static void PlayBuyin(string buyinId, bool gameServer = true)
     {
         LocalUserSettings.HasRunFTUE = true;
         Program.Boot();
+        if (!gameServer) NetworkServer.Shutdown();
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
         Assert.True(LeagueManager.CanAffordBuyin(buyinId));
         LeagueManager.currentBuyin = LeagueManager.GetBuyin(buyinId);
@@ -30,12 +32,11 @@ public class MatchmakingTests : GameTest
         return Object.FindObjectOfType<GameAlert>();
     }
 
-    // The UNet stand-in reports the failed connect on the next frame, before the Matchmaking scene is up;
-    // a real client reports it after its ConnectTimeout. Passes once the stand-in waits for that.
+    // Nothing listens on the matchmaker's port: each connect fails after the ConnectTimeout, as a real client's.
     [Fact]
     public void WithNoGameServerThePlayerIsOfferedRetryAndCancelRefundsTheBuyin()
     {
-        PlayBuyin("buyin-1-1");
+        PlayBuyin("buyin-1-1", gameServer: false);
         RunUntil(() => SceneManager.GetActiveScene().name == "Matchmaking");
         Assert.Equal(1500, PlayFabManager.GetCurrencyBalance("SC"));
         MatchmakingScreen();
@@ -73,6 +74,7 @@ public class MatchmakingTests : GameTest
         LocalUserSettings.HasRunFTUE = true;
         Application.logMessageReceived += onLog;
         Program.Boot();
+        NetworkServer.Shutdown();   // the game is gone with its server
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
         Application.logMessageReceived -= onLog;
         ClientController.reconnectInfo.Clear();   // static: later tests must not rejoin

@@ -11,7 +11,7 @@ using static PlayFab.PlayFabErrorCode;
 
 namespace PlayFab
 {
-    public static class PlayFabServer
+    public static partial class PlayFabServer
     {
         internal class Failure : Exception
         {

@@ -1,5 +1,9 @@
-// Stand-in for UNet's NetworkClient: no game server is rebuilt, so a connection attempt reports MsgType.Error on a later frame.
+// Stand-in for UNet's NetworkClient and NetworkConnection: a client reaches a NetworkServer listening on that port of
+// this machine in this process, and each message crosses as a serialized copy on the next frame, in order. With
+// nothing listening there, the attempt reports MsgType.Error after the configured ConnectTimeout.
+using System;
 using System.Collections.Generic;
+using System.Net;
 
 namespace UnityEngine.Networking
 {
@@ -28,19 +32,53 @@ namespace UnityEngine.Networking
         }
     }
 
+    // One end of a connection: it is connected from the frame the Connect arrives until a disconnect at either end.
     public class NetworkConnection
     {
+        enum State { Connecting, Connected, Closed }
+
         public int connectionId = 1;
         public NetworkError lastError;
         public float lastMessageTime;
 
-        // The stand-in never opens a connection: there is no game server to reach.
-        public bool isConnected { get { return false; } }
+        internal NetworkConnection peer;
+        internal Dictionary<short, NetworkMessageDelegate> handlers;
+        State state;
+
+        public bool isConnected { get { return state == State.Connected; } }
 
         public bool Send(short msgType, MessageBase msg)
         {
-            Debug.LogErrorFormat("NetworkConnection.Send {0}: not connected", msgType);
-            return false;
+            if (!isConnected)
+            {
+                Debug.LogErrorFormat("NetworkConnection.Send {0}: not connected", msgType);
+                return false;
+            }
+            var writer = new NetworkWriter();
+            msg.Serialize(writer);
+            peer.Receive(msgType, writer.ToArray());
+            return true;
+        }
+
+        // The other end hears of it after everything sent before it.
+        public void Disconnect()
+        {
+            if (state == State.Closed) return;
+            state = State.Closed;
+            if (peer != null) peer.Receive(MsgType.Disconnect, new byte[0]);
+        }
+
+        internal void Receive(short msgType, byte[] data)
+        {
+            EngineLoop.Defer(() => {
+                if (state == State.Closed) return;
+                if (msgType == MsgType.Connect) state = State.Connected;
+                if (msgType == MsgType.Disconnect) state = State.Closed;
+                lastMessageTime = Time.unscaledTime;
+                NetworkMessageDelegate handler;
+                if (handlers.TryGetValue(msgType, out handler))
+                    handler(new NetworkMessage { msgType = msgType, conn = this, reader = new NetworkReader(data) });
+            });
         }
     }
 
@@ -63,13 +101,17 @@ namespace UnityEngine.Networking
 
         public void RegisterHandler(short msgType, NetworkMessageDelegate handler) { handlers[msgType] = handler; }
 
-        // No foreign address is ever contacted, and no game server listens on this machine: the attempt times out
-        // after the configured ConnectTimeout.
+        // No foreign address is ever contacted: only a server of this process, listening on the port of this machine,
+        // answers; otherwise the attempt times out after the configured ConnectTimeout.
         public void Connect(string serverIp, int serverPort)
         {
             this.serverIp = serverIp;
             this.serverPort = serverPort;
-            var conn = connection = new NetworkConnection();
+            var conn = connection = new NetworkConnection { handlers = handlers };
+            IPAddress address;
+            bool thisMachine = serverIp == "localhost" || string.Equals(serverIp, Dns.GetHostName(), StringComparison.OrdinalIgnoreCase)
+                || IPAddress.TryParse(serverIp, out address) && IPAddress.IsLoopback(address);
+            if (thisMachine && NetworkServer.Accept(serverPort, conn)) return;
             EngineLoop.s_timed.Add(new EngineLoop.Timed { at = Time.time + connectTimeout, action = () => {
                 if (connection != conn) return;
                 conn.lastError = NetworkError.Timeout;
@@ -84,11 +126,15 @@ namespace UnityEngine.Networking
 
         public bool Send(short msgType, MessageBase msg) { return connection != null && connection.Send(msgType, msg); }
 
-        public void Disconnect() { connection = null; }
+        public void Disconnect()
+        {
+            if (connection != null) connection.Disconnect();
+            connection = null;
+        }
 
         public void Shutdown()
         {
-            connection = null;
+            Disconnect();
             handlers.Clear();
         }
     }
