@@ -37,7 +37,8 @@ public static class GameScene
     }
 
     // Once the app has loaded GameScene: its effects, turn spotlight, the controller with its view,
-    // player bar and AI, and four seats (dealer first). The view is Get(game, "gameView").
+    // player bar and AI, the client mediator (remote games) and four seats (dealer first). The view
+    // is Get(game, "gameView").
     public static GameController Load()
     {
         RunUntil(() => SceneManager.GetActiveScene().name == "GameScene");
@@ -62,6 +63,9 @@ public static class GameScene
         }
         Set(view, "playerHandControllers", hands);
         Set(Get(game, "aIController"), "gameView", view);
+        ClientMediator mediator = Create<ClientMediator>();
+        Set(mediator, "viewController", view);
+        Set(mediator, "gameController", game);
         object bar = Get(game, "playerBar");
         ((Button)Get(bar, "submitBetButton")).onClick.AddListener(() => game.SubmitBet());
         ((Button)Get(bar, "resetBetButton")).onClick.AddListener(game.Reset);

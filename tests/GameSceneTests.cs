@@ -16,7 +16,7 @@ public class GameSceneTests : GameTest
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
     }
 
-    static bool GameOver()
+    internal static bool GameOver()
     {
         return Object.FindObjectOfType<GameOverDialog>() != null;
     }
@@ -24,7 +24,7 @@ public class GameSceneTests : GameTest
     // The local player answers each control the game turns on, one tap every third of a second,
     // until done: it stakes a chip, then submits; takes insurance; watches after an elimination;
     // plays its hand with play.
-    static void Play(GameController game, int chip, Action<GameBoard> play, Func<bool> done)
+    internal static void Play(GameController game, int chip, Action<GameBoard> play, Func<bool> done)
     {
         var bar = (PlayerBar)GameScene.Get(game, "playerBar");
         for (int frame = 1; frame < 20000 && !done(); frame++)
@@ -42,7 +42,7 @@ public class GameSceneTests : GameTest
     }
 
     // Splits pairs, doubles 11, hits below 17.
-    static void PlayBasic(GameController game, GameBoard board)
+    internal static void PlayBasic(GameController game, GameBoard board)
     {
         int count = board.myPlayer.hands[board.currentHandIndex].count;
         if (board.CanSplit()) game.Split();
@@ -52,7 +52,7 @@ public class GameSceneTests : GameTest
     }
 
     // The game over dialog's continue button.
-    static void ContinueToTheMainMenu()
+    internal static void ContinueToTheMainMenu()
     {
         GameOverDialog dialog = Object.FindObjectOfType<GameOverDialog>();
         Assert.NotNull(dialog);

@@ -3,7 +3,6 @@ using System.IO;
 using System.Reflection;
 using PlayFab;
 using UnityEngine;
-using UnityEngine.Networking;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -28,7 +27,6 @@ public abstract class GameTest
         Forget(typeof(NotificationManager), "__sharedManager");
         Forget(typeof(GameBoardManager), "sharedGameBoard");
         Forget(typeof(ClientController), "_reconnectInfo");
-        NetworkServer.Shutdown();
     }
 
     static void Forget(Type type, string field)

@@ -1,13 +1,18 @@
+using System.Collections;
 using System.Collections.Generic;
+using Newtonsoft.Json;
+using PlayFab;
+using PlayFab.ClientModels;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
 public class MatchmakingTests : GameTest
 {
-    // Boots to the main menu and presses Play on a buy-in the new player can afford, as BuyinPanel does.
+    // Boots to the main menu and clicks the league menu's tile of a buy-in the new player can afford.
     static void PlayBuyin(string buyinId, bool gameServer = true)
     {
         LocalUserSettings.HasRunFTUE = true;
@@ -15,9 +20,17 @@ public class MatchmakingTests : GameTest
         if (!gameServer) NetworkServer.Shutdown();
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
         Assert.True(LeagueManager.CanAffordBuyin(buyinId));
-        LeagueManager.currentBuyin = LeagueManager.GetBuyin(buyinId);
-        LocationManager.currentLocation = LocationManager.GetLocation(LeagueManager.currentBuyin.location);
-        AppController.StartMatchmaking(LeagueManager.currentMode.id);
+        BuyinPanel tile = Object.Instantiate(Resources.Load<GameObject>("BuyinPanel")).GetComponent<BuyinPanel>();
+        tile.buyin = LeagueManager.GetBuyin(buyinId);
+        RunUntil(() => false, 0.1f);
+        tile.GetComponent<Button>().onClick.Invoke();
+    }
+
+    // The game server stand-in's board (of its only table).
+    static GameBoard ServerBoard()
+    {
+        object table = ((IList)GameScene.Get(Object.FindObjectOfType<GameServer>(), "tables"))[0];
+        return (GameBoard)table.GetType().GetField("board").GetValue(table);
     }
 
     // The Matchmaking scene is not written: its controller is made as the scene would hold it.
@@ -48,6 +61,89 @@ public class MatchmakingTests : GameTest
 
         Assert.Equal(AppController.ApplicationState.MainMenu, AppController.State);
         Assert.Equal(2000, PlayFabManager.GetCurrencyBalance("SC"));
+    }
+
+    [Fact]
+    public void AnOnlineMatchPlaysFromTheBuyinTileToTheGameOverAndGrantsTheReward()
+    {
+        PlayBuyin("buyin-1-1");
+        RunUntil(() => SceneManager.GetActiveScene().name == "Matchmaking");
+        MatchmakingScreen();
+        GameController game = GameScene.Load();
+        GameBoard client = GameBoardManager.gameBoard;
+        GameSceneTests.Play(game, 10, board => GameSceneTests.PlayBasic(game, board), () => client.state == GameBoardState.Finished);
+
+        // The view has applied every move as in a player's match (the game over dialog sorts the seats later).
+        GameBoard server = ServerBoard();
+        Assert.Equal(GameBoardState.Finished, server.state);
+        Assert.Equal(JsonConvert.SerializeObject(new object[] { server.players, server.completedRounds }), JsonConvert.SerializeObject(new object[] { client.players, client.completedRounds }));
+        string reward = "reward.buyin-1-1." + server.players[ClientController.playerIndex].rank;
+        string received = null;
+        ClientController.GetLastReward(r => received = r);
+        Assert.Equal(reward, received);
+        GameScene.RunUntil(GameSceneTests.GameOver);
+        GameSceneTests.ContinueToTheMainMenu();
+
+        // Granted by the server; the played buy-in is used up, so nothing is refunded.
+        Assert.NotNull(PlayFabDataStore.InventoryItemForId(reward));
+        ItemInstance[] refunded = null;
+        PlayFabManager.CancelBuyins((items, error) => refunded = items);
+        RunUntil(() => refunded != null);
+        Assert.Empty(refunded);
+    }
+
+    [Fact]
+    public void CancelWhileConnectedLeavesTheTableAndRefundsTheBuyin()
+    {
+        PlayBuyin("buyin-1-1");
+        RunUntil(() => SceneManager.GetActiveScene().name == "Matchmaking");
+        MatchmakingController screen = MatchmakingScreen();
+        RunUntil(() => ClientController.CurrentState == ClientController.ClientState.Connected);
+        screen.CancelMatchmaking();
+        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
+
+        Assert.Equal(AppController.ApplicationState.MainMenu, AppController.State);
+        Assert.Equal(2000, PlayFabManager.GetCurrencyBalance("SC"));
+        Assert.Empty((IList)GameScene.Get(Object.FindObjectOfType<GameServer>(), "tables"));
+    }
+
+    [Fact]
+    public void AnIdleSeatIsKickedAfterTheConfiguredIdleTurns()
+    {
+        PlayBuyin("buyin-1-1");
+        RunUntil(() => SceneManager.GetActiveScene().name == "Matchmaking");
+        GameScene.Load();
+        GameScene.RunUntil(() => Object.FindObjectOfType<ErrorDialog>() != null, 300);
+
+        // Two turns passed by default moves (serverConfig's maxIdleTurns): out in last place, then dropped.
+        Assert.True(ServerBoard().players[ClientController.playerIndex].isEliminated);
+        Assert.Equal(ClientController.ClientState.Disconnected, ClientController.CurrentState);
+        string reward = null;
+        ClientController.GetLastReward(r => reward = r);
+        Assert.Equal("reward.buyin-1-1.3", reward);
+        Object.FindObjectOfType<ErrorDialog>().Dismiss();
+        GameScene.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
+        Assert.Equal(AppController.ApplicationState.MainMenu, AppController.State);
+    }
+
+    [Fact]
+    public void ADroppedConnectionRejoinsItsSeatAndPlaysOn()
+    {
+        PlayBuyin("buyin-1-1");
+        RunUntil(() => SceneManager.GetActiveScene().name == "Matchmaking");
+        GameController game = GameScene.Load();
+        var bar = (PlayerBar)GameScene.Get(game, "playerBar");
+        GameSceneTests.Play(game, 10, board => GameSceneTests.PlayBasic(game, board), () => GameBoardManager.gameBoard.completedRounds.Count == 1 && bar.state == PlayerBarState.Betting);
+        // Dropped on the player's turn (the table waits); the rejoin loads the game again.
+        ClientController.LoseConnection();
+        GameScene.RunUntil(() => game == null);
+        game = GameScene.Load();
+        GameBoard client = GameBoardManager.gameBoard;
+        GameSceneTests.Play(game, 10, board => GameSceneTests.PlayBasic(game, board), () => client.state == GameBoardState.Finished);
+
+        GameBoard server = ServerBoard();
+        Assert.Equal(GameBoardState.Finished, server.state);
+        Assert.Equal(JsonConvert.SerializeObject(new object[] { server.players, server.completedRounds }), JsonConvert.SerializeObject(new object[] { client.players, client.completedRounds }));
     }
 
     [Fact]

@@ -87,6 +87,7 @@ namespace UnityEngine
                 foreach (Component c in go.m_components) c.m_destroyed = true;
             }
             GameObject.s_all.Clear();
+            Networking.NetworkServer.Shutdown();
             s_coroutines.Clear(); s_timed.Clear(); s_destroyQueue.Clear();
             lock (s_deferred) s_deferred.Clear();
             s_quitRequested = false;
