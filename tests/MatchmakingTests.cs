@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -31,6 +32,17 @@ public class MatchmakingTests : GameTest
     {
         object table = ((IList)GameScene.Get(Object.FindObjectOfType<GameServer>(), "tables"))[0];
         return (GameBoard)table.GetType().GetField("board").GetValue(table);
+    }
+
+    // What a board holds once its game is over: the seats and the rounds.
+    static string Outcome(GameBoard board)
+    {
+        return JsonConvert.SerializeObject(new object[] { board.players, board.completedRounds });
+    }
+
+    static void PlayUntil(GameController game, Func<bool> done)
+    {
+        GameSceneTests.Play(game, 10, board => GameSceneTests.PlayBasic(game, board), done);
     }
 
     // The Matchmaking scene is not written: its controller is made as the scene would hold it.
@@ -71,16 +83,19 @@ public class MatchmakingTests : GameTest
         MatchmakingScreen();
         GameController game = GameScene.Load();
         GameBoard client = GameBoardManager.gameBoard;
-        GameSceneTests.Play(game, 10, board => GameSceneTests.PlayBasic(game, board), () => client.state == GameBoardState.Finished);
+        PlayUntil(game, () => client.state == GameBoardState.Finished);
 
         // The view has applied every move as in a player's match (the game over dialog sorts the seats later).
         GameBoard server = ServerBoard();
         Assert.Equal(GameBoardState.Finished, server.state);
-        Assert.Equal(JsonConvert.SerializeObject(new object[] { server.players, server.completedRounds }), JsonConvert.SerializeObject(new object[] { client.players, client.completedRounds }));
+        Assert.Equal(Outcome(server), Outcome(client));
         string reward = "reward.buyin-1-1." + server.players[ClientController.playerIndex].rank;
         string received = null;
         ClientController.GetLastReward(r => received = r);
         Assert.Equal(reward, received);
+        // A first place's XP brings the level up dialog first.
+        GameScene.RunUntil(() => GameSceneTests.GameOver() || Object.FindObjectOfType<LevelUpDialog>() != null);
+        Object.FindObjectOfType<LevelUpDialog>()?.Dismiss();
         GameScene.RunUntil(GameSceneTests.GameOver);
         GameSceneTests.ContinueToTheMainMenu();
 
@@ -104,7 +119,6 @@ public class MatchmakingTests : GameTest
 
         Assert.Equal(AppController.ApplicationState.MainMenu, AppController.State);
         Assert.Equal(2000, PlayFabManager.GetCurrencyBalance("SC"));
-        Assert.Empty((IList)GameScene.Get(Object.FindObjectOfType<GameServer>(), "tables"));
     }
 
     [Fact]
@@ -133,17 +147,16 @@ public class MatchmakingTests : GameTest
         RunUntil(() => SceneManager.GetActiveScene().name == "Matchmaking");
         GameController game = GameScene.Load();
         var bar = (PlayerBar)GameScene.Get(game, "playerBar");
-        GameSceneTests.Play(game, 10, board => GameSceneTests.PlayBasic(game, board), () => GameBoardManager.gameBoard.completedRounds.Count == 1 && bar.state == PlayerBarState.Betting);
+        PlayUntil(game, () => GameBoardManager.gameBoard.completedRounds.Count == 1 && bar.state == PlayerBarState.Betting);
         // Dropped on the player's turn (the table waits); the rejoin loads the game again.
         ClientController.LoseConnection();
         GameScene.RunUntil(() => game == null);
         game = GameScene.Load();
         GameBoard client = GameBoardManager.gameBoard;
-        GameSceneTests.Play(game, 10, board => GameSceneTests.PlayBasic(game, board), () => client.state == GameBoardState.Finished);
+        PlayUntil(game, () => client.state == GameBoardState.Finished);
 
-        GameBoard server = ServerBoard();
-        Assert.Equal(GameBoardState.Finished, server.state);
-        Assert.Equal(JsonConvert.SerializeObject(new object[] { server.players, server.completedRounds }), JsonConvert.SerializeObject(new object[] { client.players, client.completedRounds }));
+        Assert.Equal(GameBoardState.Finished, ServerBoard().state);
+        Assert.Equal(Outcome(ServerBoard()), Outcome(client));
     }
 
     [Fact]

@@ -46,8 +46,8 @@ public class GameServer : MonoBehaviour
     public void Listen(int port)
     {
         settings = new ServerSettingsData { ServerHostPort = port, LogFilePath = Path.Combine(Application.persistentDataPath, "game-server.log") };
-        titleData = TitleData.Parse(PlayFabServer.TitleData);
-        config = TitleInternalData.Parse(PlayFabServer.TitleData).serverConfig;
+        titleData = TitleData.Parse(PlayFabServer.GetTitleData());
+        config = TitleInternalData.Parse(PlayFabServer.GetTitleData()).serverConfig;
         // An earlier start in this process (a test's) ends its log here.
         ServerLogManager.Stop();
         ServerLogManager.Start(settings.LogFilePath);

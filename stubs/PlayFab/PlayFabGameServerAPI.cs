@@ -8,13 +8,10 @@ namespace PlayFab
 {
     public static partial class PlayFabServer
     {
-        public static Dictionary<string, string> TitleData
+        public static Dictionary<string, string> GetTitleData()
         {
-            get
-            {
-                if (s_state == null) Load();
-                return s_titleData;
-            }
+            if (s_state == null) Load();
+            return s_titleData;
         }
 
         // The ticket was issued to the player (the stand-in's matchmaker and session tickets begin with the player's
