@@ -14,15 +14,6 @@ using UnityEngine.Networking.NetworkSystem;
 
 public class GameServer : MonoBehaviour
 {
-    class Seat
-    {
-        public NetworkConnection conn;
-        public string playFabId, buyinId;
-        public bool ready, rewarded;
-        public int idleTurns;
-        public ComputerPlayer computer;
-    }
-
     class Table
     {
         public GameBoard board;
@@ -31,6 +22,20 @@ public class GameServer : MonoBehaviour
         public ServerStats stats = new ServerStats();
         public float openedAt, turnStartedAt, pendingAt;
         public Move pending;
+    }
+
+    // A seat of the board (its index); a player's while playFabId is set, else a computer player's from the start.
+    class Seat
+    {
+        public Table table;
+        public int index;
+        public NetworkConnection conn;
+        public string playFabId, buyinId;
+        public bool ready, rewarded;
+        public int idleTurns;
+        public ComputerPlayer computer;
+
+        public Player player { get { return table.board.players[index]; } }
     }
 
     readonly List<Table> tables = new List<Table>();
@@ -61,8 +66,8 @@ public class GameServer : MonoBehaviour
         Debug.LogFormat("GameServer: listening on port {0}, game mode {1}, log {2}", port, settings.GameMode, settings.LogFilePath);
     }
 
-    // A new player takes a free seat of a table that has not started (or of a new table); a player whose game goes on
-    // takes their seat again.
+    // A player whose game goes on takes their seat again; a new player takes a free seat of a table that has not
+    // started, or of a new table.
     void OnAuthenticate(NetworkMessage netMsg)
     {
         var auth = netMsg.ReadMessage<AuthTicketMessage>();
@@ -73,54 +78,47 @@ public class GameServer : MonoBehaviour
             netMsg.conn.Disconnect();
             return;
         }
-        Table table = tables.Find(t => t.board.state != GameBoardState.Finished && SeatOf(t, auth.PlayFabId) > 0);
-        int index = table == null ? 0 : SeatOf(table, auth.PlayFabId);
-        if (table != null)
+        Seat seat = tables.Where(t => t.board.state != GameBoardState.Finished).Select(t => SeatOf(t, auth.PlayFabId)).FirstOrDefault(s => s != null);
+        if (seat != null)
         {
-            table.stats.TotalReconnects++;
+            seat.table.stats.TotalReconnects++;
         }
         else
         {
-            table = tables.Find(t => t.board.state == GameBoardState.Initialized && SeatOf(t, null) > 0) ?? Open();
-            index = SeatOf(table, null);
-            Player player = table.board.players[index];
-            player.playFabID = table.seats[index].playFabId = auth.PlayFabId;
-            player.playerName = name == "" ? PlayerNameGenerator.Generate() : name;
-            player.playerType = PlayerType.Interactive;
-            table.seats[index].buyinId = auth.BuyInID;
-            table.stats.TotalConnections++;
+            seat = tables.Where(t => t.board.state == GameBoardState.Initialized).Select(t => SeatOf(t, null)).FirstOrDefault(s => s != null) ?? SeatOf(Open(), null);
+            seat.player.playFabID = seat.playFabId = auth.PlayFabId;
+            seat.player.playerName = name == "" ? PlayerNameGenerator.Generate() : name;
+            seat.player.playerType = PlayerType.Interactive;
+            seat.buyinId = auth.BuyInID;
+            seat.table.stats.TotalConnections++;
         }
-        table.seats[index].conn = netMsg.conn;
-        table.seats[index].ready = false;
-        Debug.LogFormat("GameServer: {0} authenticated with buy-in {1}, seat {2}", auth.PlayFabId, auth.BuyInID, index);
-        netMsg.conn.Send(GameServerMsgTypes.OnAuthenticated, Info(table.board, index));
+        seat.conn = netMsg.conn;
+        seat.ready = false;
+        Debug.LogFormat("GameServer: {0} authenticated with buy-in {1}, seat {2}", auth.PlayFabId, auth.BuyInID, seat.index);
+        netMsg.conn.Send(GameServerMsgTypes.OnAuthenticated, Info(seat));
     }
 
     // The game starts when every seat is ready; a player who comes back to a game already started gets it at once.
     void OnReady(NetworkMessage netMsg)
     {
-        Table table;
-        int index;
-        if (!Find(netMsg.conn, out table, out index)) return;
-        table.seats[index].ready = true;
-        if (table.board.state != GameBoardState.Initialized)
-            netMsg.conn.Send(GameServerMsgTypes.GameStart, Info(table.board, index));
-        else if (table.seats.Skip(1).All(s => s.ready))
-            Begin(table);
+        Seat seat = SeatOf(netMsg.conn);
+        if (seat == null) return;
+        seat.ready = true;
+        if (seat.table.board.state != GameBoardState.Initialized) netMsg.conn.Send(GameServerMsgTypes.GameStart, Info(seat));
+        else if (seat.table.seats.Skip(1).All(s => s.ready)) Begin(seat.table);
     }
 
     // The seat on turn chose a move: the server makes it again from its own board and shoe.
     void OnClientMove(NetworkMessage netMsg)
     {
         Move move = netMsg.ReadMessage<MoveEnvelope>().GetMove();
-        Table table;
-        int index;
-        if (move == null || !Find(netMsg.conn, out table, out index)) return;
-        GameBoard board = table.board;
-        Move made = table.pending == null && board.currentPlayerId == index ? Remake(board, move) : null;
+        Seat seat = SeatOf(netMsg.conn);
+        if (move == null || seat == null) return;
+        GameBoard board = seat.table.board;
+        Move made = seat.table.pending == null && board.currentPlayerId == seat.index ? Remake(board, move) : null;
         if (made == null)
         {
-            Debug.LogWarningFormat("GameServer: refused {0} from seat {1}, seat {2} is on turn in {3}", move.type, index, board.currentPlayerId, board.state);
+            Debug.LogWarningFormat("GameServer: refused {0} from seat {1}, seat {2} is on turn in {3}", move.type, seat.index, board.currentPlayerId, board.state);
             return;
         }
         made.isDefaultMove = move.isDefaultMove;
@@ -150,46 +148,40 @@ public class GameServer : MonoBehaviour
 
     void OnEmote(NetworkMessage netMsg)
     {
-        Table table;
-        int index;
-        if (!Find(netMsg.conn, out table, out index)) return;
+        Seat seat = SeatOf(netMsg.conn);
+        if (seat == null) return;
         var emote = netMsg.ReadMessage<EmoteMessage>();
-        emote.playerID = index;
-        SendToSeats(table, GameServerMsgTypes.ShowEmote, emote);
+        emote.playerID = seat.index;
+        SendToSeats(seat.table, GameServerMsgTypes.ShowEmote, emote);
     }
 
     // Before the start a player may leave the table: the seat is free again and the connection closed.
     void OnCancel(NetworkMessage netMsg)
     {
-        Table table;
-        int index;
-        if (!Find(netMsg.conn, out table, out index) || table.board.state != GameBoardState.Initialized) return;
-        Player player = table.board.players[index];
-        player.playFabID = null;
-        player.playerType = PlayerType.AI;
-        table.seats[index] = new Seat();
+        Seat seat = SeatOf(netMsg.conn);
+        if (seat == null || seat.table.board.state != GameBoardState.Initialized) return;
+        seat.player.playFabID = seat.playFabId = null;
+        seat.player.playerType = PlayerType.AI;
+        seat.conn = null;
+        seat.ready = false;
         netMsg.conn.Disconnect();
-        Debug.LogFormat("GameServer: seat {0} left before the start", index);
+        Debug.LogFormat("GameServer: seat {0} left before the start", seat.index);
     }
 
     // A dropped player keeps the seat, played by default moves, for a rejoin.
     void OnDisconnect(NetworkMessage netMsg)
     {
-        Table table;
-        int index;
-        if (!Find(netMsg.conn, out table, out index)) return;
-        table.seats[index].conn = null;
-        table.stats.TotalDisconnects++;
-        if (table.board.state != GameBoardState.Finished) table.stats.UnexpectedDisconnects++;
-        Debug.LogFormat("GameServer: seat {0} disconnected", index);
+        Seat seat = SeatOf(netMsg.conn);
+        if (seat == null) return;
+        seat.conn = null;
+        seat.table.stats.TotalDisconnects++;
+        if (seat.table.board.state != GameBoardState.Finished) seat.table.stats.UnexpectedDisconnects++;
+        Debug.LogFormat("GameServer: seat {0} disconnected", seat.index);
     }
 
     void Update()
     {
-        foreach (Table table in tables.ToArray())
-        {
-            Play(table);
-        }
+        foreach (Table table in tables.ToArray()) Play(table);
     }
 
     // The dealer and the computer players move after their delay, as in the practice game; a player's turn runs out
@@ -197,6 +189,7 @@ public class GameServer : MonoBehaviour
     void Play(Table table)
     {
         GameBoard board = table.board;
+        Seat seat = table.seats[board.currentPlayerId];
         if (board.state == GameBoardState.Initialized)
         {
             if (table.seats.All(s => s.playFabId == null)) Shutdown(table);
@@ -213,9 +206,9 @@ public class GameServer : MonoBehaviour
             table.pending = null;
             board.ApplyMove(move);
         }
-        else if (board.isDealerTurn || table.seats[board.currentPlayerId].computer != null)
+        else if (board.isDealerTurn || seat.computer != null)
         {
-            table.pending = board.isDealerTurn ? table.dealer.GetMove(board) : table.seats[board.currentPlayerId].computer.GetMove(board);
+            table.pending = board.isDealerTurn ? table.dealer.GetMove(board) : seat.computer.GetMove(board);
             table.pendingAt = Time.time + table.pending.delay;
         }
         else if (Time.time - table.turnStartedAt > board.config.timeout)
@@ -228,7 +221,7 @@ public class GameServer : MonoBehaviour
     {
         var table = new Table { board = new GameBoard(Array.Find(titleData.gameModes, m => m.id == settings.GameMode)), openedAt = Time.time };
         table.dealer = DealerPlayer.PlayerForBoard(table.board);
-        table.seats = table.board.players.Select(p => new Seat()).ToArray();
+        table.seats = table.board.players.Select(p => new Seat { table = table, index = p.playerId }).ToArray();
         table.board.OnMoveApplied += move => Applied(table, move);
         tables.Add(table);
         return table;
@@ -237,80 +230,65 @@ public class GameServer : MonoBehaviour
     // Computer players take the empty seats; the ready seats hear of the start, then the board begins.
     void Begin(Table table)
     {
-        GameBoard board = table.board;
-        for (int i = 1; i < board.players.Length; i++)
+        foreach (Seat seat in table.seats.Skip(1).Where(s => s.playFabId == null))
         {
-            if (table.seats[i].playFabId != null) continue;
-            table.seats[i].computer = ComputerPlayer.PlayerForBoard(board);
-            board.players[i].playerName = PlayerNameGenerator.Generate();
+            seat.computer = ComputerPlayer.PlayerForBoard(table.board);
+            seat.player.playerName = PlayerNameGenerator.Generate();
         }
         Debug.LogFormat("GameServer: game starts with {0} players", table.seats.Count(s => s.playFabId != null));
         table.stats.GameStarted = true;
-        for (int i = 1; i < board.players.Length; i++)
-        {
-            if (table.seats[i].conn != null && table.seats[i].ready) table.seats[i].conn.Send(GameServerMsgTypes.GameStart, Info(board, i));
-        }
-        board.Begin();
+        foreach (Seat seat in table.seats.Where(s => s.conn != null && s.ready)) seat.conn.Send(GameServerMsgTypes.GameStart, Info(seat));
+        table.board.Begin();
         table.turnStartedAt = Time.time;
     }
 
     // Each applied move goes to the seats; then come its outcomes: an idle seat's kick, eliminations and the game's end.
     void Applied(Table table, Move move)
     {
-        GameBoard board = table.board;
         Debug.LogFormat("GameServer: move {0}", move);
         table.turnStartedAt = Time.time;
-        SendToSeats(table, GameServerMsgTypes.ServerMove, new MoveEnvelope(move, (uint)board.previousMoves.Count - 1));
+        SendToSeats(table, GameServerMsgTypes.ServerMove, new MoveEnvelope(move, (uint)table.board.previousMoves.Count - 1));
         Seat seat = table.seats[move.playerId];
         if (seat.playFabId != null && !seat.rewarded)
         {
             seat.idleTurns = move.isDefaultMove ? seat.idleTurns + 1 : 0;
-            if (seat.idleTurns >= config.maxIdleTurns) Kick(table, move.playerId);
+            if (seat.idleTurns >= config.maxIdleTurns) Kick(seat);
         }
         int[] eliminated = move is EndRoundMove ? ((EndRoundMove)move).eliminatedPlayerIds : move is EndInsuranceMove ? ((EndInsuranceMove)move).eliminatedPlayerIds : null;
-        foreach (int id in eliminated ?? new int[0])
-        {
-            Reward(table, id);
-        }
-        if (board.state != GameBoardState.Finished) return;
+        foreach (int id in eliminated ?? new int[0]) Reward(table.seats[id]);
+        if (table.board.state != GameBoardState.Finished) return;
         table.stats.GameCompleted = true;
-        for (int i = 1; i < table.seats.Length; i++)
-        {
-            Reward(table, i);
-        }
+        foreach (Seat s in table.seats) Reward(s);
     }
 
     // The idle player is out, as the client marks a player it hears is out (ClientMediator), then told and dropped.
-    void Kick(Table table, int index)
+    void Kick(Seat seat)
     {
-        Player player = table.board.players[index];
-        player.rank = table.board.ActivePlayerCount - 1;
-        player.playerState = PlayerState.Eliminated;
-        SendToSeats(table, GameServerMsgTypes.PlayerEliminated, new IntegerMessage { value = index });
-        Reward(table, index);
-        NetworkConnection conn = table.seats[index].conn;
-        if (conn == null) return;
-        Debug.LogFormat("GameServer: seat {0} kicked for idling", index);
-        conn.Send(GameServerMsgTypes.Kicked, new StringMessage { value = "STRING_NETWORK_KICKED_IDLE" });
-        conn.Disconnect();
-        table.seats[index].conn = null;
+        seat.player.rank = seat.table.board.ActivePlayerCount - 1;
+        seat.player.playerState = PlayerState.Eliminated;
+        SendToSeats(seat.table, GameServerMsgTypes.PlayerEliminated, new IntegerMessage { value = seat.index });
+        Reward(seat);
+        if (seat.conn == null) return;
+        Debug.LogFormat("GameServer: seat {0} kicked for idling", seat.index);
+        seat.conn.Send(GameServerMsgTypes.Kicked, new StringMessage { value = "STRING_NETWORK_KICKED_IDLE" });
+        seat.conn.Disconnect();
+        seat.conn = null;
     }
 
     // A player's place pays the buy-in's reward for it, granted here.
-    void Reward(Table table, int index)
+    void Reward(Seat seat)
     {
-        Seat seat = table.seats[index];
         if (seat.playFabId == null || seat.rewarded) return;
         seat.rewarded = true;
-        string reward = string.Format("reward.{0}.{1}", seat.buyinId, table.board.players[index].rank);
+        string reward = string.Format("reward.{0}.{1}", seat.buyinId, seat.player.rank);
         try
         {
             PlayFabServer.GrantReward(seat.playFabId, seat.buyinId, reward);
-            Debug.LogFormat("GameServer: seat {0} granted {1}", index, reward);
+            Debug.LogFormat("GameServer: seat {0} granted {1}", seat.index, reward);
         }
         catch (Exception e)
         {
-            table.stats.TotalPlayfabErrors++;
+            seat.table.stats.TotalPlayfabErrors++;
             Debug.LogErrorFormat("GameServer: granting {0} failed: {1}", reward, e.Message);
         }
         if (seat.conn != null) seat.conn.Send(GameServerMsgTypes.Rewarded, new StringMessage { value = reward });
@@ -323,42 +301,25 @@ public class GameServer : MonoBehaviour
         InstrumentationManager.Log_Server_Shutdown(Time.time - table.openedAt, table.stats);
     }
 
-    void SendToSeats(Table table, short msgType, MessageBase msg)
+    static void SendToSeats(Table table, short msgType, MessageBase msg)
     {
-        foreach (Seat seat in table.seats)
-        {
-            if (seat.conn != null && seat.ready) seat.conn.Send(msgType, msg);
-        }
+        foreach (Seat seat in table.seats.Where(s => s.conn != null && s.ready)) seat.conn.Send(msgType, msg);
     }
 
-    static GameBoardInfoMessage Info(GameBoard board, int playerIndex)
+    static GameBoardInfoMessage Info(Seat seat)
     {
-        return new GameBoardInfoMessage { playerIndex = playerIndex, moveCounter = (uint)board.previousMoves.Count, serializedBoard = JsonConvert.SerializeObject(board) };
+        GameBoard board = seat.table.board;
+        return new GameBoardInfoMessage { playerIndex = seat.index, moveCounter = (uint)board.previousMoves.Count, serializedBoard = JsonConvert.SerializeObject(board) };
     }
 
-    // The first seat (after the dealer's) held by the player, or 0.
-    static int SeatOf(Table table, string playFabId)
+    // The seat of the table held by the player (a free one for null) who is still in the game.
+    static Seat SeatOf(Table table, string playFabId)
     {
-        for (int i = 1; i < table.seats.Length; i++)
-        {
-            if (table.seats[i].playFabId == playFabId && table.board.players[i].playerState != PlayerState.Eliminated) return i;
-        }
-        return 0;
+        return table.seats.Skip(1).FirstOrDefault(s => s.playFabId == playFabId && s.player.playerState != PlayerState.Eliminated);
     }
 
-    bool Find(NetworkConnection conn, out Table table, out int index)
+    Seat SeatOf(NetworkConnection conn)
     {
-        foreach (Table t in tables)
-        {
-            for (index = 1; index < t.seats.Length; index++)
-            {
-                if (t.seats[index].conn != conn) continue;
-                table = t;
-                return true;
-            }
-        }
-        table = null;
-        index = 0;
-        return false;
+        return tables.SelectMany(t => t.seats).FirstOrDefault(s => s.conn == conn);
     }
 }
