@@ -83,6 +83,12 @@ public class GameServer : MonoBehaviour
         {
             seat.table.stats.TotalReconnects++;
         }
+        else if (!PlayFabServer.RedeemMatchmakerTicket(auth.AuthTicket))
+        {
+            Debug.LogWarningFormat("GameServer: {0} has no game to rejoin", auth.PlayFabId);
+            netMsg.conn.Disconnect();
+            return;
+        }
         else
         {
             seat = tables.Where(t => t.board.state == GameBoardState.Initialized).Select(t => SeatOf(t, null)).FirstOrDefault(s => s != null) ?? SeatOf(Open(), null);

@@ -8,6 +8,21 @@ namespace PlayFab
 {
     public static partial class PlayFabServer
     {
+        static readonly HashSet<string> s_matchmakerTickets = new HashSet<string>();
+
+        static string MatchmakerTicket(string playFabId)
+        {
+            string ticket = playFabId + "-" + NewId();
+            s_matchmakerTickets.Add(ticket);
+            return ticket;
+        }
+
+        // A matchmaker's ticket is good for one new match.
+        public static bool RedeemMatchmakerTicket(string ticket)
+        {
+            return s_matchmakerTickets.Remove(ticket);
+        }
+
         public static Dictionary<string, string> GetTitleData()
         {
             if (s_state == null) Load();

@@ -473,7 +473,7 @@ namespace PlayFab
         internal static MatchmakeResult Matchmake(MatchmakeRequest r)
         {
             return new MatchmakeResult { ServerHostname = Environment.GetEnvironmentVariable("GAME_SERVER_HOST") ?? "localhost",
-                ServerPort = int.Parse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "7777"), Ticket = Me.PlayFabId + "-" + NewId() };
+                ServerPort = int.Parse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "7777"), Ticket = MatchmakerTicket(Me.PlayFabId) };
         }
 
         internal static ExecuteCloudScriptResult ExecuteCloudScript(ExecuteCloudScriptRequest r)
