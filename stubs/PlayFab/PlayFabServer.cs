@@ -11,7 +11,7 @@ using static PlayFab.PlayFabErrorCode;
 
 namespace PlayFab
 {
-    public static class PlayFabServer
+    public static partial class PlayFabServer
     {
         internal class Failure : Exception
         {
@@ -477,7 +477,7 @@ namespace PlayFab
         internal static MatchmakeResult Matchmake(MatchmakeRequest r)
         {
             return new MatchmakeResult { ServerHostname = Environment.GetEnvironmentVariable("GAME_SERVER_HOST") ?? "localhost",
-                ServerPort = int.Parse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "7777"), Ticket = Me.PlayFabId + "-" + NewId() };
+                ServerPort = int.Parse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "7777"), Ticket = MatchmakerTicket(Me.PlayFabId) };
         }
 
         internal static ExecuteCloudScriptResult ExecuteCloudScript(ExecuteCloudScriptRequest r)
