@@ -23,14 +23,16 @@ public class GameSceneTests : GameTest
 
     // The local player answers each control the game turns on, one tap every third of a second,
     // until done: it stakes a chip, then submits; takes insurance; watches after an elimination;
-    // plays its hand with play.
+    // plays its hand with play. As a person, it taps a control that showed a frame before, not one
+    // that turned on within the frame just run.
     internal static void Play(GameController game, int chip, Action<GameBoard> play, Func<bool> done)
     {
         var bar = (PlayerBar)GameScene.Get(game, "playerBar");
         for (int frame = 1; frame < 20000 && !done(); frame++)
         {
+            PlayerBarState shown = bar.state;
             GameScene.Frame();
-            if (frame % 10 != 0) continue;
+            if (frame % 10 != 0 || bar.state != shown) continue;
             InsuranceDialog insurance = Object.FindObjectOfType<InsuranceDialog>();
             PlayerEliminatedDialog eliminated = Object.FindObjectOfType<PlayerEliminatedDialog>();
             if (insurance != null) insurance.Accept();
