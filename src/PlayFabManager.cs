@@ -814,9 +814,9 @@ public class PlayFabManager : MonoBehaviour
     } else {
       GetCatalog(null, (items) => {
         CatalogItem item = null;
-        // items is null when the catalog request failed, and the loop then throws. The same holds
-        // in GetRealMoneyCatalogItems.
-        for (int i = 0; i < items.Length; i++) {
+        // items is null when the catalog request failed; the handler then gets null. In
+        // GetRealMoneyCatalogItems it gets an empty array.
+        for (int i = 0; items != null && i < items.Length; i++) {
           CatalogItem curr = items[i];
           if (curr.ItemId == itemId) {
             // Only items priced in the RM currency count. If the first item with a matching id has
@@ -835,7 +835,7 @@ public class PlayFabManager : MonoBehaviour
   public static void GetRealMoneyCatalogItems(Action<CatalogItem[]> handler) {
     GetCatalog(null, (items) => {
       List<CatalogItem> matchedItems = new List<CatalogItem>();
-      for (int i = 0; i < items.Length; i++) {
+      for (int i = 0; items != null && i < items.Length; i++) {
         CatalogItem curr = items[i];
         if (curr.VirtualCurrencyPrices.ContainsKey("RM")) {
           matchedItems.Add(curr);
@@ -1135,7 +1135,7 @@ public class PlayFabManager : MonoBehaviour
       sharedManager._Signin(handler);
     } else {
       ReloadInventory((reloadError) => {
-        handler(PlayFabSigninResult.ResultWithSuccess());
+        if (handler != null) { handler(PlayFabSigninResult.ResultWithSuccess()); }
       });
     }
   }
@@ -1412,6 +1412,7 @@ public class PlayFabManager : MonoBehaviour
       if (error == null) {
         if (result.Error != null) {
           Debug.LogErrorFormat("LoadStartupData cloudscript failed: {0}", result.Error.Message);
+          error = new PlayFabError() { Error = PlayFabErrorCode.Unknown, ErrorMessage = result.Error.Message };
         } else {
           string data = result.FunctionResult.ToString();
           loadStartupDataResult = JsonConvert.DeserializeObject<LoadStartupDataResult>(data);
@@ -2521,13 +2522,13 @@ public class PlayFabManager : MonoBehaviour
   }
   
   /// <summary>
-  /// This is the same not-logged-in shortcut as the request overload, but here
-  /// ScriptExecutionError.Error is left unset and only Message is filled.
+  /// This is the same not-logged-in shortcut as the request overload.
   /// </summary>
   private static void ExecuteCloudScript(string action, object parameters, Action<ExecuteCloudScriptResult,PlayFabError> handler) {
     if (!IsLoggedIn) {
       ExecuteCloudScriptResult result = new ExecuteCloudScriptResult();
       ScriptExecutionError error = new ScriptExecutionError();
+      error.Error = "NotLoggedInError";
       error.Message = NotLoggedInError.ErrorMessage;
       result.Error = error;
       handler(result, null);

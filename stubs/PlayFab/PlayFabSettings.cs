@@ -16,7 +16,7 @@ namespace PlayFab
     public enum PlayFabErrorCode
     {
         AccountBanned, AccountNotFound, InsufficientFunds, InvalidParams, ItemNotFound, LinkedAccountAlreadyClaimed,
-        NotAuthenticated, ProfaneDisplayName, ReceiptAlreadyUsed, UsernameNotAvailable
+        NotAuthenticated, ProfaneDisplayName, ReceiptAlreadyUsed, UsernameNotAvailable, Unknown
     }
 
     public class PlayFabError
