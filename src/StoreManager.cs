@@ -365,8 +365,7 @@ public class StoreManagerDefault : StoreManager, IStoreListener
 
     public override void restoreCompletedTransactions(Action<StorePurchaseResult> completionHandler)
     {
-        // completionHandler is called only here. Restored transactions come back through
-        // ProcessPurchase.
+        // Restored transactions come back through ProcessPurchase.
         if (!IsInitialized) {
             Debug.Log ("RestorePurchases FAIL. Not initialized.");
             completionHandler (StorePurchaseResult.GetErrorResult ("RestorePurchases FAIL. Not initialized.", null));
@@ -380,11 +379,13 @@ public class StoreManagerDefault : StoreManager, IStoreListener
             var apple = m_StoreExtensionProvider.GetExtension<IAppleExtensions>();
             apple.RestoreTransactions((result) => {
                 Debug.Log("RestorePurchases continuing: " + result + ". If no further messages, no purchases available to restore.");
+                completionHandler (result ? StorePurchaseResult.GetSuccessResult (null) : StorePurchaseResult.GetErrorResult ("RestorePurchases FAIL.", null));
             });
         }
         else
         {
             Debug.Log("RestorePurchases FAIL. Not supported on this platform. Current = " + Application.platform);
+            completionHandler (StorePurchaseResult.GetErrorResult ("RestorePurchases FAIL. Not supported on this platform.", null));
         }
 
     }
@@ -406,8 +407,9 @@ public class StoreManagerDefault : StoreManager, IStoreListener
 
     public void OnInitializeFailed(InitializationFailureReason error)
     {
-        // Only logs. IsAvailable stays false.
+        // IsAvailable stays false; the product request ends with the error.
         Debug.LogError("OnInitializeFailed InitializationFailureReason:" + error);
+        SignalProductDataUpdated (error.ToString ());
     }
 
     /// <summary>

@@ -25,6 +25,7 @@ public class EconomyTests : GameTest, IDisposable
     {
         PlayFabEvents.Init().OnGlobalErrorEvent -= OnPlayFabError;
         UnityPurchasing.TestPurchasesSucceed = false;
+        UnityPurchasing.TestInitializeFails = false;
     }
 
     void OnPlayFabError(PlayFab.SharedModels.PlayFabRequestCommon request, PlayFabError error)
@@ -135,6 +136,26 @@ public class EconomyTests : GameTest, IDisposable
         Assert.Equal(5000u, paid.bundleInfo.BundledVirtualCurrencies["SC"]);
         RunUntil(() => PlayFabManager.GetCurrencyBalance("SC") == 7000);
         Assert.Equal(7000, PlayFabManager.GetCurrencyBalance("SC"));
+
+        // Google Play gives back its purchases by itself: a restore asked for is answered as failed.
+        Assert.True(Wait<StorePurchaseResult>(StoreManager.sharedManager.restoreCompletedTransactions, 2).isError);
+    }
+
+    [Fact]
+    public void AStoreThatFailsToStartIsReadyAndASecondSigninNeedsNoHandler()
+    {
+        UnityPurchasing.TestInitializeFails = true;
+        BootToMainMenu();
+        Assert.True(StoreManager.IsReady);
+        Assert.False(StoreManager.IsStoreAvailable);
+
+        var exceptions = new List<string>();
+        Application.LogCallback onLog = (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message); };
+        Application.logMessageReceived += onLog;
+        PlayFabManager.Signin();
+        RunUntil(() => false, 1);
+        Application.logMessageReceived -= onLog;
+        Assert.Empty(exceptions);
     }
 
     [Fact]
@@ -212,4 +233,5 @@ public class EconomyTests : GameTest, IDisposable
         Assert.Empty(exceptions);
         Assert.Equal(0, expired);
     }
+
 }

@@ -1,4 +1,5 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): initialises with the products asked for; a purchase fails unpaid unless a test allows it.
+// Stand-in for Unity IAP (UnityEngine.Purchasing): initialises with the products asked for, unless a test makes it fail; a purchase fails
+// unpaid unless a test allows it.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -10,7 +11,7 @@ namespace UnityEngine.Purchasing
     public enum ProductType { Consumable }
     public enum PurchaseProcessingResult { Pending }
     public enum PurchaseFailureReason { UserCancelled, Unknown }
-    public enum InitializationFailureReason { }
+    public enum InitializationFailureReason { PurchasingUnavailable }
 
     public static class AppleAppStore { public const string Name = "AppleAppStore"; }
     public static class GooglePlay { public const string Name = "GooglePlay"; }
@@ -107,10 +108,13 @@ namespace UnityEngine.Purchasing
         // A test's own hook: while true, purchases succeed and reach ProcessPurchase with a receipt.
         public static bool TestPurchasesSucceed;
 
+        // A test's own hook: while true, initialising fails as on a device whose store is unavailable.
+        public static bool TestInitializeFails;
+
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var controller = new StoreController { listener = listener, store = builder.store, products = new ProductCollection { all = builder.products.ToArray() } };
-            EngineLoop.Defer(() => listener.OnInitialized(controller, controller));
+            EngineLoop.Defer(() => { if (TestInitializeFails) listener.OnInitializeFailed(InitializationFailureReason.PurchasingUnavailable); else listener.OnInitialized(controller, controller); });
         }
 
         class StoreController : IStoreController, IExtensionProvider, IAppleExtensions
