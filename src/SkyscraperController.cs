@@ -48,8 +48,9 @@ public class SkyscraperController : MonoBehaviour
 			badgeLabel.text = LocalizationManager.GetLocalizedString("STRING_OFFER_BONUS_TEXT", promoText);
 		}
 		uint amount = 0;
-		// amountLabel is set only when the bundle grants "SC"; otherwise it keeps its prefab text.
-		if (amountLabel != null && storeProduct != null && storeProduct.catalogItem.Bundle.BundledVirtualCurrencies.TryGetValue("SC", out amount))
+		// amountLabel is set only when the item is a bundle that grants "SC"; otherwise it keeps its
+		// prefab text.
+		if (amountLabel != null && storeProduct != null && storeProduct.catalogItem.Bundle != null && storeProduct.catalogItem.Bundle.BundledVirtualCurrencies.TryGetValue("SC", out amount))
 		{
 			amountLabel.text = amount.ToStringC();
 		}

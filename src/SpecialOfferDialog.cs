@@ -92,8 +92,8 @@ public class SpecialOfferDialog : PresentableGameObject {
         }
 
         UInt32 currency = 0;
-        // The amount is set only when the bundle contains soft currency under "SC".
-        if (offerAmountText != null && sotreProduct != null && sotreProduct.catalogItem.Bundle.BundledVirtualCurrencies.TryGetValue("SC", out currency)) {
+        // The amount is set only when the item is a bundle that contains soft currency under "SC".
+        if (offerAmountText != null && sotreProduct != null && sotreProduct.catalogItem.Bundle != null && sotreProduct.catalogItem.Bundle.BundledVirtualCurrencies.TryGetValue("SC", out currency)) {
             offerAmountText.text = LocalizationManager.GetLocalizedString("STRING_CURRENCY_ICON", currency.ToStringC());
         }
 
@@ -155,10 +155,12 @@ public class SpecialOfferDialog : PresentableGameObject {
         }
         else if (purchaseResult.isSuccess) {
             // The canvas is hidden rather than dismissed so this coroutine keeps running through
-            // the reward animation. A success result must carry an "SC" entry, or the indexer
-            // throws.
+            // the reward animation. An item that is no bundle shows none; a bundle must carry an
+            // "SC" entry, or the indexer throws.
             GetComponent<Canvas>().enabled = false;
-            yield return MainMenuVfxManager.ShowCashReward((int)purchaseResult.bundleInfo.BundledVirtualCurrencies["SC"], null);
+            if (purchaseResult.bundleInfo != null) {
+                yield return MainMenuVfxManager.ShowCashReward((int)purchaseResult.bundleInfo.BundledVirtualCurrencies["SC"], null);
+            }
             Dismiss();
         }
     }

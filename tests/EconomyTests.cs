@@ -234,4 +234,27 @@ public class EconomyTests : GameTest, IDisposable
         Assert.Equal(0, expired);
     }
 
+    [Fact]
+    public void OfferOfAnItemThatIsNoBundleOpensAndIsBought()
+    {
+        BootToMainMenu();
+        Wait<string>(h => PlayFabManager.GrantOffer("offer.starter", e => h(e ?? "ok")));
+        RunUntil(() => SpecialOfferManager.GetActiveOffer() != null);
+        StoreManager.GetStoreProduct("sc.starter").catalogItem.Bundle = null;
+        var exceptions = new List<string>();
+        Application.LogCallback onLog = (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message); };
+        Application.logMessageReceived += onLog;
+
+        SpecialOfferManager.Show(SpecialOfferTrigger.Debug);
+        RunUntil(() => Object.FindObjectOfType<SpecialOfferDialog>() != null);
+        SpecialOfferDialog dialog = Object.FindObjectOfType<SpecialOfferDialog>();
+        EngineLoop.Frame(1f / 30);
+        UnityPurchasing.TestPurchasesSucceed = true;
+        dialog.Purchase();
+        RunUntil(() => dialog == null, 5);
+
+        Application.logMessageReceived -= onLog;
+        Assert.Empty(exceptions);
+        Assert.True(dialog == null);
+    }
 }
