@@ -305,7 +305,9 @@ public class FacebookManager : DebuggableMonoBehavior {
 			{
 				Info ("MyPictureCallback");
 				loggedInUserProfileImage = image;
-				CacheManager.setTextureNamed (image.texture, cacheKey, "facebook");
+				if (image != null) {
+					CacheManager.setTextureNamed (image.texture, cacheKey, "facebook");
+				}
                 NotificationManager.PostNotification(UserProfilePictureUpdated);
 			});
 		} else {
@@ -512,7 +514,7 @@ public class FacebookManager : DebuggableMonoBehavior {
 		
 		Texture2D tex = www.texture;
 		// The sprite covers the whole downloaded texture, with its pivot at the center.
-		Sprite s = Sprite.Create (www.texture, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+		Sprite s = Sprite.Create (tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
 		block (s);
 	}
 

@@ -172,6 +172,23 @@ public class ServicesTests : AppTest
     }
 
     [Fact]
+    public void AFacebookProfileWhosePictureFailsStillAnnouncesThePicture()
+    {
+        Launch();
+        Facebook.Unity.FB.TestAnswer = request => request == "login" ? "{\"user_id\":\"1001\",\"access_token\":\"token-1001\"}"
+            : request.StartsWith("/me?") ? "{\"id\":\"1001\",\"name\":\"Player\",\"permissions\":{\"data\":[]}}" : null;
+        int pictures = 0;
+        NotificationManager.AddObserver(FacebookManager.UserProfilePictureUpdated, n => pictures++);
+        FacebookManager.ShowLoginUI(result => { });
+        RunUntil(() => pictures > 0, 5);
+        Facebook.Unity.FB.TestAnswer = null;
+        Facebook.Unity.FB.LogOut();
+
+        Assert.Equal(1, pictures);
+        Assert.Null(FacebookManager.ProfileSprite);
+    }
+
+    [Fact]
     public void ADestroyedTutorialLeavesNoRoundListener()
     {
         FTUEController ftue = new GameObject("FTUE").AddComponent<FTUEController>();
