@@ -221,8 +221,11 @@ public class StoreManagerFacebook : StoreManager {
         base.purchaseConsumableProduct(purchaseId, completionHandler);
 
         var storeProduct = StoreManager.GetStoreProduct(purchaseId);
-        // The product is passed without a null check, so an unknown purchaseId only fails later,
-        // when the coroutine reads storeProduct.catalogItem.
+        if (storeProduct == null) {
+            SignalPurchaseComplete(StorePurchaseResult.GetErrorResult("Missing product", null));
+            return;
+        }
+
         StartCoroutine(purchaseConsumableProduct(storeProduct, completionHandler));
     }
 
