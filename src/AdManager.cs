@@ -141,9 +141,11 @@ public class AdManager : MonoBehaviour
 
 				NotificationManager.PostNotification ( RewardedVideoCompleted );
 
-				// Assumes a handler was stored by ShowIncentivizedAd. The handler is invoked once
-				// and then cleared, so a second reward event would find it null.
-				this.incentivizedCompletionHandler (null, (int)rewardData.amount);
+				// The handler stored by ShowIncentivizedAd, if any, is invoked once and then
+				// cleared, so a second reward event finds none.
+				if (this.incentivizedCompletionHandler != null) {
+					this.incentivizedCompletionHandler (null, (int)rewardData.amount);
+				}
 				this.incentivizedCompletionHandler = null;
 			};
 
@@ -183,6 +185,8 @@ public class AdManager : MonoBehaviour
 	public void InterstitialExpired(string adUnitId)
 	{
 		DebugLog ("Interstitial expired");
+		// The expired ad is gone: Update requests a new one as after a failed load.
+		this.currentState = State.AdFailed;
 	}
 
 	public void InterstitialFailed(string adUnitId)
@@ -278,7 +282,9 @@ public class AdManager : MonoBehaviour
 	{
 		// In the editor the reward is granted at once with an amount of 1 and no ad is played.
 		if (SystemInfoManager.IsRuntimeEditor) {
-			completionHandler (null, 1);
+			if (completionHandler != null) {
+				completionHandler (null, 1);
+			}
 			return;
 		}
 
@@ -309,7 +315,7 @@ public class AdManager : MonoBehaviour
 	public static bool HasIncentivizedAd ( RewardedAdLocation location )
 	{
 		string identifier = IdentifierForLocation (location);
-		return sharedManager.HasRewardedVideo (identifier);
+		return identifier != null && sharedManager.HasRewardedVideo (identifier);
 	}
 
 	static bool HasIncentivizedAd ( string identifier )
@@ -430,7 +436,7 @@ public class AdManager : MonoBehaviour
 	{
 		bool available = false;
 		// An unknown id yields false. A null id makes the lookup throw, so the public overload
-		// needs a placement with a configured id.
+		// answers false for a placement with no configured id.
 		sharedManager.loadedIncentivizedAds.TryGetValue (identifier, out available);
 		return available;
 	}

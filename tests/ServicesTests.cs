@@ -91,6 +91,16 @@ public class ServicesTests : AppTest
         Assert.Null(error);
         Assert.Equal(1, reward);
         Assert.False(AdManager.HasIncentivizedAd(AdManager.RewardedAdLocation.CurrencyDrip));
+        Assert.False(AdManager.HasIncentivizedAd(AdManager.RewardedAdLocation.Unknown));   // no ad unit
+
+        // A caller with no handler still sees the video through to its close.
+        int dismissed = 0;
+        NotificationManager.AddObserver(AdManager.RewardedVideoDismissed, n => dismissed++);
+        AdManager.LoadRewardedVideo(AdManager.RewardedAdLocation.CurrencyDrip);
+        RunUntil(() => AdManager.HasIncentivizedAd(AdManager.RewardedAdLocation.CurrencyDrip));
+        AdManager.ShowIncentivizedAd(AdManager.RewardedAdLocation.CurrencyDrip, null);
+        RunUntil(() => dismissed > 0, 5);
+        Assert.Equal(1, dismissed);
     }
 
     [Fact]
@@ -107,9 +117,16 @@ public class ServicesTests : AppTest
         RunUntil(AdManager.HasInterstitial);
         Assert.True(AdManager.HasInterstitial());
 
+        // A loaded ad that expires is not shown; the next forced show loads a new one.
+        Object.FindObjectOfType<AdManager>().InterstitialExpired("YOUR_ANDROID_PHONE_INTERSTITIAL_AD_UNIT_ID");
+        Assert.False(AdManager.HasInterstitial());
         AdManager.ShowInterstitialAd(true, () => completed++);
-        RunUntil(() => completed == 2);
         Assert.Equal(2, completed);
+        RunUntil(AdManager.HasInterstitial);
+
+        AdManager.ShowInterstitialAd(true, () => completed++);
+        RunUntil(() => completed == 3);
+        Assert.Equal(3, completed);
         Assert.Equal(1, notified);
     }
 
