@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine;
@@ -52,7 +53,7 @@ public class AppsFlyerManager : MonoBehaviour
             var parameters = new Dictionary<string, string>()
             {
                 { "af_currency", "USD" },
-                { "af_revenue", value.ToString() },
+                { "af_revenue", value.ToString(CultureInfo.InvariantCulture) },
                 { "af_quantity", "1" }
             };
             AppsFlyer.trackRichEvent("ad_rewardedVideo", parameters);
@@ -63,7 +64,7 @@ public class AppsFlyerManager : MonoBehaviour
             var parameters = new Dictionary<string, string>()
             {
                 { "af_currency", "USD" },
-                { "af_revenue", value.ToString() },
+                { "af_revenue", value.ToString(CultureInfo.InvariantCulture) },
                 { "af_quantity", "1" }
             };
             AppsFlyer.trackRichEvent("ad_interstitial", parameters);
@@ -96,13 +97,13 @@ public class AppsFlyerManager : MonoBehaviour
         public virtual void TrackRichEvent(string eventName, Dictionary<string, string> parameters) { }
 
         /// <summary>
-        /// Reports 70% of the price with three decimals, so 1.99 becomes "1.393"; the format
-        /// follows the current culture.
+        /// Reports 70% of the price with three decimals, so 1.99 becomes "1.393", in every culture
+        /// and with no group separators.
         /// </summary>
         protected string getRevString(decimal purchasePrice)
         {
             decimal revenue = purchasePrice * new decimal(0.7f);
-            return revenue.ToString("N3");
+            return revenue.ToString("F3", CultureInfo.InvariantCulture);
         }
     }
 

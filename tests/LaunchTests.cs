@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using PlayFab.ClientModels;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -10,6 +13,7 @@ using Object = UnityEngine.Object;
 public class LaunchTests : GameTest, IDisposable
 {
     readonly List<string> log = new List<string>();
+    readonly CultureInfo culture = CultureInfo.CurrentCulture;
 
     public LaunchTests()
     {
@@ -20,6 +24,8 @@ public class LaunchTests : GameTest, IDisposable
     {
         Application.logMessageReceived -= OnLog;
         Environment.SetEnvironmentVariable("BUNDLE_VERSION", null);
+        CultureInfo.CurrentCulture = culture;
+        UnityPurchasing.TestPurchasesSucceed = false;
     }
 
     void OnLog(string message, string stack, LogType type)
@@ -65,16 +71,22 @@ public class LaunchTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void AdRevenueGoesToAppsFlyerInDollars()
+    public void AdAndPurchaseRevenueGoesToAppsFlyerInDollarsOnAnyPhone()
     {
         LocalUserSettings.HasRunFTUE = true;
         Program.Boot();
-        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
+        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && StoreManager.IsReady);
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");   // a phone that writes decimal commas
         NotificationManager.PostNotification("rewardedVideoCompleted");
         NotificationManager.PostNotification("interstitialAdCompleted");
+        UnityPurchasing.TestPurchasesSucceed = true;
+        bool bought = false;
+        PurchaseManager.MakeRealMoneyPurchase("default", new StoreItem { ItemId = "sc.small" }, "Store", "Debug", r => bought = r.isSuccess);
+        RunUntil(() => bought);
 
         Assert.Contains(log, m => m.StartsWith("AppsFlyer: ad_rewardedVideo") && m.Contains("[af_revenue, 0.01]"));
         Assert.Contains(log, m => m.StartsWith("AppsFlyer: ad_interstitial") && m.Contains("[af_revenue, 0.017]"));
+        Assert.Contains("AppsFlyer: validate receipt 0.693 USD", log);   // 70% of 0.99
     }
 
     [Fact]
