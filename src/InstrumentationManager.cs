@@ -274,7 +274,7 @@ public class InstrumentationManager : MonoBehaviour {
 
             sharedManager.googleAnalytics.LogTiming(new TimingHitBuilder()
                         .SetTimingCategory("Server")
-                        .SetTimingInterval((long)time*100)
+                        .SetTimingInterval((long)(time * 1000))
                         .SetTimingName("InitializationComplete"));
         });
     }
@@ -288,7 +288,7 @@ public class InstrumentationManager : MonoBehaviour {
 
             sharedManager.googleAnalytics.LogTiming(new TimingHitBuilder()
                         .SetTimingCategory("Server")
-                        .SetTimingInterval((long)time*100)
+                        .SetTimingInterval((long)(time * 1000))
                         .SetTimingName("BinaryStartTime"));
         });
     }
@@ -302,7 +302,7 @@ public class InstrumentationManager : MonoBehaviour {
 
             sharedManager.googleAnalytics.LogTiming(new TimingHitBuilder()
                         .SetTimingCategory("Server")
-                        .SetTimingInterval((long)time*100)
+                        .SetTimingInterval((long)(time * 1000))
                         .SetTimingName("BinaryListenTime"));
         });
     }
@@ -333,7 +333,7 @@ public class InstrumentationManager : MonoBehaviour {
             var timingHit = new TimingHitBuilder()
                         .SetTimingCategory("Server")
                         .SetTimingName("GameStarted")
-                        .SetTimingInterval((long)time*100)
+                        .SetTimingInterval((long)(time * 1000))
                         .SetInstrumentationMetric(InstrumentationManager.CustomMetrics.NumberOfClients, clients);
             sharedManager.googleAnalytics.LogTiming(timingHit);
         });

@@ -131,6 +131,22 @@ public class ServicesTests : AppTest
     }
 
     [Fact]
+    public void ServerTimingsGoToGoogleAnalyticsInMilliseconds()
+    {
+        Launch();
+        List<string> timings = new List<string>();
+        Application.LogCallback keep = (message, stack, type) => { if (message.StartsWith("GoogleAnalytics: timing")) timings.Add(message); };
+        Application.logMessageReceived += keep;
+        InstrumentationManager.Log_Server_InitializationComplete(1.25f);
+        InstrumentationManager.Log_Server_BinaryStartTime(1.25f);
+        InstrumentationManager.Log_Server_BinaryListenTime(1.25f);
+        InstrumentationManager.Log_Server_GameStarted(1.25f, 3);
+        Application.logMessageReceived -= keep;
+
+        Assert.Equal(4, timings.FindAll(m => m.Contains("interval=1250 ")).Count);
+    }
+
+    [Fact]
     public void ReviewIsAskedAfterWinsUntilAnsweredOrDeclinedFourTimes()
     {
         Launch();
