@@ -225,7 +225,7 @@ public class ABTestManager : MonoBehaviour
         // bucket if the user is eligible. A result of -1 means not enrolled.
         int bucket = -1;
         Dictionary<string, JoinedABTests> localTests = PlayFabManager.JoinedABTests;
-        if(localTests.ContainsKey(test.name))
+        if(localTests != null && localTests.ContainsKey(test.name))
         {
             bucket = localTests[test.name].bucket;
 

@@ -40,5 +40,11 @@ public class ABTestTests : AppTest
         ReloadPlayer();
         RunTests();
         Assert.Equal(3, ABTestManager.FTUEUseAlternateCharacter());
+
+        // Tests that PlayFab cleared leave only the device's bucket, here none.
+        PlayFabClientAPI.UpdateUserData(new UpdateUserDataRequest { Data = new Dictionary<string, string> { { "abTests", "null" } } }, null, null);
+        ReloadPlayer();
+        RunTests();
+        Assert.Equal(0, ABTestManager.FTUEUseAlternateCharacter());
     }
 }
