@@ -7,20 +7,22 @@ namespace AudienceNetwork
     public class AdHandler : MonoBehaviour
     {
         /// <summary>
-        /// The queue is static and shared by every instance. Actions queued while it drains run in
-        /// the same frame.
+        /// The queue is static and shared by every instance, and locked as ad callbacks queue from
+        /// other threads. Actions queued while it drains run in the same frame.
         /// </summary>
         private static readonly Queue<Action> executeOnMainThreadQueue = new Queue<Action>();
 
         public void executeOnMainThread(Action action) {
-            executeOnMainThreadQueue.Enqueue(action);
+            lock (executeOnMainThreadQueue) executeOnMainThreadQueue.Enqueue(action);
 		}
 
 		public virtual void Update()
         {
             while (executeOnMainThreadQueue.Count > 0)
             {
-                executeOnMainThreadQueue.Dequeue().Invoke();
+                Action action;
+                lock (executeOnMainThreadQueue) action = executeOnMainThreadQueue.Dequeue();
+                action.Invoke();
             }
         }
 
