@@ -1263,7 +1263,7 @@ public class AnalyticsManager : MonoBehaviour
                                                                 "AccountLevel", ProgressionManager.Level,
                                                                 "GamesPlayed", StatisticsManager.GamesPlayed,
                                                                 "Time", timeSeconds);
-                    FacebookManager.LogAppEvent(eventName, null, parameters);
+                    LogFacebookEvent(eventName, null, parameters);
                     PlayFabManager.LogEvent(eventName, parameters);
                     PlayFabManager.SetFlag("hasLoggedFirstLowCurency");
                 });
@@ -1295,7 +1295,7 @@ public class AnalyticsManager : MonoBehaviour
                     "GrantTriggerID", grantTrigger,
                     "Trigger", trigger,
                     "ChipBalance", chips);
-            FacebookManager.LogAppEvent(eventName, null, parameters);
+            LogFacebookEvent(eventName, null, parameters);
             PlayFabManager.LogEvent(eventName, parameters);
         });
     }
@@ -1318,7 +1318,7 @@ public class AnalyticsManager : MonoBehaviour
                     "OfferID", offerItem.ItemId,
                     "IapID", customData.purchaseItem,
                     "GrantTriggerID", grantTrigger);
-            FacebookManager.LogAppEvent(eventName, null, parameters);
+            LogFacebookEvent(eventName, null, parameters);
             PlayFabManager.LogEvent(eventName, parameters);
         });
     }
@@ -1331,7 +1331,7 @@ public class AnalyticsManager : MonoBehaviour
     {
         SafeInvoke(delegate
         {
-            FacebookManager.LogAppEvent("Mastery_RingEarned", null, Parameters("BuyinId", buyinId, "RingNumber", ringNumber));
+            LogFacebookEvent("Mastery_RingEarned", null, Parameters("BuyinId", buyinId, "RingNumber", ringNumber));
         });
     }
 
@@ -1339,7 +1339,7 @@ public class AnalyticsManager : MonoBehaviour
     {
         SafeInvoke(delegate
         {
-            FacebookManager.LogAppEvent("Mastery_RingEarnedDialog", null, Parameters("Action", action));
+            LogFacebookEvent("Mastery_RingEarnedDialog", null, Parameters("Action", action));
         });
     }
 
