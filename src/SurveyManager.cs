@@ -115,9 +115,9 @@ public static class SurveyManager
                     break;
             }
 
-            // This runs for every choice. After accepting, the handler is called again when the
-            // web view closes, so it can be called twice.
-            if (completionHandler != null) completionHandler(true);
+            // After accepting, the handler is called when the web view closes; a decline answers
+            // false here.
+            if (completionHandler != null && result == SurveyCanvas.SurveyResult.DeclinedSurvey) completionHandler(false);
         });
         return true;
     }
