@@ -46,9 +46,8 @@ public class DebugABTestEntry : MonoBehaviour {
 
     public void PrevButton() {
         int bucket = LocalUserSettings.GetTestBucket(Test.name);
-        // C# % keeps the sign: 0 becomes -1 ("None") and -1 becomes -2, so stepping back from 0
-        // does not wrap to the last bucket.
-        bucket = (bucket - 1) % Test.NumberOfBuckets;
+        // Wraps back, e.g. with 3 buckets 0 becomes 2. With no bucket (-1) it becomes 2 as well.
+        bucket = (Mathf.Max(bucket, 0) + Test.NumberOfBuckets - 1) % Test.NumberOfBuckets;
         LocalUserSettings.SetTestBucket(Test.name, bucket);
         PlayFabManager.LogEvent("PlayerJoinedABTest", new Dictionary<string, object>
         {
