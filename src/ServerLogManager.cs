@@ -30,6 +30,8 @@ public static class ServerLogManager
             var fileStream = new FileStream( logFilePath, FileMode.Create );
             LogStream = new StreamWriter( fileStream );
             LogFilePath = logFilePath;
+            // A handler that stayed attached after Stop is not attached twice.
+            Application.logMessageReceived -= WriteLog;
             Application.logMessageReceived += WriteLog;
         }
     }
