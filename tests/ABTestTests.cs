@@ -47,4 +47,17 @@ public class ABTestTests : AppTest
         RunTests();
         Assert.Equal(0, ABTestManager.FTUEUseAlternateCharacter());
     }
+
+    [Fact]
+    public void ADripCohortWithNoDripItemStillUpdatesTheDripState()
+    {
+        Launch();
+        RunUntil(() => CurrencyDripManager.CurrentState == CurrencyDripManager.State.Available);
+        PlayFabManager.TitleData.abTests = JsonConvert.DeserializeObject<ABTest[]>(
+            "[ { 'name': 'currencyDripTable', 'buckets': [ { 'name': 'none', 'value': 'no-such-cohort' } ] } ]");
+
+        CurrencyDripManager.Collect(rewards => { });
+        RunUntil(() => CurrencyDripManager.CurrentState != CurrencyDripManager.State.Available, 5);
+        Assert.Equal(CurrencyDripManager.State.Cooldown, CurrencyDripManager.CurrentState);
+    }
 }
