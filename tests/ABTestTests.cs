@@ -40,5 +40,24 @@ public class ABTestTests : AppTest
         ReloadPlayer();
         RunTests();
         Assert.Equal(3, ABTestManager.FTUEUseAlternateCharacter());
+
+        // Tests that PlayFab cleared leave only the device's bucket, here none.
+        PlayFabClientAPI.UpdateUserData(new UpdateUserDataRequest { Data = new Dictionary<string, string> { { "abTests", "null" } } }, null, null);
+        ReloadPlayer();
+        RunTests();
+        Assert.Equal(0, ABTestManager.FTUEUseAlternateCharacter());
+    }
+
+    [Fact]
+    public void ADripCohortWithNoDripItemStillUpdatesTheDripState()
+    {
+        Launch();
+        RunUntil(() => CurrencyDripManager.CurrentState == CurrencyDripManager.State.Available);
+        PlayFabManager.TitleData.abTests = JsonConvert.DeserializeObject<ABTest[]>(
+            "[ { 'name': 'currencyDripTable', 'buckets': [ { 'name': 'none', 'value': 'no-such-cohort' } ] } ]");
+
+        CurrencyDripManager.Collect(rewards => { });
+        RunUntil(() => CurrencyDripManager.CurrentState != CurrencyDripManager.State.Available, 5);
+        Assert.Equal(CurrencyDripManager.State.Cooldown, CurrencyDripManager.CurrentState);
     }
 }
