@@ -154,10 +154,10 @@ public class Card {
 	}
 
 	/// <summary>
-	/// Equals compares rank and suit only, while the hash code stays per instance.
+	/// Like Equals, from rank and suit only, so equal cards share a hash code.
 	/// </summary>
 	public override int GetHashCode() {
-		return base.GetHashCode ();
+		return rank * 4 + (int)suit;
 	}
 
 	/// <summary>

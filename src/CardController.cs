@@ -284,7 +284,7 @@ public class CardController : MonoBehaviour {
   /// so the swap is not seen.
   /// </summary>
   private IEnumerator AnimatedFlip(float duration) {
-    MoveSoundEmitter.Play();
+    PlayMoveSound();
     var hDuration = duration/2;
     if (card.state == CardState.FaceUp) {
       card.state = CardState.FaceDown;

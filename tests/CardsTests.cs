@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
 using Xunit;
 
 public class CardsTests : GameTest
@@ -14,6 +17,29 @@ public class CardsTests : GameTest
         Assert.Equal(13, deck.DealCard().rank);
         Assert.NotNull(deck.DealCard());
         Assert.Equal(51, deck.Count);
+
+        // Two aces of spades of a shoe are one card as a key.
+        var shoe = new DeckCollection("AS,AS");
+        Assert.Single(new HashSet<Card> { shoe.DealCard(), shoe.DealCard() });
+    }
+
+    [Fact]
+    public void CardsFlipAndRevealTheirFace()
+    {
+        // A card whose prefab has no move sound, which is optional, flips all the same.
+        CardController flipped = CardFactory.controllerForCard(new Card { rank = 1 });
+        typeof(CardController).GetField("MoveSoundEmitter", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(flipped, null);
+        flipped.Flip();
+        RunUntil(() => false, 1);
+        CardController revealed = CardFactory.controllerForCard(new Card { rank = 2 });
+        revealed.RevealCard();
+
+        foreach (CardController card in new[] { flipped, revealed })
+        {
+            Assert.Equal(CardState.FaceUp, card.Card.state);
+            Assert.False(card.cardBack.gameObject.activeSelf);
+            Assert.True(((Component)GameScene.Get(card, "cardFace")).gameObject.activeSelf);
+        }
     }
 
     [Fact]
