@@ -19,6 +19,8 @@ public class CSVTable
 
 	public List<string[]> indexedRows = new List<string[]>();
 
+	bool hasRowHeaders;
+
 	protected CSVTable() {}
 
 	/// <summary>
@@ -48,6 +50,7 @@ public class CSVTable
 		{
 			// remove empty column header from top left corner
 			table.cols.RemoveAt(0);
+			table.hasRowHeaders = true;
 		}
 
 		// Counting starts at 1 and is raised before each row is stored, so the first data row gets
@@ -146,7 +149,8 @@ public class CSVTable
 	/// <param name="rowIndex">Row index.</param>
 	public T GetValue<T>(string colKey, int rowIndex) where T : IConvertible
 	{
-		var colIndex = cols.IndexOf(colKey);
+		// indexedRows keeps the row header cell that cols lacks.
+		var colIndex = cols.IndexOf(colKey) + (hasRowHeaders ? 1 : 0);
 		var row = indexedRows[rowIndex];
 		var strValue = row[colIndex];
 

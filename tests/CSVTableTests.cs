@@ -9,6 +9,7 @@ public class CSVTableTests : GameTest
         Assert.Equal(new[] { "2", "3" }, table.cols.ToArray());
         Assert.Equal("Dh", table.GetValue<string>("3", "9"));
         Assert.Equal("H", table.rows["9"][0]);
+        Assert.Equal("Dh", table.GetValue<string>("3", 0));
         Assert.Equal(2, table.indexedRows.Count);
     }
 
