@@ -210,7 +210,7 @@ namespace Progression
                 int level = item.UnlockCustomData().level;
                 // Scans from the league's level upward, collecting buy-ins until a different
                 // league starts; returns null for unknown leagues.
-                for (int i = level; i < TotalLevels + 1; i++)
+                for (int i = level; i < levelLookupTable.Count; i++)
                 {
                     item = levelLookupTable[i];
                     var customData = item.UnlockCustomData();
