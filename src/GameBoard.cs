@@ -367,10 +367,7 @@ public class GameBoard
 	{
 		get{
 			int result = currentMaximumBet;
-			// The | operators bind tighter than &, so this tests (state & Bet) | EndBets | ...
-			// which is nonzero whenever those other flags are nonzero; the state filter therefore
-			// never excludes anything.
-			if((state & GameBoardState.Bet | GameBoardState.EndBets | GameBoardState.Deal | GameBoardState.EndRound | GameBoardState.Insurance) > 0) {
+			if((state & (GameBoardState.Bet | GameBoardState.EndBets | GameBoardState.Deal | GameBoardState.EndRound | GameBoardState.Insurance)) > 0) {
 				for (int i = 1; i < players.Length; i++) {
 					Player player = players [i];
 					for (int j = 0; j < player.hands.Count; j++) {
@@ -389,7 +386,7 @@ public class GameBoard
 	{
 		get{
 			int result = 0;
-			if((state & GameBoardState.Bet | GameBoardState.EndBets | GameBoardState.Deal | GameBoardState.EndRound | GameBoardState.Insurance) > 0) {
+			if((state & (GameBoardState.Bet | GameBoardState.EndBets | GameBoardState.Deal | GameBoardState.EndRound | GameBoardState.Insurance)) > 0) {
 				for (int i = 1; i < players.Length; i++) {
 					Player player = players [i];
 					for (int j = 0; j < player.hands.Count; j++) {
@@ -406,7 +403,7 @@ public class GameBoard
 	{
 		get{
 			int result = 0;
-			if((state & GameBoardState.Bet | GameBoardState.EndBets | GameBoardState.Deal | GameBoardState.EndRound | GameBoardState.Insurance) > 0) {
+			if((state & (GameBoardState.Bet | GameBoardState.EndBets | GameBoardState.Deal | GameBoardState.EndRound | GameBoardState.Insurance)) > 0) {
 				for (int i = 1; i < players.Length; i++) {
 					Player player = players [i];
 					if(player.isEliminated)
