@@ -118,6 +118,8 @@ public class BetButton : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
 
 	public void OnEnable()
 	{
+		// Before Start has found unset connections, Start updates both itself.
+		if (textMesh == null || gameController == null) return;
 		UpdateLabel();
 		OnBetAmountChanged();
 	}

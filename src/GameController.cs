@@ -100,11 +100,10 @@ public class GameController : MonoBehaviour {
     }
 
     /// <summary>
-    /// nextPlayer is dereferenced in the log before the null check below, so a null player throws
-    /// here.
+    /// A null nextPlayer is not logged; it idles the bar as any other player does.
     /// </summary>
     void OnNextTurn(Player nextPlayer) {      
-        Debug.LogFormat("Next Turn player {0} type is {1}", nextPlayer.playerId, nextPlayer.playerType);
+        if (nextPlayer != null) Debug.LogFormat("Next Turn player {0} type is {1}", nextPlayer.playerId, nextPlayer.playerType);
         NotificationManager.PostNotification(NextMoveNotificaiton);
 
         // Only a local player gets controls. For any other player the bar is idled and betting
@@ -240,7 +239,7 @@ public class GameController : MonoBehaviour {
 
         // update hand bet amount
         var hands = gameView.GetPlayerHands(gameBoard.currentPlayerId);
-        hands.SetBet(currentBet);
+        hands.SetBet(GameViewController.GetMultipliedValue(currentBet));
         
         playerBar.enableResetBet = currentBet > 0;
         // Submit needs at least the table minimum, while reset only needs a nonzero stake.

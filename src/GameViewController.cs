@@ -501,8 +501,7 @@ public class GameViewController : MonoBehaviour {
     private IEnumerator ApplyBetMove (BetMove move) {
         var profile = GetPlayerProfile(move);
         profile.UpdateMoneyLabel(GetMultipliedValue(gameBoard.players[move.playerId].bankroll), true);
-        // The bet uses move.amount as given, while the bankroll label is multiplied.
-        GetPlayerHands(move.playerId).SetBet(move.amount);
+        GetPlayerHands(move.playerId).SetBet(GetMultipliedValue(move.amount));
         yield return new WaitForSeconds(0.5f);
         SignalMoveComplete(move);
     }
@@ -836,15 +835,15 @@ public class GameViewController : MonoBehaviour {
             GetPlayerHands(i).Clear();
         }
         
-        // Unlike the end-insurance path, there is no null check here, so eliminatedPlayerIds must
-        // be non-null.
-        move.eliminatedPlayerIds.each((playerId) => {
-            PlayerEliminatedNotification.Post(this, playerId, gameBoard);
-        });
-        for (int i = 0; i < move.eliminatedPlayerIds.Length; i++) {
-            int playerId = move.eliminatedPlayerIds[i];
-            GetPlayerProfile(playerId).isEliminated = true;
-            yield return new WaitForSeconds(0.5f);
+        if (move.eliminatedPlayerIds != null) {
+            move.eliminatedPlayerIds.each((playerId) => {
+                PlayerEliminatedNotification.Post(this, playerId, gameBoard);
+            });
+            for (int i = 0; i < move.eliminatedPlayerIds.Length; i++) {
+                int playerId = move.eliminatedPlayerIds[i];
+                GetPlayerProfile(playerId).isEliminated = true;
+                yield return new WaitForSeconds(0.5f);
+            }
         }
         // Ranks are refreshed after the eliminated profiles are marked.
         UpdatePlayerRanks();
@@ -1017,7 +1016,7 @@ public class GameViewController : MonoBehaviour {
         var dest = GetPlayerHands (move.playerId).hands [move.handId];
         InGameVfxManager.ShowDoubleNotification(profile.transform.position);
         // The fan's bet is set from the board, which already holds the doubled amount.
-        dest.bet = gameBoard.players[move.playerId].hands[move.handId].currentBet;
+        dest.bet = GetMultipliedValue(gameBoard.players[move.playerId].hands[move.handId].currentBet);
         profile.UpdateMoneyLabel(GetMultipliedValue(gameBoard.players[move.playerId].bankroll), true);
 
         yield return new WaitForSeconds (0.5f);

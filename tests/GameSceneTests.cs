@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
+using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -67,18 +69,44 @@ public class GameSceneTests : GameTest
     public void PracticeGameFromTheMenuPlaysToTheGameOverAndBack()
     {
         BootToMainMenu();
+        // Title data's practice buy-in shows amounts five times over.
+        PlayFabManager.TitleData.configuration.settings.practiceGame.buyin.multiplier = 5;
         AppController.StartPracticeGame();
         GameBoard board = GameBoardManager.gameBoard;
         // Round 1: dealer ace over 7, seat 1 20, the player 8/8, seat 3 19; then the split and hit cards.
         board.cardDeck = new DeckCollection("AS,10H,8C,10D,7C,QH,8D,9D,3H,2S,KD,9C");
         GameController game = GameScene.Load();
+        var view = (GameViewController)GameScene.Get(game, "gameView");
 
         // Nothing staked yet: the bet is refused and the turn stays.
         GameScene.RunUntil(() => ((PlayerBar)GameScene.Get(game, "playerBar")).state == PlayerBarState.Betting);
         Assert.False(game.SubmitBet());
         Assert.Equal(GameBoardState.Bet, board.state);
 
-        Play(game, 10, b => PlayBasic(game, b), () => board.completedRounds.Count == 1);
+        // A chip button whose label and controller the scene leaves unset: Start finds them.
+        string exception = null;
+        Application.LogCallback onLog = (message, stack, type) => { if (type == LogType.Exception) exception = message; };
+        Application.logMessageReceived += onLog;
+        var chip = new GameObject("Chip", typeof(Button), typeof(Image));
+        new GameObject("Label", typeof(TextMeshProUGUI)).transform.SetParent(chip.transform);
+        chip.AddComponent<BetButton>();
+        GameScene.Frame();
+        Application.logMessageReceived -= onLog;
+        Assert.Null(exception);
+        Assert.Equal("50", chip.GetComponentInChildren<TextMeshProUGUI>().text);
+
+        // The stake, each seat's bet and the doubled split hand's 20 show multiplied, as bankrolls do.
+        game.TryBet(10);
+        Assert.Equal(50, view.GetPlayerHands(2).hands[0].bet);
+        Play(game, 10, b => PlayBasic(game, b), () => board.state != GameBoardState.Bet);
+        for (int seat = 1; seat < 4; seat++)
+            Assert.Equal(5 * board.players[seat].hands[0].currentBet, view.GetPlayerHands(seat).hands[0].bet);
+
+        Play(game, 10, b =>
+        {
+            if (b.currentHandIndex == 1) Assert.Equal(100, view.GetPlayerHands(2).hands[0].bet);
+            PlayBasic(game, b);
+        }, () => board.completedRounds.Count == 1);
         // Insurance 5 lost; the split 8s, one doubled to 21 (bet 20) and one hit to 19, beat 18.
         Assert.Equal(1025, board.myPlayer.bankroll);
 
