@@ -365,10 +365,8 @@ public class ClientController : MonoBehaviour
     {
         // Saves the reconnect timestamp at most once per SaveReconnectSpan while connected.
         // CanAttemptReconnect rejects data older than a minute, so these regular saves keep a live
-        // match rejoinable. The lastUpdateTime < 30 check stops the periodic saves once the last
-        // save happened more than 30 seconds after startup; after that, saves come only from
-        // moves, pauses and field changes.
-        if (isConnected && Time.unscaledTime - lastUpdateTime > SaveReconnectSpan && lastUpdateTime < 30.0f )
+        // match rejoinable.
+        if (isConnected && Time.unscaledTime - lastUpdateTime > SaveReconnectSpan)
         {
             SaveReconnectInfo();
         }

@@ -121,6 +121,7 @@ public class ClientMediator : MonoBehaviour {
 		if (reconnecting && ClientController.AuthenticationSucceeded) {
 			Debug.Log ("reconnect failed");
 			reconnecting = false;
+			ClientController.OnReadyToStart -= OnReconnected;
 
 			string [] buttons = new string[2]{LocalizationManager.GetLocalizedString ("STRING_YES"), LocalizationManager.GetLocalizedString ("STRING_NO")};
 			AnalyticsManager.Log_Gameplay_ReconnectResult (false, ClientController.reconnectInfo.timeSinceConnected.TotalSeconds, ClientController.reconnectInfo.backgrounded);

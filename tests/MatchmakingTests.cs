@@ -148,10 +148,25 @@ public class MatchmakingTests : GameTest
         GameController game = GameScene.Load();
         var bar = (PlayerBar)GameScene.Get(game, "playerBar");
         PlayUntil(game, () => GameBoardManager.gameBoard.completedRounds.Count == 1 && bar.state == PlayerBarState.Betting);
-        // Dropped on the player's turn (the table waits); the rejoin loads the game again.
+        // The table waits on the player's turn: no moves come, yet the rejoin's time is saved each second.
+        var logs = new List<string>();
+        Application.LogCallback onLog = (message, stack, type) => logs.Add(message);
+        Application.logMessageReceived += onLog;
+        GameScene.RunUntil(() => false, 3);
+        Assert.True(logs.FindAll(m => m == "ClientController.SaveReconnectInfo()").Count >= 2);
+        // Dropped there; the first rejoin finds no server, the one the player asks for again loads the game once.
         ClientController.LoseConnection();
+        GameScene.Frame();
+        NetworkServer.Shutdown();
+        GameScene.RunUntil(() => Object.FindObjectOfType<GameAlert>() != null);
+        Object.FindObjectOfType<GameServer>().Listen(ClientController.reconnectInfo.port);
+        logs.Clear();
+        Object.FindObjectOfType<GameAlert>().OnButtonClicked(0);   // Yes
         GameScene.RunUntil(() => game == null);
         game = GameScene.Load();
+        GameScene.RunUntil(() => false, 1);
+        Application.logMessageReceived -= onLog;
+        Assert.Single(logs, m => m.StartsWith("SceneManager: loading scene GameScene"));
         GameBoard client = GameBoardManager.gameBoard;
         PlayUntil(game, () => client.state == GameBoardState.Finished);
 
