@@ -23,7 +23,8 @@ public class MatchmakingController : MonoBehaviour
 	private void OnEnable()
 	{
 		// Subscribed only while enabled and removed in OnDisable, so a disabled panel gets no
-		// error callbacks.
+		// error callbacks. Each enable is a new search, not yet cancelled.
+		cancelled = false;
 		ClientController.OnError += OnError;
 		LocationField.text = LocalizationManager.GetLocalizedString(LocationManager.currentLocation.nameLocKey);
 		startMatchmakingTime = Time.unscaledTime;
@@ -159,8 +160,8 @@ public class MatchmakingController : MonoBehaviour
 
 	public void CancelMatchmaking(bool failed, string cause)
 	{
-		// Only the first cancel counts; later calls, including ones from error dialogs, return
-		// here.
+		// Only the first cancel of a search counts; later calls, including ones from error dialogs,
+		// return here.
 		if (cancelled)
 			return;
 

@@ -20,6 +20,11 @@ public class MatchmakingTests : GameTest
         Program.Boot();
         if (!gameServer) NetworkServer.Shutdown();
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
+        ClickBuyin(buyinId);
+    }
+
+    static void ClickBuyin(string buyinId)
+    {
         Assert.True(LeagueManager.CanAffordBuyin(buyinId));
         BuyinPanel tile = Object.Instantiate(Resources.Load<GameObject>("BuyinPanel")).GetComponent<BuyinPanel>();
         tile.buyin = LeagueManager.GetBuyin(buyinId);
@@ -64,15 +69,24 @@ public class MatchmakingTests : GameTest
         PlayBuyin("buyin-1-1", gameServer: false);
         RunUntil(() => SceneManager.GetActiveScene().name == "Matchmaking");
         Assert.Equal(1500, PlayFabManager.GetCurrencyBalance("SC"));
-        MatchmakingScreen();
+        MatchmakingController screen = MatchmakingScreen();
+        Object.DontDestroyOnLoad(screen.gameObject);   // a panel kept for the next search
 
         GameAlert alert = NextAlert();
         alert.OnButtonClicked(1);   // Retry: matchmakes and connects again
-        NextAlert(alert).OnButtonClicked(0);   // Cancel
+        alert = NextAlert(alert);
+        alert.OnButtonClicked(0);   // Cancel
+        screen.gameObject.SetActive(false);
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
 
         Assert.Equal(AppController.ApplicationState.MainMenu, AppController.State);
         Assert.Equal(2000, PlayFabManager.GetCurrencyBalance("SC"));
+
+        // The same panel shows the next search, whose failure is offered a retry again.
+        ClickBuyin("buyin-1-1");
+        RunUntil(() => SceneManager.GetActiveScene().name == "Matchmaking");
+        screen.gameObject.SetActive(true);
+        Assert.NotNull(NextAlert(alert));
     }
 
     [Fact]
