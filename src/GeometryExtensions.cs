@@ -40,8 +40,7 @@ public static class GeometryExtensions
     }
 
     /// <summary>
-    /// Axis-aligned box around rt's four world corners in transform's space. InverseTransformVector
-    /// applies rotation and scale but not position.
+    /// Axis-aligned box around rt's four world corners in transform's space.
     /// </summary>
     public static Rect RectInLocalRectangle(this RectTransform rt, RectTransform transform)
     {
@@ -52,7 +51,7 @@ public static class GeometryExtensions
 
         for (int i = 0; i < points.Length; i++)
         {
-            points[i] = transform.InverseTransformVector(points[i]);
+            points[i] = transform.InverseTransformPoint(points[i]);
 
             if (i == 0)
             {

@@ -16,9 +16,9 @@ public static class UIExtensions
         }
 
         float scrollWidth = content.rect.width;
-        // Child midpoint plus half the content width. E.g. xMin -50, xMax 50 and width 1000 give
-        // 500.
-        float childCenter = (child.rect.xMax + child.rect.xMin + scrollWidth) / 2f;
+        // Child midpoint in the content plus half the content width. E.g. a child at x 0 with xMin
+        // -50, xMax 50 and width 1000 gives 500.
+        float childCenter = child.localPosition.x + (child.rect.xMax + child.rect.xMin + scrollWidth) / 2f;
         scrollRect.CenterOnHorizontalPosition(childCenter);
     }
 

@@ -46,7 +46,7 @@ public class ViewportSnap : MonoBehaviour, IEndDragHandler, IBeginDragHandler
             // there are 6 snaps.
             int numberOfShownItems = Mathf.FloorToInt(scrollRect.viewport.rect.width / snapSize);
 
-            return (numberOfItems - numberOfShownItems);
+            return Mathf.Max(numberOfItems - numberOfShownItems, 0);
         }
     }
 
