@@ -198,7 +198,6 @@ public class ConnectionConfigEnvelope
 	{
 		get
 		{
-			// SSLPrivateKeyFilePath is not copied into the result.
 			return new ConnectionConfig()
 			{
 				MaxCombinedReliableMessageCount = MaxCombinedReliableMessageCount,
@@ -211,6 +210,7 @@ public class ConnectionConfigEnvelope
 				WebSocketReceiveBufferMaxSize = WebSocketReceiveBufferMaxSize,
 				UdpSocketReceiveBufferMaxSize = UdpSocketReceiveBufferMaxSize,
 				SSLCertFilePath = SSLCertFilePath,
+				SSLPrivateKeyFilePath = SSLPrivateKeyFilePath,
 				SSLCAFilePath = SSLCAFilePath,
 				SendDelay = SendDelay,
 				AckDelay = AckDelay,

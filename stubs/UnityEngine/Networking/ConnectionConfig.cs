@@ -15,7 +15,7 @@ namespace UnityEngine.Networking
         public ConnectionAcksType AcksType = ConnectionAcksType.Acks32;
         public bool UsePlatformSpecificProtocols;
         public float BandwidthPeakFactor;
-        public string SSLCertFilePath, SSLCAFilePath;
+        public string SSLCertFilePath, SSLPrivateKeyFilePath, SSLCAFilePath;
         public List<QosType> Channels = new List<QosType>();
 
         public int ChannelCount { get { return Channels.Count; } }
