@@ -18,8 +18,8 @@ public class PrizeWheelController : MonoBehaviour
         if (Input.GetMouseButtonUp(0))
         {
             Vector3 mousePosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-            // Casts down from the click; the first collider at or below the point is the hit.
-            RaycastHit2D hit = Physics2D.Raycast(mousePosition, -Vector2.up);
+            // A ray of no length: only a collider under the click's point is the hit.
+            RaycastHit2D hit = Physics2D.Raycast(mousePosition, Vector2.zero);
             if (hit && hit.collider.tag == "StartButton")
             {
                 Debug.Log("Start");
