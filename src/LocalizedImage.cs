@@ -52,8 +52,9 @@ public class LocalizedImage : MonoBehaviour
 
     private void OnValidate()
     {
-        // Runs in the editor; a null key on a freshly added component would throw here.
-        key = key.ToUpper();
-        Localize();
+        // Runs in the editor, also on a freshly added component before OnEnable found its image.
+        key = (key ?? string.Empty).ToUpper();
+        if (Image != null)
+            Localize();
     }
 }
