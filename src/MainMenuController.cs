@@ -85,13 +85,13 @@ public class MainMenuController : MonoBehaviour
         // Check if we're first-time-low:
         AnalyticsManager.CheckFirstLowCurrency();
 
-		// Overwrites the FTUE value of dialogShown, so the review prompt is still checked after
-		// the FTUE scene.
+		// After the FTUE scene dialogShown is already set, so no prompt shows over it.
 		yield return new WaitForSeconds(popUpDelay);
 
 
 		// Handle Review Prompt
-		dialogShown = ReviewManager.ShowReview();
+		if (!dialogShown)
+			dialogShown = ReviewManager.ShowReview();
 
 
             // If we didn't show a Review, check if we have a Survey:
@@ -223,10 +223,10 @@ public class MainMenuController : MonoBehaviour
 
 	IEnumerator ShowRewards(Rewards rewards, WaitForEffectCompletion wait = null)
 	{
-		// With both currencies the two effects run together; rewardApplied is not set on this
-		// path.
+		// With both currencies the two effects run together.
 		if (rewards.SC > 0 && rewards.XP > 0)
 		{
+			rewardApplied = true;
 			var wait1 = MainMenuVfxManager.ShowCashReward((int)rewards.SC);
 			var wait2 = MainMenuVfxManager.ShowXPReward((int)rewards.XP);
 			while (wait1.keepWaiting || wait2.keepWaiting)
