@@ -49,7 +49,7 @@ public class MainMenuVfxManager : VfxManager
 	}
 
 	/// <summary>
-	/// Uses the cash reward prefab, starting at the coin drip spot and flying to the soft currency
+	/// Uses the coin drip prefab, starting at the coin drip spot and flying to the soft currency
 	/// spot. Without a manager the handler still runs at once, so reward logic chained to it is not
 	/// lost.
 	/// </summary>
@@ -59,7 +59,7 @@ public class MainMenuVfxManager : VfxManager
 		{
 			Vector3 registeredPosition = PositionManager.GetRegisteredPosition("Coin Drip");
 			Vector3 registeredPosition2 = PositionManager.GetRegisteredPosition("Soft Currency");
-			return sharedManager.ShowEffect(sharedManager.cashRewardEffectPrefab, amount, registeredPosition, registeredPosition2, handler);
+			return sharedManager.ShowEffect(sharedManager.coinDripRewardEffectPrefab, amount, registeredPosition, registeredPosition2, handler);
 		}
 		if (handler != null)
 		{
