@@ -154,6 +154,11 @@ public class PlayerNameController : MonoBehaviour
 
 	private void HandleSubmitError(PlayFab.PlayFabError error)
 	{
+		// The answer can arrive after this object was destroyed.
+		if (this == null)
+		{
+			return;
+		}
 		switch (error.Error)
 		{
 			// Taken and profane names are cached so typing them again shows the error without
