@@ -49,7 +49,8 @@ public class RingObtainedDialog : PresentableGameObject {
                 break;
             }
         }
-        ButtonField.text = LocalizationManager.GetLocalizedString("STRING_MASTERY_NEXT_LOCATION", NextBuyin.location);
+        ButtonField.text = LocalizationManager.GetLocalizedString("STRING_MASTERY_NEXT_LOCATION",
+            LocalizationManager.GetLocalizedString(LocationManager.GetLocation(NextBuyin.location).nameLocKey));
     }
 
     public void PlayNextLocation() {
