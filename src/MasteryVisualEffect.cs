@@ -111,6 +111,7 @@ public class MasteryVisualEffect : VisualEffect
 			slider.value = newValue;
 			yield return null;
 		}
+		UpdateLabel(endingValue);
 
 		// The integer sent is 0 for no ring, 1 for the first ring and 2 for a later ring.
 		var ringAnim = 0;
