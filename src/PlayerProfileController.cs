@@ -17,11 +17,8 @@ public class PlayerProfileController : MonoBehaviour
 
     [SerializeField]
     Color activeColor = Color.yellow;
-    /// <summary>
-    /// Color takes values from 0 to 1, so these components clamp to white rather than grey.
-    /// </summary>
     [SerializeField]
-    Color inActiveColor = new Color(132, 132, 131, 255);
+    Color inActiveColor = new Color(132 / 255f, 132 / 255f, 131 / 255f, 1f);
 
     [SerializeField]
     GameRankController playerRank;
