@@ -20,6 +20,11 @@ public class MatchmakingTests : GameTest
         Program.Boot();
         if (!gameServer) NetworkServer.Shutdown();
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
+        ClickBuyin(buyinId);
+    }
+
+    static void ClickBuyin(string buyinId)
+    {
         Assert.True(LeagueManager.CanAffordBuyin(buyinId));
         BuyinPanel tile = Object.Instantiate(Resources.Load<GameObject>("BuyinPanel")).GetComponent<BuyinPanel>();
         tile.buyin = LeagueManager.GetBuyin(buyinId);
@@ -64,15 +69,24 @@ public class MatchmakingTests : GameTest
         PlayBuyin("buyin-1-1", gameServer: false);
         RunUntil(() => SceneManager.GetActiveScene().name == "Matchmaking");
         Assert.Equal(1500, PlayFabManager.GetCurrencyBalance("SC"));
-        MatchmakingScreen();
+        MatchmakingController screen = MatchmakingScreen();
+        Object.DontDestroyOnLoad(screen.gameObject);   // a panel kept for the next search
 
         GameAlert alert = NextAlert();
         alert.OnButtonClicked(1);   // Retry: matchmakes and connects again
-        NextAlert(alert).OnButtonClicked(0);   // Cancel
+        alert = NextAlert(alert);
+        alert.OnButtonClicked(0);   // Cancel
+        screen.gameObject.SetActive(false);
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
 
         Assert.Equal(AppController.ApplicationState.MainMenu, AppController.State);
         Assert.Equal(2000, PlayFabManager.GetCurrencyBalance("SC"));
+
+        // The same panel shows the next search, whose failure is offered a retry again.
+        ClickBuyin("buyin-1-1");
+        RunUntil(() => SceneManager.GetActiveScene().name == "Matchmaking");
+        screen.gameObject.SetActive(true);
+        Assert.NotNull(NextAlert(alert));
     }
 
     [Fact]
@@ -148,10 +162,25 @@ public class MatchmakingTests : GameTest
         GameController game = GameScene.Load();
         var bar = (PlayerBar)GameScene.Get(game, "playerBar");
         PlayUntil(game, () => GameBoardManager.gameBoard.completedRounds.Count == 1 && bar.state == PlayerBarState.Betting);
-        // Dropped on the player's turn (the table waits); the rejoin loads the game again.
+        // The table waits on the player's turn: no moves come, yet the rejoin's time is saved each second.
+        var logs = new List<string>();
+        Application.LogCallback onLog = (message, stack, type) => logs.Add(message);
+        Application.logMessageReceived += onLog;
+        GameScene.RunUntil(() => false, 3);
+        Assert.True(logs.FindAll(m => m == "ClientController.SaveReconnectInfo()").Count >= 2);
+        // Dropped there; the first rejoin finds no server, the one the player asks for again loads the game once.
         ClientController.LoseConnection();
+        GameScene.Frame();
+        NetworkServer.Shutdown();
+        GameScene.RunUntil(() => Object.FindObjectOfType<GameAlert>() != null);
+        Object.FindObjectOfType<GameServer>().Listen(ClientController.reconnectInfo.port);
+        logs.Clear();
+        Object.FindObjectOfType<GameAlert>().OnButtonClicked(0);   // Yes
         GameScene.RunUntil(() => game == null);
         game = GameScene.Load();
+        GameScene.RunUntil(() => false, 1);
+        Application.logMessageReceived -= onLog;
+        Assert.Single(logs, m => m.StartsWith("SceneManager: loading scene GameScene"));
         GameBoard client = GameBoardManager.gameBoard;
         PlayUntil(game, () => client.state == GameBoardState.Finished);
 
