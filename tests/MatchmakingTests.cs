@@ -119,6 +119,13 @@ public class MatchmakingTests : GameTest
         PlayFabManager.CancelBuyins((items, error) => refunded = items);
         RunUntil(() => refunded != null);
         Assert.Empty(refunded);
+
+        // The next search of the session waits for its own reward, not this match's.
+        ClickBuyin("buyin-1-1");
+        RunUntil(() => SceneManager.GetActiveScene().name == "Matchmaking");
+        received = null;
+        ClientController.GetLastReward(r => received = r);
+        Assert.Null(received);
     }
 
     [Fact]
