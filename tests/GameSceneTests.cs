@@ -60,6 +60,7 @@ public class GameSceneTests : GameTest
     {
         GameOverDialog dialog = Object.FindObjectOfType<GameOverDialog>();
         Assert.NotNull(dialog);
+        EngineLoop.Frame(1f / 30);   // a person taps the dialog once it shows
         dialog.ExitGame();
         GameScene.RunUntil(() => AppController.State == AppController.ApplicationState.MainMenu && SceneManager.GetActiveScene().name == "MainMenu");
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
