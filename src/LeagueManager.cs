@@ -64,10 +64,10 @@ public class LeagueManager : MonoBehaviour
             return false;
         }
 
-        double scBalalance = PlayFabManager.GetCurrencyBalance("SC");
+        double scBalance = PlayFabManager.GetCurrencyBalance("SC");
         // Affordable when cost is at most the balance, so an exact match counts; the buy-in must
         // carry an "SC" cost entry.
-        return (!(buyin.cost["SC"] > scBalalance));
+        return (!(buyin.cost["SC"] > scBalance));
     }
 
     public static BuyinDefinition[] GetBuyinDefinitions(params string[] buyinIds)
