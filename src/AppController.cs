@@ -1195,10 +1195,10 @@ public class AppController : MonoBehaviour {
     }
 
     void _RunAfterDelay(float delay, System.Action action) {
-        StartCoroutine(RunAfterDelayCoroutinue(delay, action));
+        StartCoroutine(RunAfterDelayCoroutine(delay, action));
     }
 
-    IEnumerator RunAfterDelayCoroutinue(float delay, System.Action action) {
+    IEnumerator RunAfterDelayCoroutine(float delay, System.Action action) {
         yield return new WaitForSeconds(delay);
         action.Invoke();
     }
