@@ -398,8 +398,8 @@ public class StoreManagerDefault : StoreManager, IStoreListener
         m_StoreExtensionProvider = extensions;
 
         foreach (var product in controller.products.all) {
-            var spproduct = new StoreProduct(GetCatalogItemWithItemId(product.definition.id), product);
-            storeProducts.Add (spproduct);
+            var storeProduct = new StoreProduct(GetCatalogItemWithItemId(product.definition.id), product);
+            storeProducts.Add (storeProduct);
         }
 
         SignalProductDataUpdated (null);
