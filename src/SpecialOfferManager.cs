@@ -106,12 +106,12 @@ public class SpecialOfferManager : MonoBehaviour
                 }
 
                 var offerCustomData = PlayFabManager.GetOfferCustomData(offer);
-                var offerHuntName = LocalizationManager.GetLocalizedString(offerCustomData.bodyTextKey);
+                var offerName = LocalizationManager.GetLocalizedString(offerCustomData.bodyTextKey);
                 // This is the delay until one hour before expiry. With 3 hours left it is 7200
                 // seconds.
                 int expiresInSeconds = Mathf.RoundToInt((float)(timeUntilExpire - TimeSpan.FromHours(1)).TotalSeconds);
                 string title = LocalizationManager.GetLocalizedString("STRING_OFFER_1HOUR_NOTIFICATION_HEADER");
-                string body = LocalizationManager.GetLocalizedString("STRING_OFFER_1HOUR_NOTIFICATION_BODY", offerHuntName);
+                string body = LocalizationManager.GetLocalizedString("STRING_OFFER_1HOUR_NOTIFICATION_BODY", offerName);
 
                 // provide a 10 minute notification
                 if (timeUntilExpire.TotalMinutes < 90) {
@@ -119,7 +119,7 @@ public class SpecialOfferManager : MonoBehaviour
                     // minutes left it fires after 2100 seconds.
                     expiresInSeconds = Mathf.RoundToInt((float)(timeUntilExpire - TimeSpan.FromMinutes(10)).TotalSeconds);
                     title = LocalizationManager.GetLocalizedString("STRING_OFFER_10MIN_NOTIFICATION_HEADER");
-                    body = LocalizationManager.GetLocalizedString("STRING_OFFER_10MIN_NOTIFICATION_BODY", offerHuntName);
+                    body = LocalizationManager.GetLocalizedString("STRING_OFFER_10MIN_NOTIFICATION_BODY", offerName);
                 }
 
                 Debug.LogFormat ("title:{0} body:{1}", title, body);
@@ -218,11 +218,11 @@ public class SpecialOfferManager : MonoBehaviour
         var shouldReloadInventory = false;
         var offersToRemove = new List<ItemInstance> ();
         List<ItemInstance> allActiveOffers = PlayFabManager.Offers.FindAll(delegate(ItemInstance item) {
-            var o = PlayFabManager.GetOfferCustomData(item);
-            if (o == null) {
+            var customData = PlayFabManager.GetOfferCustomData(item);
+            if (customData == null) {
                 offersToRemove.Add (item);
                 return false;
-            } else if (String.IsNullOrEmpty (o.purchaseItem)) {
+            } else if (String.IsNullOrEmpty (customData.purchaseItem)) {
                 shouldReloadInventory = true;
                 return false;
             }
