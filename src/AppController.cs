@@ -87,19 +87,19 @@ public class AppController : MonoBehaviour {
         StoreManager.Load();
 
         NotificationManager.AddObserver("playfabLogin", (n) => { 
-            var theDataDictionary = new Dictionary<string, string>();
+            var tags = new Dictionary<string, string>();
 
             // Tags the user in OneSignal after each PlayFab login; the Facebook first name is
             // added only while signed in.
-            theDataDictionary.Add("user_type", StatisticsManager.TotalDollarsSpent == 0 ? "Nonpayer" : "Payer");
-            theDataDictionary.Add("tutorial_status", LocalUserSettings.HasRunFTUE ? "Complete" : "Incomplete");
-            theDataDictionary.Add("user_id", PlayFabManager.PlayFabId);
+            tags.Add("user_type", StatisticsManager.TotalDollarsSpent == 0 ? "Nonpayer" : "Payer");
+            tags.Add("tutorial_status", LocalUserSettings.HasRunFTUE ? "Complete" : "Incomplete");
+            tags.Add("user_id", PlayFabManager.PlayFabId);
 
             if (FacebookManager.IsSignedIn) {
-                theDataDictionary["user_name"] = FacebookManager.CurrentUser.first_name;
+                tags["user_name"] = FacebookManager.CurrentUser.first_name;
             }            
 
-            OneSignal.SendTags(theDataDictionary);
+            OneSignal.SendTags(tags);
         });
     }
 
@@ -299,9 +299,9 @@ public class AppController : MonoBehaviour {
                             Debug.LogErrorFormat("ReloadInventory: {0}", errorMessage);
                         }
 
-                        PlayFabManager.RefreshTitleData((errorMessage2) => {
-                            if (errorMessage2 != null) {
-                                Debug.LogErrorFormat("RefreshTitleData: {0}", errorMessage2);
+                        PlayFabManager.RefreshTitleData((titleDataError) => {
+                            if (titleDataError != null) {
+                                Debug.LogErrorFormat("RefreshTitleData: {0}", titleDataError);
                             }
                         });
                     });
@@ -335,9 +335,9 @@ public class AppController : MonoBehaviour {
                     Debug.LogErrorFormat("ReloadInventory: {0}", errorMessage);
                 }
 
-                PlayFabManager.RefreshTitleData((errorMessage2) => {
-                    if (errorMessage2 != null) {
-                        Debug.LogErrorFormat("RefreshTitleData: {0}", errorMessage2);
+                PlayFabManager.RefreshTitleData((titleDataError) => {
+                    if (titleDataError != null) {
+                        Debug.LogErrorFormat("RefreshTitleData: {0}", titleDataError);
                     }
 
                     ShowMainMenu();
@@ -794,12 +794,12 @@ public class AppController : MonoBehaviour {
             PlayFabManager.GetTitleNews((items) => {
                 if (items != null) {
                     for (var i = 0; i < items.Count; i++) {
-                        var b = items[i].ParseBody();
+                        var newsBody = items[i].ParseBody();
 
                         // Only the first news item whose location is "launch" is used; if none
                         // match, body stays null and the loop ends after one pass.
-                        if (b.location == "launch") {
-                            body = b;
+                        if (newsBody.location == "launch") {
+                            body = newsBody;
                             break;
                         }
                     }
@@ -1124,9 +1124,9 @@ public class AppController : MonoBehaviour {
                 if (forfeit) {
                     leagueId = LeagueManager.currentMode.id;
 
-                    var g = GameBoardManager.gameBoard;
-                    if (g != null) {
-                        AnalyticsManager.Log_Gameplay_PlayerForfeited(g.myPlayer.rank, g.CurrentRound);
+                    var gameBoard = GameBoardManager.gameBoard;
+                    if (gameBoard != null) {
+                        AnalyticsManager.Log_Gameplay_PlayerForfeited(gameBoard.myPlayer.rank, gameBoard.CurrentRound);
                     } else {
                         AnalyticsManager.Log_Gameplay_PlayerForfeited(-1, -1);
                     }
