@@ -709,23 +709,19 @@ public class AppController : MonoBehaviour {
     }
 
     ulong BundleVersionToInt(string bundleVersion) {
-        ulong v = 0;
-
         // A part that is not a number makes Convert.ToUInt64 throw, and an empty string gives one
         // empty part, which also throws.
-        string[] s = bundleVersion.Split ('.');
-        ulong major = (s.Length > 0) ? Convert.ToUInt64 (s [0]) : 0;
-        ulong minor = (s.Length > 1) ? Convert.ToUInt64 (s [1]) : 0;
-        ulong revision = (s.Length > 2) ? Convert.ToUInt64 (s [2]) : 0;
-        ulong extra = (s.Length > 3) ? Convert.ToUInt64 (s [3]) : 0;
+        string[] parts = bundleVersion.Split ('.');
+        ulong major = (parts.Length > 0) ? Convert.ToUInt64 (parts [0]) : 0;
+        ulong minor = (parts.Length > 1) ? Convert.ToUInt64 (parts [1]) : 0;
+        ulong revision = (parts.Length > 2) ? Convert.ToUInt64 (parts [2]) : 0;
+        ulong extra = (parts.Length > 3) ? Convert.ToUInt64 (parts [3]) : 0;
 
         // Packs the dotted version into 16 bits of major, 8 of minor, 8 of revision and 32 of
         // extra, so plain integer comparison orders versions. For example "1.2.3" becomes
         // (1<<48)+(2<<40)+(3<<32) = 281487861612544. A minor or revision above 255 carries into
         // the field above it, and a missing part counts as 0.
-        v = (major << 48) + (minor << 40) + (revision << 32) + (extra);
-
-        return v;
+        return (major << 48) + (minor << 40) + (revision << 32) + (extra);
     }
 
     IEnumerator CheckAppVersion() {
