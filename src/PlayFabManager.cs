@@ -880,7 +880,7 @@ public class PlayFabManager : MonoBehaviour
   /// A null catalog id leaves CatalogVersion unset on the request.
   /// </summary>
   public static void PurchaseItem(string id, string storeId, VirtualCurrencyPrice price, Action<ItemInstance[],PlayFabError> handler) {
-    PurchaseItem(id, (string)null, storeId, price, handler);
+    PurchaseItem(id, null, storeId, price, handler);
   }
   
   /// <summary>
@@ -1350,11 +1350,10 @@ public class PlayFabManager : MonoBehaviour
         (loginResult.InfoResultPayload.AccountInfo.FacebookInfo.FacebookId != null);
       PlayFabId = loginResult.PlayFabId;
       Log("PlayFabID: " + PlayFabId);
-      State state = State.LoggedIn;
       // The state is set directly rather than through UpdateCurrentState. IsLoggedIn must already
       // be true before LoadStartupData runs, because ExecuteCloudScript answers with a
       // not-logged-in result while the state is anything other than LoggedIn.
-      currentState = state;
+      currentState = State.LoggedIn;
       accountInfo = loginResult.InfoResultPayload.AccountInfo;
       isNewAccount = loginResult.NewlyCreated;
       SessionTicket = loginResult.SessionTicket;
