@@ -1815,11 +1815,11 @@ public class PlayFabManager : MonoBehaviour
       },
       (error) => {
         PlayFabClientAPI.LoginWithCustomID(request,
-          (result2) => {
-            handler(result2, null);
+          (retryResult) => {
+            handler(retryResult, null);
           },
-          (error2) => {
-            handler(null, error2);
+          (retryError) => {
+            handler(null, retryError);
           }
         );
       }
