@@ -163,8 +163,7 @@ public class ProgressionManager : MonoBehaviour
 
     public static void LevelUp(System.Action<Rewards, string> handler)
     {
-        Progression.UnlockTable tempUnlockTable = sharedManager.unlockTable;
-        tempUnlockTable.LevelUp(Level, XP, (Rewards rewards, string error) =>
+        sharedManager.unlockTable.LevelUp(Level, XP, (Rewards rewards, string error) =>
         {
             if (error == null)
             {
@@ -184,9 +183,7 @@ public class ProgressionManager : MonoBehaviour
     {
         get
         {
-            Rewards rewards = null;
-            rewards = sharedManager.unlockTable.RewardsToLevelUp(Level);
-            return rewards;
+            return sharedManager.unlockTable.RewardsToLevelUp(Level);
         }
     }
 
