@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using PlayFab.ClientModels;
 using PlayFab;
-using PlayFab.SharedModels;
 using Newtonsoft.Json;
 
 namespace Progression
@@ -19,12 +18,11 @@ namespace Progression
         Dictionary<string, StoreItem> leagueLookupTable = new Dictionary<string, StoreItem>();
         Dictionary<string, StoreItem> buyinLookupTable = new Dictionary<string, StoreItem>();
 
-        public UnlockTable(GetStoreItemsResult store, PlayFabResultCommon catalog)
+        public UnlockTable(GetStoreItemsResult store, GetCatalogItemsResult catalog)
         {
             this.store = store;
 
-            var catalogItemsResult = catalog as GetCatalogItemsResult;
-            var unlocks = catalogItemsResult.Catalog;
+            var unlocks = catalog.Catalog;
             for (int i = 0; i < unlocks.Count; i++)
             {
                 catalogItemLookupTable[unlocks[i].ItemId] = unlocks[i];
