@@ -57,7 +57,7 @@ public class CurrencyDripManager : MonoBehaviour
     /// </summary>
     void GetCurrencyDripItem(Action<CurrencyDripCatalogItem> handler)
     {
-        PlayFabManager.GetCatalog("CurrencyDrip", new Action<CatalogItem[]>((catalogItems) =>
+        PlayFabManager.GetCatalog("CurrencyDrip", (catalogItems) =>
         {
             CurrencyDripCatalogItem foundItem = null;
             catalogItems.each((catalogItem) =>
@@ -83,7 +83,7 @@ public class CurrencyDripManager : MonoBehaviour
                 }
             });
             handler(foundItem);
-        }));
+        });
     }
 
     void Awake()
