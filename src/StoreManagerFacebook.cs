@@ -190,8 +190,7 @@ public class StoreManagerFacebook : StoreManager {
             }
             else if(result.Error != null)
             {
-                var error = FacebookError.FromResult(result);
-                context.facebookError = error;
+                context.facebookError = FacebookError.FromResult(result);
             }
             else
             {
