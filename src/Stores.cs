@@ -49,7 +49,7 @@ public class StoreProduct
         title = item.DisplayName;
         // The catalog keeps prices in cents under "RM", so 499 becomes 4.99. A missing "RM" key
         // throws.
-        price = (float)item.VirtualCurrencyPrices["RM"] / 100f;
+        price = item.VirtualCurrencyPrices["RM"] / 100f;
         priceString = price.ToString("f2");
         // This constructor always reports USD, whatever the catalog holds.
         currencyCode = "USD";
