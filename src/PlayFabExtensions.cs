@@ -7,8 +7,7 @@ public static class PlayFabExtensions {
 	public static TitleNewsBody ParseBody(this PlayFab.ClientModels.TitleNewsItem item) {
 		// A null Body makes JsonConvert throw, and a literal "null" body returns null rather than
 		// an empty object.
-		TitleNewsBody body = Newtonsoft.Json.JsonConvert.DeserializeObject<TitleNewsBody> (item.Body);
-		return body;
+		return Newtonsoft.Json.JsonConvert.DeserializeObject<TitleNewsBody> (item.Body);
 	}
 
 	//For now, until we support more than two virtual currencies, this method is just a central place to handle any changes that occur until we're supporting two currencies
@@ -52,8 +51,7 @@ public static class PlayFabExtensions {
 		uint centPrice = item.VirtualCurrencyPrices ["RM"];
 		// Prices are stored in cents, so 499 becomes 4.99. The float division can carry rounding
 		// error.
-		float dollars = ((float)centPrice) / 100;
-		return dollars;
+		return ((float)centPrice) / 100;
 	}
 
 	//gets the real money price (in dollars since our StoreItems are encoded in cents) as a currency string
