@@ -25,11 +25,11 @@ public static class PlayFabExtensions {
 	/// Only HC, SC and XP are read; any other currency in the result is dropped.
 	/// </summary>
 	public static Rewards GetRewards (this PlayFab.ClientModels.UnlockContainerItemResult result) {
-		Rewards r = new Rewards ();
-		r.HC = result.GetVirtualCurrency ("HC");
-		r.SC = result.GetVirtualCurrency ("SC");
-		r.XP = result.GetVirtualCurrency ("XP");
-		return r;
+		Rewards rewards = new Rewards ();
+		rewards.HC = result.GetVirtualCurrency ("HC");
+		rewards.SC = result.GetVirtualCurrency ("SC");
+		rewards.XP = result.GetVirtualCurrency ("XP");
+		return rewards;
 	}
 
 	//Inverse of "IsPurchaseReal"
