@@ -73,8 +73,7 @@ public class MasteryManager : MonoBehaviour
 
         string statisticName = string.Format(MasteryLevelIDTemplate, location);
         // Level is capped at 99.
-        int level = Mathf.Min(PlayFabManager.GetStatistic(statisticName), 99);
-        return level;
+        return Mathf.Min(PlayFabManager.GetStatistic(statisticName), 99);
     }
 
     public static int GetNextMasteryLevelPoints()
@@ -179,8 +178,7 @@ public class MasteryManager : MonoBehaviour
                 if (catalogItem.CustomData != null && !string.IsNullOrEmpty(catalogItem.CustomData))
                 {
 
-                    string unlockJSON = catalogItem.CustomData;
-                    unlockTable[location] = JsonUtility.FromJson<Mastery.Map>(unlockJSON).unlockCosts;
+                    unlockTable[location] = JsonUtility.FromJson<Mastery.Map>(catalogItem.CustomData).unlockCosts;
                 }
 
                 // Counted only inside callbacks; a callback that never runs leaves initialized
