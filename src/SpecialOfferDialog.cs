@@ -83,17 +83,17 @@ public class SpecialOfferDialog : PresentableGameObject {
 
         // The product may be unknown to the store; badge, amount and price are then left as
         // authored.
-        StoreProduct sotreProduct = StoreManager.GetStoreProduct(customData.purchaseItem);
+        StoreProduct storeProduct = StoreManager.GetStoreProduct(customData.purchaseItem);
 
-        if (offerBadgeText != null && sotreProduct != null) {
-            string badgeTextAmount = PurchaseManager.GetItemPromoText(sotreProduct.catalogItem);
+        if (offerBadgeText != null && storeProduct != null) {
+            string badgeTextAmount = PurchaseManager.GetItemPromoText(storeProduct.catalogItem);
 
             offerBadgeText.text = LocalizationManager.GetLocalizedString("STRING_OFFER_BONUS_TEXT", badgeTextAmount);
         }
 
         UInt32 currency = 0;
         // The amount is set only when the item is a bundle that contains soft currency under "SC".
-        if (offerAmountText != null && sotreProduct != null && sotreProduct.catalogItem.Bundle != null && sotreProduct.catalogItem.Bundle.BundledVirtualCurrencies.TryGetValue("SC", out currency)) {
+        if (offerAmountText != null && storeProduct != null && storeProduct.catalogItem.Bundle != null && storeProduct.catalogItem.Bundle.BundledVirtualCurrencies.TryGetValue("SC", out currency)) {
             offerAmountText.text = LocalizationManager.GetLocalizedString("STRING_CURRENCY_ICON", currency.ToStringC());
         }
 
@@ -104,8 +104,8 @@ public class SpecialOfferDialog : PresentableGameObject {
 
         // The localized price replaces the generic header only when no custom button key was
         // given.
-        if (offerButtonText != null && sotreProduct != null && string.IsNullOrEmpty(customData.buyButtonKey)) {
-            offerButtonText.text = sotreProduct.priceString;
+        if (offerButtonText != null && storeProduct != null && string.IsNullOrEmpty(customData.buyButtonKey)) {
+            offerButtonText.text = storeProduct.priceString;
         }
 
     }
