@@ -29,7 +29,7 @@ public class MainMenuVfxManager : VfxManager
 	/// Returns a completed wait when no menu manager exists, so this is callable from scenes
 	/// without one; the handler is not called in that case.
 	/// </summary>
-	public static WaitForEffectCompletion ShowCashPuchase(int amount, Action handler = null)
+	public static WaitForEffectCompletion ShowCashPurchase(int amount, Action handler = null)
 	{
 		if (sharedManager == null)
 		{
@@ -40,7 +40,7 @@ public class MainMenuVfxManager : VfxManager
 	}
 
 	/// <summary>
-	/// Unlike ShowCashPuchase, this and ShowXPReward assume a live manager.
+	/// Unlike ShowCashPurchase, this and ShowXPReward assume a live manager.
 	/// </summary>
 	public static WaitForEffectCompletion ShowCashReward(int amount, Action handler = null)
 	{

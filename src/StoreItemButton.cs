@@ -172,7 +172,7 @@ public class StoreItemButton : MonoBehaviour
 				else if (result.isSuccess)
 				{
 					// The "SC" amount of the bundle drives the purchase effect.
-					MainMenuVfxManager.ShowCashPuchase((int)result.bundleInfo.BundledVirtualCurrencies["SC"]);
+					MainMenuVfxManager.ShowCashPurchase((int)result.bundleInfo.BundledVirtualCurrencies["SC"]);
 					if (onPurchaseComplete != null)
 					{
 						onPurchaseComplete();
@@ -189,7 +189,7 @@ public class StoreItemButton : MonoBehaviour
 			{
 				overlay.Dismiss();
 				if (!result.isError) {
-					MainMenuVfxManager.ShowCashPuchase((int)result.bundleInfo.BundledVirtualCurrencies["SC"]);
+					MainMenuVfxManager.ShowCashPurchase((int)result.bundleInfo.BundledVirtualCurrencies["SC"]);
 					if (onPurchaseComplete != null) {
 						onPurchaseComplete();
 					}
