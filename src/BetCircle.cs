@@ -10,9 +10,9 @@ public class BetCircle : MonoBehaviour
 	{
 		SpriteRenderer spriteRenderer = GetComponent<SpriteRenderer>();
 		// Without a palette the colour stays as authored and an error is logged.
-		if (spriteRenderer != null && LocationThemeManager.Pallete != null)
+		if (spriteRenderer != null && LocationThemeManager.Palette != null)
 		{
-			spriteRenderer.color = LocationThemeManager.Pallete.BetCircleColor;
+			spriteRenderer.color = LocationThemeManager.Palette.BetCircleColor;
 		}
 		else
 		{

@@ -24,7 +24,7 @@ public class LocationThemeManager : MonoBehaviour
     /// <summary>
     /// This returns null when no manager is alive, so callers must handle a missing palette.
     /// </summary>
-    public static LocationPalette Pallete
+    public static LocationPalette Palette
     {
         get
         {
