@@ -6,7 +6,7 @@ public static class GeometryExtensions
     /// Returns the overlap of the two rects, not their bounding box. E.g. (0,0,10,10) and
     /// (5,5,10,10) give (5,5,5,5).
     /// </summary>
-    public static Rect Union(this Rect r, Rect r2)
+    public static Rect Intersection(this Rect r, Rect r2)
     {
         Rect rect = new Rect();
         rect.xMin = Mathf.Max(r.xMin, r2.xMin);
