@@ -77,11 +77,11 @@ public class HorizontalFlowLayout : FlowLayout
   public override Vector2 SizeThatFits()
   {
     RectTransform flow = (RectTransform)transform;
-    Vector2 position = flow.rect.size;
+    Vector2 size = flow.rect.size;
 
-    position.x = CalculateRequiredWidth();
+    size.x = CalculateRequiredWidth();
 
-    return position;
+    return size;
   }
 
   protected override void UpdateLayout()

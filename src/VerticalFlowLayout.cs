@@ -53,10 +53,10 @@ public class VerticalFlowLayout : FlowLayout
   {
     RectTransform flow = (RectTransform)transform;
 
-    Vector2 position = flow.rect.size;
-    position.y = CalculateRequiredHeight();
+    Vector2 size = flow.rect.size;
+    size.y = CalculateRequiredHeight();
 
-    return position;
+    return size;
   }
 
   protected override void UpdateLayout()
