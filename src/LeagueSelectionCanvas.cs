@@ -47,10 +47,10 @@ public class LeagueSelectionCanvas : MonoBehaviour
 
 	public void MovePrev()
 	{
-		var nextLeague = Mathf.Max(currentLeague - 1, 0);
-		if (currentLeague != nextLeague)
+		var previousLeague = Mathf.Max(currentLeague - 1, 0);
+		if (currentLeague != previousLeague)
 		{
-			currentLeague = nextLeague;
+			currentLeague = previousLeague;
 			CenterCurrentLeague();
 		}
 	}
