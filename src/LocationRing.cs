@@ -10,7 +10,7 @@ public class LocationRing : MonoBehaviour
     /// </summary>
     private void Start()
     {
-        UnityEngine.UI.Image me = GetComponent<UnityEngine.UI.Image>();
-        me.sprite = LocationManager.GetRingSprite();
+        UnityEngine.UI.Image image = GetComponent<UnityEngine.UI.Image>();
+        image.sprite = LocationManager.GetRingSprite();
     }
 }
