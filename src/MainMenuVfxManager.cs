@@ -57,9 +57,9 @@ public class MainMenuVfxManager : VfxManager
 	{
 		if (sharedManager != null)
 		{
-			Vector3 registeredPosition = PositionManager.GetRegisteredPosition("Coin Drip");
-			Vector3 registeredPosition2 = PositionManager.GetRegisteredPosition("Soft Currency");
-			return sharedManager.ShowEffect(sharedManager.coinDripRewardEffectPrefab, amount, registeredPosition, registeredPosition2, handler);
+			Vector3 startPosition = PositionManager.GetRegisteredPosition("Coin Drip");
+			Vector3 targetPosition = PositionManager.GetRegisteredPosition("Soft Currency");
+			return sharedManager.ShowEffect(sharedManager.coinDripRewardEffectPrefab, amount, startPosition, targetPosition, handler);
 		}
 		if (handler != null)
 		{
