@@ -206,10 +206,10 @@ public class SettingsPanel : MonoBehaviour
 	{
 		var promptText = LocalizationManager.GetLocalizedString("STRING_FORFEIT_PROMPT");
 		var cancel = LocalizationManager.GetLocalizedString("STRING_FORFEIT_CANCEL");
-		var forfeitButton = LocalizationManager.GetLocalizedString("STRING_FORFEIT_CONFIRM");
-		GameAlert.Show(promptText, new string[]{ cancel, forfeitButton}, (button) =>
+		var forfeit = LocalizationManager.GetLocalizedString("STRING_FORFEIT_CONFIRM");
+		GameAlert.Show(promptText, new string[]{ cancel, forfeit}, (button) =>
 		{
-			if (button == forfeitButton)
+			if (button == forfeit)
 			{
 				AppController.ExitGame(true);
 			}
