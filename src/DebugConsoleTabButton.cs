@@ -26,7 +26,7 @@ public class DebugConsoleTabButton : MonoBehaviour
         // The panel is created on first select and reused afterwards. The controller parents it.
         if (tab == null)
         {
-            tab = Instantiate(tabPrefab) as DebugConsoleTabPanel;
+            tab = Instantiate(tabPrefab);
         }
 
         tabController.SelectTabPanel(tab);

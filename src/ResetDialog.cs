@@ -11,7 +11,7 @@ public class ResetDialog : PresentableGameObject {
 
     public static void Show(Action<bool> handler = null) {
         GameObject prefab = Resources.Load<GameObject>("Prefabs/Dialogs/ResetDialog");
-        GameObject prefabInstance = Instantiate(prefab) as GameObject;
+        GameObject prefabInstance = Instantiate(prefab);
         ResetDialog dialog = prefabInstance.GetComponent<ResetDialog>();
         dialog.completionHandler = handler;
     }

@@ -52,7 +52,7 @@ public class SpecialOfferDialog : PresentableGameObject {
         // A second transition runs inside the first before the prefab is instantiated.
         AppVfxManager.ShowTransition(() => {
             GameObject prefab = assetBundle.LoadAsset<GameObject>(prefabPath);
-            GameObject prefabInstance = Instantiate(prefab) as GameObject;
+            GameObject prefabInstance = Instantiate(prefab);
             SpecialOfferDialog dialog = prefabInstance.GetComponent<SpecialOfferDialog>();
 
             // These fields are set after Instantiate but before Start runs on a later frame, so
