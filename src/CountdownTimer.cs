@@ -38,7 +38,7 @@ public class CountdownTimer : MonoBehaviour
 
             // Hours use TotalHours so they are not capped at 24, e.g. 27 hours 5 minutes 9 seconds
             // shows "27:05:09".
-            countText = string.Format("{0:D0}:{1:D2}:{2:D2}", (int)count.TotalHours, (int)count.Minutes, (int)count.Seconds);
+            countText = string.Format("{0:D0}:{1:D2}:{2:D2}", (int)count.TotalHours, count.Minutes, count.Seconds);
             lastValue = (int)count.TotalSeconds;
         }
         else
