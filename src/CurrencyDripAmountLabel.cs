@@ -28,9 +28,7 @@ public class CurrencyDripAmountLabel : MonoBehaviour
     {
         // The amount is truncated to an int before formatting into the localized string.
         var amount = (int)CurrencyDripManager.SoftCurrencyAmount;
-        string text = LocalizationManager.GetLocalizedString("STRING_CURRENCYDRIP_COLLECT_BUTTON", amount.ToStringSIC());
-
-        label.text = text;
+        label.text = LocalizationManager.GetLocalizedString("STRING_CURRENCYDRIP_COLLECT_BUTTON", amount.ToStringSIC());
     }
 
     private void OnDestroy()
