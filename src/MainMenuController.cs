@@ -227,9 +227,9 @@ public class MainMenuController : MonoBehaviour
 		if (rewards.SC > 0 && rewards.XP > 0)
 		{
 			rewardApplied = true;
-			var wait1 = MainMenuVfxManager.ShowCashReward((int)rewards.SC);
-			var wait2 = MainMenuVfxManager.ShowXPReward((int)rewards.XP);
-			while (wait1.keepWaiting || wait2.keepWaiting)
+			var cashWait = MainMenuVfxManager.ShowCashReward((int)rewards.SC);
+			var xpWait = MainMenuVfxManager.ShowXPReward((int)rewards.XP);
+			while (cashWait.keepWaiting || xpWait.keepWaiting)
 			{
 				yield return null;
 			}
