@@ -29,7 +29,7 @@ public class MainMenuVfxManager : VfxManager
 	/// Returns a completed wait when no menu manager exists, so this is callable from scenes
 	/// without one; the handler is not called in that case.
 	/// </summary>
-	public static WaitForEffectCompletion ShowCashPuchase(int amount, Action handler = null)
+	public static WaitForEffectCompletion ShowCashPurchase(int amount, Action handler = null)
 	{
 		if (sharedManager == null)
 		{
@@ -40,7 +40,7 @@ public class MainMenuVfxManager : VfxManager
 	}
 
 	/// <summary>
-	/// Unlike ShowCashPuchase, this and ShowXPReward assume a live manager.
+	/// Unlike ShowCashPurchase, this and ShowXPReward assume a live manager.
 	/// </summary>
 	public static WaitForEffectCompletion ShowCashReward(int amount, Action handler = null)
 	{
@@ -57,9 +57,9 @@ public class MainMenuVfxManager : VfxManager
 	{
 		if (sharedManager != null)
 		{
-			Vector3 registeredPosition = PositionManager.GetRegisteredPosition("Coin Drip");
-			Vector3 registeredPosition2 = PositionManager.GetRegisteredPosition("Soft Currency");
-			return sharedManager.ShowEffect(sharedManager.coinDripRewardEffectPrefab, amount, registeredPosition, registeredPosition2, handler);
+			Vector3 startPosition = PositionManager.GetRegisteredPosition("Coin Drip");
+			Vector3 targetPosition = PositionManager.GetRegisteredPosition("Soft Currency");
+			return sharedManager.ShowEffect(sharedManager.coinDripRewardEffectPrefab, amount, startPosition, targetPosition, handler);
 		}
 		if (handler != null)
 		{
