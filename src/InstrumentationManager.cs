@@ -5,7 +5,7 @@ using PlayFab;
 using PlayFab.ClientModels;
 using PlayFab.Events;
 
-public static class HitBuilderExtentions {
+public static class HitBuilderExtensions {
     /// <summary>
     /// The enum value is used directly as the custom metric index, so renumbering CustomMetrics
     /// changes which slot receives each value.
