@@ -236,7 +236,7 @@ public class SystemInfoManager {
             }
         }
 
-        public virtual bool CanOpenApp(string appIdentifer) {
+        public virtual bool CanOpenApp(string appIdentifier) {
             return false;
         }
 
@@ -246,7 +246,7 @@ public class SystemInfoManager {
             }
         }
 
-        public virtual string PlatformIdentifer {
+        public virtual string PlatformIdentifier {
             get {
                 return "Editor";
             }
@@ -396,7 +396,7 @@ public class SystemInfoManager {
         public override bool IsBuildAndroid { get { return true; } }
 
         public override string
-        PlatformIdentifer {
+        PlatformIdentifier {
             get {
                 if (SystemInfoManager.IsGooglePlay) {
                     return "goog";
@@ -673,14 +673,14 @@ public class SystemInfoManager {
     }
 
     public static bool
-    CanOpenApp(string appIdentifer) {
-        return systemInfoImpl.CanOpenApp(appIdentifer);
+    CanOpenApp(string appIdentifier) {
+        return systemInfoImpl.CanOpenApp(appIdentifier);
     }
 
     public static string
-    PlatformIdentifer {
+    PlatformIdentifier {
         get {
-            return systemInfoImpl.PlatformIdentifer;
+            return systemInfoImpl.PlatformIdentifier;
         }
     }
 
