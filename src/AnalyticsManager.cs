@@ -54,11 +54,11 @@ public class AnalyticsManager : MonoBehaviour
                 int dollarsSpent = StatisticsManager.TotalDollarsSpent;
 
                 LogFacebookEvent("fb_mobile_level_achieved", null, Parameters(
-                                     "fb_level", (object)level));
+                                     "fb_level", level));
                 AppsFlyerManager.TrackRichEvent("af_level_achieved",
                                                 StringParameters("af_level", level.ToString()));
                 PlayFabManager.LogEvent("Player_LevelAchieved", PlayFabManager.Parameters(
-                                            "Level", (object)level, "TotalDollarsSpent", (object)dollarsSpent));
+                                            "Level", level, "TotalDollarsSpent", dollarsSpent));
             });
         });
 
