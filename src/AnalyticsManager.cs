@@ -1258,11 +1258,11 @@ public class AnalyticsManager : MonoBehaviour
                 PlayFabManager.ReloadUserData(delegate
                 {
                     string eventName = "LifeCycle_FirstLowCurrency";
-                    int timeSeconds = Mathf.RoundToInt(SessionManager.TotalPlayTime / 60);
+                    int timeMinutes = Mathf.RoundToInt(SessionManager.TotalPlayTime / 60);
                     Dictionary<string, object> parameters = Parameters(
                                                                 "AccountLevel", ProgressionManager.Level,
                                                                 "GamesPlayed", StatisticsManager.GamesPlayed,
-                                                                "Time", timeSeconds);
+                                                                "Time", timeMinutes);
                     LogFacebookEvent(eventName, null, parameters);
                     PlayFabManager.LogEvent(eventName, parameters);
                     PlayFabManager.SetFlag("hasLoggedFirstLowCurency");
