@@ -1044,7 +1044,7 @@ public class AnalyticsManager : MonoBehaviour
         });
     }
 
-    public static void Log_Matchmaking_AbortedAttempted(float time, int retries, bool failed, string step, string cause)
+    public static void Log_Matchmaking_AbortAttempted(float time, int retries, bool failed, string step, string cause)
     {
         SafeInvoke(delegate
         {

@@ -166,7 +166,7 @@ public class MatchmakingController : MonoBehaviour
 			return;
 
 		cancelReason = cause;
-		AnalyticsManager.Log_Matchmaking_AbortedAttempted(Time.unscaledTime - startMatchmakingTime, ClientController.RetryCount,
+		AnalyticsManager.Log_Matchmaking_AbortAttempted(Time.unscaledTime - startMatchmakingTime, ClientController.RetryCount,
 			failed, $"{((int) ClientController.CurrentState).ToString()}:{ClientController.CurrentState.ToString()}", cause);
 		cancelOverlay = ActivityOverlay.Show();
 		// Set before calling ClientController so that an error raised during the cancel takes the
