@@ -224,16 +224,16 @@ public class ABTestManager : MonoBehaviour
         // Resolution order is PlayFab joined tests, then the locally saved bucket, then a random
         // bucket if the user is eligible. A result of -1 means not enrolled.
         int bucket = -1;
-        Dictionary<string, JoinedABTests> localTests = PlayFabManager.JoinedABTests;
-        if(localTests != null && localTests.ContainsKey(test.name))
+        Dictionary<string, JoinedABTests> joinedTests = PlayFabManager.JoinedABTests;
+        if(joinedTests != null && joinedTests.ContainsKey(test.name))
         {
-            bucket = localTests[test.name].bucket;
+            bucket = joinedTests[test.name].bucket;
 
             // A PlayFab bucket missing its cohort or value is re-sent. If both are present, it is
             // returned below unchanged and nothing is logged.
             if (bucket >= 0)
             {
-                if(string.IsNullOrEmpty(localTests[test.name].cohort) || string.IsNullOrEmpty(localTests[test.name].value))
+                if(string.IsNullOrEmpty(joinedTests[test.name].cohort) || string.IsNullOrEmpty(joinedTests[test.name].value))
                 {
                     string cohort = test.NameForBucket(bucket);
                     object value = test.ValueForBucket(bucket);
