@@ -20,31 +20,31 @@ public class CacheManager {
     /// expire; an expired file is deleted.
     /// </summary>
     public static Texture2D textureNamed(string name, string category, uint ttl=0) {
-        Texture2D text = null;
+        Texture2D texture = null;
         string path = PathForName(name, category);
         if (File.Exists(path))
         {
-            bool remove = false;
+            bool expired = false;
             if (ttl > 0) {
                 FileInfo fi = new FileInfo(path);
                 double diffSecs = (DateTime.UtcNow - fi.CreationTimeUtc).TotalSeconds;
                 if (ttl < diffSecs) {
                     File.Delete(path);
-                    remove = true;
+                    expired = true;
                 }
             }
-            if (!remove) {
+            if (!expired) {
                 using (FileStream fs = new FileStream(path, FileMode.Open)) {
                     using (BinaryReader reader = new BinaryReader(fs)) {
                         // The 2x2 size is replaced by the real image size in LoadImage.
-                        text = new Texture2D(2,2);
+                        texture = new Texture2D(2,2);
                         byte[] data = reader.ReadBytes((int)reader.BaseStream.Length);
-                        text.LoadImage(data);
+                        texture.LoadImage(data);
                     }
                 }
             }
         }
-        return text;
+        return texture;
     }
 
     /// <summary>
