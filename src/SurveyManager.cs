@@ -10,7 +10,7 @@ public static class SurveyManager
     /// The completion flag is keyed to the survey URL, so a different URL makes every player
     /// eligible again.
     /// </summary>
-    private const string LastReviewedVersionKey = "sm:Reviewed_" + SurveyURL;
+    private const string CompletedSurveyKey = "sm:Reviewed_" + SurveyURL;
 
     /// <summary>
     /// After two declines the player is never asked again, until Reset sets the count back to zero.
@@ -40,11 +40,11 @@ public static class SurveyManager
         set { PlayFabManager.SetValue(string.Format("sm:gameCount_{0}", SurveyURL), value); }
     }
 
-    public static bool hasDoneSurvey { get { return !string.IsNullOrEmpty(LastReviewedVersion); } }
+    public static bool hasDoneSurvey { get { return !string.IsNullOrEmpty(CompletedSurveyURL); } }
 
-    public static string LastReviewedVersion { 
-        get { return PlayFabManager.GetStringValue(LastReviewedVersionKey); } 
-        set { PlayFabManager.SetValue(LastReviewedVersionKey, value); } 
+    public static string CompletedSurveyURL { 
+        get { return PlayFabManager.GetStringValue(CompletedSurveyKey); } 
+        set { PlayFabManager.SetValue(CompletedSurveyKey, value); } 
     }
 	
     private static bool ShouldShowSurvey
@@ -99,7 +99,7 @@ public static class SurveyManager
             switch (result)
             {
                 case SurveyCanvas.SurveyResult.Survey:
-                    LastReviewedVersion = SurveyURL;
+                    CompletedSurveyURL = SurveyURL;
 
                     WebViewRequest request = WebViewRequest.GetRequest(SurveyURL);
                     WebView.Show(request, delegate {
@@ -125,7 +125,7 @@ public static class SurveyManager
     public static void Reset()
     {
         DeclinedCount = 0;
-        LastReviewedVersion = null;
+        CompletedSurveyURL = null;
     }
 
     public static string GetState()
