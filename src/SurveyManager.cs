@@ -65,8 +65,7 @@ public static class SurveyManager
             // needed. For example, a prompt at game 40 with one decline allows the next prompt at
             // game 65.
             int gameCountRequirement = 0;
-            int declinedCount = DeclinedCount;
-            if (declinedCount == 1) {
+            if (DeclinedCount == 1) {
                 // Second time needs at least [25] games extra
                 gameCountRequirement = 25;
             } else {
