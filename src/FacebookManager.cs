@@ -524,11 +524,11 @@ public class FacebookManager : DebuggableMonoBehavior {
 
 	private static List<object> DeserializeScores (string response) {
 		Dictionary<string, object> dict = Json.Deserialize (response) as Dictionary<string, object>;
-		object scoresh;
+		object scoresValue;
 		List<object> scores = new List<object>();
 		
-		if (dict.TryGetValue ("data", out scoresh)){
-			scores = (List<object>)scoresh;
+		if (dict.TryGetValue ("data", out scoresValue)){
+			scores = (List<object>)scoresValue;
 		}
 		
 		return scores;
@@ -536,11 +536,11 @@ public class FacebookManager : DebuggableMonoBehavior {
 
 	private static List<object> DeserializeJSONFriends (string response) {
 		Dictionary<string, object> data = Json.Deserialize (response) as Dictionary<string, object>;        
-		object friendsh;
+		object friendsValue;
 		List<object> friends = null;
 		
-		if (data.TryGetValue ("friends", out friendsh)) {
-			Dictionary<string, object> friendsList = (Dictionary<string, object>)friendsh;
+		if (data.TryGetValue ("friends", out friendsValue)) {
+			Dictionary<string, object> friendsList = (Dictionary<string, object>)friendsValue;
 			friends = (List<object>)friendsList ["data"];
 		}
 		
@@ -553,10 +553,10 @@ public class FacebookManager : DebuggableMonoBehavior {
 	
 	private static string DeserializePictureURLObject (object pictureObj) {
 		Dictionary<string, object> picture	= (Dictionary<string, object>)((Dictionary<string, object>)pictureObj)["data"];
-		object urlH;
+		object urlValue;
 		
-		if (picture.TryGetValue ("url", out urlH)) {
-			return (string)urlH;
+		if (picture.TryGetValue ("url", out urlValue)) {
+			return (string)urlValue;
 		}
 		
 		return null;
@@ -754,21 +754,21 @@ public class FacebookManager : DebuggableMonoBehavior {
 	/// Events logged before FB.Init finishes are held in a coroutine and sent once the SDK is
 	/// initialized, so none are dropped.
 	/// </summary>
-	void StartLogAppEventCoRoutine (string logEvent, float? valuetoSum = default(float?), Dictionary<string, object> parameters = null)
+	void StartLogAppEventCoRoutine (string logEvent, float? valueToSum = default(float?), Dictionary<string, object> parameters = null)
 	{
 		if (!FB.IsInitialized) {
-			StartCoroutine (LogAppEventCoRoutine (logEvent, valuetoSum, parameters));
+			StartCoroutine (LogAppEventCoRoutine (logEvent, valueToSum, parameters));
 		} else {
-			FB.LogAppEvent (logEvent, valuetoSum, parameters);
+			FB.LogAppEvent (logEvent, valueToSum, parameters);
 		}
 	}
 
-	IEnumerator LogAppEventCoRoutine (string logEvent, float? valuetoSum = default(float?), Dictionary<string, object> parameters = null)
+	IEnumerator LogAppEventCoRoutine (string logEvent, float? valueToSum = default(float?), Dictionary<string, object> parameters = null)
 	{
 		while (!FB.IsInitialized) {
 			yield return null;
 		}
-		FB.LogAppEvent (logEvent, valuetoSum, parameters);
+		FB.LogAppEvent (logEvent, valueToSum, parameters);
 	}
 
 	public static void FetchPurchaseData (CatalogItem[] items, Action<string, FacebookPurchase[]>handler) 
