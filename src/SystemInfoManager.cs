@@ -715,7 +715,7 @@ public class SystemInfoManager {
         get {
             // Height over width: 1080/1920 = 0.5625, which counts as widescreen. A portrait screen
             // gives a ratio above 1 and never does.
-            float ratio = ((float)Screen.height) / ((float)Screen.width);
+            float ratio = ((float)Screen.height) / Screen.width;
             return ratio < 0.74f;
         }
     }
