@@ -322,9 +322,9 @@ public class SystemInfoManager {
                 // name or Enum.Parse throws.
                 if (_deviceType == DeviceType.Uninitialized) {
                     string
-                    dt = pluginClass.CallStatic<string>("DeviceType");
+                    deviceTypeName = pluginClass.CallStatic<string>("DeviceType");
 
-                    _deviceType = (SystemInfoManager.DeviceType)Enum.Parse(typeof(SystemInfoManager.DeviceType), dt);
+                    _deviceType = (SystemInfoManager.DeviceType)Enum.Parse(typeof(SystemInfoManager.DeviceType), deviceTypeName);
                 }
                 return _deviceType;
             }
@@ -532,33 +532,33 @@ public class SystemInfoManager {
     Platform {
         get {
             string
-            pstring = "editor";
+            platform = "editor";
 
             if (!UnityEngine.Application.isEditor) {
                 switch (UnityEngine.Application.platform) {
                     case RuntimePlatform.Android:
                         if (SystemInfoManager.IsAmazonStore) {
-                            pstring = "amazon";
+                            platform = "amazon";
                         } else {
-                            pstring = "google";
+                            platform = "google";
                         }
                         break;
 
                     case RuntimePlatform.IPhonePlayer:
-                        pstring = "ios";
+                        platform = "ios";
                         break;
 
                     case RuntimePlatform.WebGLPlayer:
-                        pstring = "facebook";
+                        platform = "facebook";
                         break;
 
                     default:
-                        pstring = "unknown";
+                        platform = "unknown";
                         break;
                 }
             }
 
-            return pstring;
+            return platform;
         }
     }
 
