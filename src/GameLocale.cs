@@ -113,10 +113,10 @@ public class GameLocale : ScriptableObject
 						continue;
 					}
 					string key = line.Substring(0, firstComma);
-					string res = line.Substring(firstComma + 1);
+					string value = line.Substring(firstComma + 1);
 
                     //dont add empty entries
-                    if (string.IsNullOrEmpty(key) && string.IsNullOrEmpty(res)) 
+                    if (string.IsNullOrEmpty(key) && string.IsNullOrEmpty(value)) 
                     { continue; }
                     //error if unkeyed value is found
                     if (string.IsNullOrEmpty(key))
@@ -129,20 +129,20 @@ public class GameLocale : ScriptableObject
 					//key is capitalized
                     key = key.ToUpper();
                     //remove quotes at beginning and end
-                    res = Regex.Replace(res, "^\"", string.Empty);
+                    value = Regex.Replace(value, "^\"", string.Empty);
                     // Strips at most one quote from each end; a value like "a" becomes a, and the
                     // doubled-quote pass below then turns "" into ".
-                    res = Regex.Replace(res, "\"$", string.Empty);
+                    value = Regex.Replace(value, "\"$", string.Empty);
 					//unescape doubled quote characters
-					res = res.Replace("\"\"", "\"");
+					value = value.Replace("\"\"", "\"");
 					//replace "\n"
-					res = res.Replace("\\n", "\n");
+					value = value.Replace("\\n", "\n");
 					
 					try {
-						DebugLog(string.Format("Adding string {0} : {1}", key , res));
+						DebugLog(string.Format("Adding string {0} : {1}", key , value));
 						// Normalize uses form C, so visually equal text from different editors
 						// compares and renders the same.
-						stringDictionary.Add(key, res.Normalize());
+						stringDictionary.Add(key, value.Normalize());
 					}
 					catch (System.ArgumentException) {
 						// Duplicate keys keep the first value read; later rows with the same
