@@ -386,8 +386,7 @@ public class AnalyticsManager : MonoBehaviour
         Dictionary<string, object> parameters = Parameters("PurchaseName", sp.storeId, "Location", source, "Trigger", trigger);
         SafeInvoke(delegate
         {
-            float purchaseTotal = sp.price;
-            Facebook.Unity.FB.LogPurchase(purchaseTotal, sp.currencyCode, parameters);
+            Facebook.Unity.FB.LogPurchase(sp.price, sp.currencyCode, parameters);
         });
     }
 
