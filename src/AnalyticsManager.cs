@@ -54,11 +54,11 @@ public class AnalyticsManager : MonoBehaviour
                 int dollarsSpent = StatisticsManager.TotalDollarsSpent;
 
                 LogFacebookEvent("fb_mobile_level_achieved", null, Parameters(
-                                     "fb_level", (object)level));
+                                     "fb_level", level));
                 AppsFlyerManager.TrackRichEvent("af_level_achieved",
                                                 StringParameters("af_level", level.ToString()));
                 PlayFabManager.LogEvent("Player_LevelAchieved", PlayFabManager.Parameters(
-                                            "Level", (object)level, "TotalDollarsSpent", (object)dollarsSpent));
+                                            "Level", level, "TotalDollarsSpent", dollarsSpent));
             });
         });
 
@@ -386,8 +386,7 @@ public class AnalyticsManager : MonoBehaviour
         Dictionary<string, object> parameters = Parameters("PurchaseName", sp.storeId, "Location", source, "Trigger", trigger);
         SafeInvoke(delegate
         {
-            float purchaseTotal = sp.price;
-            Facebook.Unity.FB.LogPurchase(purchaseTotal, sp.currencyCode, parameters);
+            Facebook.Unity.FB.LogPurchase(sp.price, sp.currencyCode, parameters);
         });
     }
 
@@ -1044,7 +1043,7 @@ public class AnalyticsManager : MonoBehaviour
         });
     }
 
-    public static void Log_Matchmaking_AbortedAttempted(float time, int retries, bool failed, string step, string cause)
+    public static void Log_Matchmaking_AbortAttempted(float time, int retries, bool failed, string step, string cause)
     {
         SafeInvoke(delegate
         {
@@ -1258,11 +1257,11 @@ public class AnalyticsManager : MonoBehaviour
                 PlayFabManager.ReloadUserData(delegate
                 {
                     string eventName = "LifeCycle_FirstLowCurrency";
-                    int timeSeconds = Mathf.RoundToInt(SessionManager.TotalPlayTime / 60);
+                    int timeMinutes = Mathf.RoundToInt(SessionManager.TotalPlayTime / 60);
                     Dictionary<string, object> parameters = Parameters(
                                                                 "AccountLevel", ProgressionManager.Level,
                                                                 "GamesPlayed", StatisticsManager.GamesPlayed,
-                                                                "Time", timeSeconds);
+                                                                "Time", timeMinutes);
                     LogFacebookEvent(eventName, null, parameters);
                     PlayFabManager.LogEvent(eventName, parameters);
                     PlayFabManager.SetFlag("hasLoggedFirstLowCurency");

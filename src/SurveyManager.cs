@@ -10,7 +10,7 @@ public static class SurveyManager
     /// The completion flag is keyed to the survey URL, so a different URL makes every player
     /// eligible again.
     /// </summary>
-    private const string LastReviewedVersionKey = "sm:Reviewed_" + SurveyURL;
+    private const string CompletedSurveyKey = "sm:Reviewed_" + SurveyURL;
 
     /// <summary>
     /// After two declines the player is never asked again, until Reset sets the count back to zero.
@@ -40,11 +40,11 @@ public static class SurveyManager
         set { PlayFabManager.SetValue(string.Format("sm:gameCount_{0}", SurveyURL), value); }
     }
 
-    public static bool hasDoneSurvey { get { return !string.IsNullOrEmpty(LastReviewedVersion); } }
+    public static bool hasDoneSurvey { get { return !string.IsNullOrEmpty(CompletedSurveyURL); } }
 
-    public static string LastReviewedVersion { 
-        get { return PlayFabManager.GetStringValue(LastReviewedVersionKey); } 
-        set { PlayFabManager.SetValue(LastReviewedVersionKey, value); } 
+    public static string CompletedSurveyURL { 
+        get { return PlayFabManager.GetStringValue(CompletedSurveyKey); } 
+        set { PlayFabManager.SetValue(CompletedSurveyKey, value); } 
     }
 	
     private static bool ShouldShowSurvey
@@ -65,8 +65,7 @@ public static class SurveyManager
             // needed. For example, a prompt at game 40 with one decline allows the next prompt at
             // game 65.
             int gameCountRequirement = 0;
-            int declinedCount = DeclinedCount;
-            if (declinedCount == 1) {
+            if (DeclinedCount == 1) {
                 // Second time needs at least [25] games extra
                 gameCountRequirement = 25;
             } else {
@@ -99,7 +98,7 @@ public static class SurveyManager
             switch (result)
             {
                 case SurveyCanvas.SurveyResult.Survey:
-                    LastReviewedVersion = SurveyURL;
+                    CompletedSurveyURL = SurveyURL;
 
                     WebViewRequest request = WebViewRequest.GetRequest(SurveyURL);
                     WebView.Show(request, delegate {
@@ -125,7 +124,7 @@ public static class SurveyManager
     public static void Reset()
     {
         DeclinedCount = 0;
-        LastReviewedVersion = null;
+        CompletedSurveyURL = null;
     }
 
     public static string GetState()

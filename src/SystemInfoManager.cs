@@ -236,7 +236,7 @@ public class SystemInfoManager {
             }
         }
 
-        public virtual bool CanOpenApp(string appIdentifer) {
+        public virtual bool CanOpenApp(string appIdentifier) {
             return false;
         }
 
@@ -246,7 +246,7 @@ public class SystemInfoManager {
             }
         }
 
-        public virtual string PlatformIdentifer {
+        public virtual string PlatformIdentifier {
             get {
                 return "Editor";
             }
@@ -322,9 +322,9 @@ public class SystemInfoManager {
                 // name or Enum.Parse throws.
                 if (_deviceType == DeviceType.Uninitialized) {
                     string
-                    dt = pluginClass.CallStatic<string>("DeviceType");
+                    deviceTypeName = pluginClass.CallStatic<string>("DeviceType");
 
-                    _deviceType = (SystemInfoManager.DeviceType)Enum.Parse(typeof(SystemInfoManager.DeviceType), dt);
+                    _deviceType = (SystemInfoManager.DeviceType)Enum.Parse(typeof(SystemInfoManager.DeviceType), deviceTypeName);
                 }
                 return _deviceType;
             }
@@ -396,7 +396,7 @@ public class SystemInfoManager {
         public override bool IsBuildAndroid { get { return true; } }
 
         public override string
-        PlatformIdentifer {
+        PlatformIdentifier {
             get {
                 if (SystemInfoManager.IsGooglePlay) {
                     return "goog";
@@ -532,33 +532,33 @@ public class SystemInfoManager {
     Platform {
         get {
             string
-            pstring = "editor";
+            platform = "editor";
 
             if (!UnityEngine.Application.isEditor) {
                 switch (UnityEngine.Application.platform) {
                     case RuntimePlatform.Android:
                         if (SystemInfoManager.IsAmazonStore) {
-                            pstring = "amazon";
+                            platform = "amazon";
                         } else {
-                            pstring = "google";
+                            platform = "google";
                         }
                         break;
 
                     case RuntimePlatform.IPhonePlayer:
-                        pstring = "ios";
+                        platform = "ios";
                         break;
 
                     case RuntimePlatform.WebGLPlayer:
-                        pstring = "facebook";
+                        platform = "facebook";
                         break;
 
                     default:
-                        pstring = "unknown";
+                        platform = "unknown";
                         break;
                 }
             }
 
-            return pstring;
+            return platform;
         }
     }
 
@@ -673,14 +673,14 @@ public class SystemInfoManager {
     }
 
     public static bool
-    CanOpenApp(string appIdentifer) {
-        return systemInfoImpl.CanOpenApp(appIdentifer);
+    CanOpenApp(string appIdentifier) {
+        return systemInfoImpl.CanOpenApp(appIdentifier);
     }
 
     public static string
-    PlatformIdentifer {
+    PlatformIdentifier {
         get {
-            return systemInfoImpl.PlatformIdentifer;
+            return systemInfoImpl.PlatformIdentifier;
         }
     }
 
@@ -715,7 +715,7 @@ public class SystemInfoManager {
         get {
             // Height over width: 1080/1920 = 0.5625, which counts as widescreen. A portrait screen
             // gives a ratio above 1 and never does.
-            float ratio = ((float)Screen.height) / ((float)Screen.width);
+            float ratio = ((float)Screen.height) / Screen.width;
             return ratio < 0.74f;
         }
     }
