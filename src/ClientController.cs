@@ -409,12 +409,12 @@ public class ClientController : MonoBehaviour
 
         
         move.playerId = playerIndex;
-        sharedController._network.Send(1004, new MoveEnvelope(move, sharedController.moveCounter));
+        sharedController._network.Send(GameServerMsgTypes.ClientMove, new MoveEnvelope(move, sharedController.moveCounter));
     }
 
     public static void SendEmote(EmoteID id)
     {
-        sharedController._network.Send(1006, new EmoteMessage(){emoteID = id, playerID = ClientController.playerIndex});
+        sharedController._network.Send(GameServerMsgTypes.SendEmote, new EmoteMessage(){emoteID = id, playerID = ClientController.playerIndex});
     }
 
     public static bool HasQueuedMoves()
@@ -587,7 +587,7 @@ public class ClientController : MonoBehaviour
         reconnectInfo.Clear();
 
 
-        _network.connection.Send(1012, new EmptyMessage());
+        _network.connection.Send(GameServerMsgTypes.PlayerCancelMatchmaking, new EmptyMessage());
     }
 
     public static void ReconnectToPreviousGame()
@@ -822,13 +822,13 @@ public class ClientController : MonoBehaviour
         _network.RegisterHandler(MsgType.Connect, OnConnected);
         _network.RegisterHandler(MsgType.Error, OnClientNetworkingError);
         _network.RegisterHandler(MsgType.Disconnect, OnClientDisconnect);
-        _network.RegisterHandler(201, OnAuthenticated);
-        _network.RegisterHandler(1008, OnGameStartLoad);
-        _network.RegisterHandler(1001, OnRecievedMove);
-        _network.RegisterHandler(1003, OnRecievedEmote);
-        _network.RegisterHandler(1009, OnRecievedElimination);
-        _network.RegisterHandler(1011, OnClientKicked);
-        _network.RegisterHandler(1013, OnRewarded);
+        _network.RegisterHandler(GameServerMsgTypes.OnAuthenticated, OnAuthenticated);
+        _network.RegisterHandler(GameServerMsgTypes.GameStart, OnGameStartLoad);
+        _network.RegisterHandler(GameServerMsgTypes.ServerMove, OnRecievedMove);
+        _network.RegisterHandler(GameServerMsgTypes.ShowEmote, OnRecievedEmote);
+        _network.RegisterHandler(GameServerMsgTypes.PlayerEliminated, OnRecievedElimination);
+        _network.RegisterHandler(GameServerMsgTypes.Kicked, OnClientKicked);
+        _network.RegisterHandler(GameServerMsgTypes.Rewarded, OnRewarded);
 
         if (isLocalNetwork)
         {
@@ -952,7 +952,7 @@ public class ClientController : MonoBehaviour
 
             currentState = ClientState.WaitingForAuth;
             authenticationSucceeded = false;
-            _network.Send(200,
+            _network.Send(GameServerMsgTypes.Authenticate,
                 new AuthTicketMessage()
                 {
                     PlayFabId = PlayFabManager.PlayFabId,
@@ -1029,7 +1029,7 @@ public class ClientController : MonoBehaviour
     {
         if (isConnected)
         {
-            sharedController._network.Send(1007, new EmptyMessage());
+            sharedController._network.Send(GameServerMsgTypes.ReadyToStart, new EmptyMessage());
         }
         else
         {
