@@ -853,7 +853,7 @@ public class ClientController : MonoBehaviour
         var message = netMsg.ReadMessage<MoveEnvelope>();
         if (message == null)
         {
-            Debug.LogErrorFormat("NetworkGameBoard.OnRecievedMove: failed to read move from message {0}", netMsg);
+            Debug.LogErrorFormat("NetworkGameBoard.OnReceivedMove: failed to read move from message {0}", netMsg);
             ErrorDialog.Show("Network Error: Please update your app, if the problem persists contact support");
             return;
         }

@@ -73,7 +73,7 @@ public class ClientMediator : MonoBehaviour {
 			yield return new WaitForSeconds (move.delay);
 		}
 
-		gameboard.OnRecievedMove (move);
+		gameboard.OnReceivedMove (move);
 		processingMove = false;
 	}
 

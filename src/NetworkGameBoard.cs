@@ -64,7 +64,7 @@ public class NetworkGameBoard : GameBoard
     }
 
     /// Called from ClientController when a move is recieved
-    public void OnRecievedMove(Move move)
+    public void OnReceivedMove(Move move)
     {
         // Applies a move from the network, then raises the applied and ready events in that order
         // so listeners see the updated state before the next prompt.
@@ -83,7 +83,7 @@ public class NetworkGameBoard : GameBoard
 
     /// <summary>
     /// Local moves are not applied here; they are sent out and only change the board when they come
-    /// back through OnRecievedMove.
+    /// back through OnReceivedMove.
     /// </summary>
     public override void ApplyMove(Move move)
     {
