@@ -824,9 +824,9 @@ public class ClientController : MonoBehaviour
         _network.RegisterHandler(MsgType.Disconnect, OnClientDisconnect);
         _network.RegisterHandler(GameServerMsgTypes.OnAuthenticated, OnAuthenticated);
         _network.RegisterHandler(GameServerMsgTypes.GameStart, OnGameStartLoad);
-        _network.RegisterHandler(GameServerMsgTypes.ServerMove, OnRecievedMove);
-        _network.RegisterHandler(GameServerMsgTypes.ShowEmote, OnRecievedEmote);
-        _network.RegisterHandler(GameServerMsgTypes.PlayerEliminated, OnRecievedElimination);
+        _network.RegisterHandler(GameServerMsgTypes.ServerMove, OnReceivedMove);
+        _network.RegisterHandler(GameServerMsgTypes.ShowEmote, OnReceivedEmote);
+        _network.RegisterHandler(GameServerMsgTypes.PlayerEliminated, OnReceivedElimination);
         _network.RegisterHandler(GameServerMsgTypes.Kicked, OnClientKicked);
         _network.RegisterHandler(GameServerMsgTypes.Rewarded, OnRewarded);
 
@@ -848,7 +848,7 @@ public class ClientController : MonoBehaviour
     }
 
     // Callback from the Server on move being recieved
-    private void OnRecievedMove(NetworkMessage netMsg)
+    private void OnReceivedMove(NetworkMessage netMsg)
     {
         var message = netMsg.ReadMessage<MoveEnvelope>();
         if (message == null)
@@ -871,7 +871,7 @@ public class ClientController : MonoBehaviour
         SaveReconnectInfo();
     }
 
-    private void OnRecievedEmote(NetworkMessage netMsg)
+    private void OnReceivedEmote(NetworkMessage netMsg)
     {
         EmoteMessage emote = netMsg.ReadMessage<EmoteMessage>();
         if (emote == null)
@@ -898,7 +898,7 @@ public class ClientController : MonoBehaviour
         LastReward = reward.value;
     }
 
-    private void OnRecievedElimination(NetworkMessage netMsg)
+    private void OnReceivedElimination(NetworkMessage netMsg)
     {
         IntegerMessage elimination = netMsg.ReadMessage<IntegerMessage>();
         if (elimination == null)
