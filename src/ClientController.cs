@@ -1041,7 +1041,7 @@ public class ClientController : MonoBehaviour
     {
         var error = netMsg.ReadMessage<ErrorMessage>();
         Debug.LogErrorFormat("Oops Something went wrong. ErrorCode:{0}", error.errorCode);
-        var errorText = (NetworkError)error.errorCode;
+        var networkError = (NetworkError)error.errorCode;
 
         if (isReconnect)
         {
@@ -1049,7 +1049,7 @@ public class ClientController : MonoBehaviour
         }
         else if (!initialConnectionSucceeded)
         {
-            AnalyticsManager.Log_Matchmaking_3_ConnectToLobby(Time.unscaledTime - initialConnectTime, errorText.ToString());
+            AnalyticsManager.Log_Matchmaking_3_ConnectToLobby(Time.unscaledTime - initialConnectTime, networkError.ToString());
             InstrumentationManager.Log_Client_FailedToConnectToServer(CurrentURL, CurrentPort, LeagueManager.currentMode, error.errorCode);
         }
         else
