@@ -107,8 +107,8 @@ public class ComputerPlayer {
 		public int bankroll;
 		public int lowestBankroll;
 		public int nextHighestBankroll;
-		public int winingBankrollToBeat;
-		public int winingNextLowestBankroll;
+		public int winningBankrollToBeat;
+		public int winningNextLowestBankroll;
 		public int highestBankroll;
 		public bool isLastRank;
 		public bool isEliminationRound;
@@ -171,10 +171,10 @@ public class ComputerPlayer {
 				// We use the person's bankroll at the beginning of the round plus their blackjack bonus as our basis of comparison
 				int blackjackBankroll = roundStartingBankroll + (2 * bet);
 				
-				parameters.winingBankrollToBeat = Mathf.Max(parameters.winingBankrollToBeat, blackjackBankroll);
+				parameters.winningBankrollToBeat = Mathf.Max(parameters.winningBankrollToBeat, blackjackBankroll);
 				
 				if (nextLowestRank != -1 && round.ranksAtRoundStart[p] == nextLowestRank) {
-					parameters.winingNextLowestBankroll = Mathf.Max(parameters.winingNextLowestBankroll, blackjackBankroll);
+					parameters.winningNextLowestBankroll = Mathf.Max(parameters.winningNextLowestBankroll, blackjackBankroll);
 				}
 			}
 			
@@ -183,7 +183,7 @@ public class ComputerPlayer {
 			// modulo leaves a multiple unchanged.
 			if (!parameters.isLastRank) {
 				int nextLowestBet = 0;
-				nextLowestBet = parameters.winingNextLowestBankroll - parameters.bankroll;
+				nextLowestBet = parameters.winningNextLowestBankroll - parameters.bankroll;
 				nextLowestBet = Mathf.Max(nextLowestBet, parameters.minimumBet);
 				nextLowestBet = Mathf.CeilToInt((float)nextLowestBet / (float)parameters.minimumBet) * parameters.minimumBet;
 				nextLowestBet -= (nextLowestBet % parameters.minimumBet);
@@ -225,7 +225,7 @@ public class ComputerPlayer {
 				
 				// Half the gap to the best possible finish of any other player, rounded down to
 				// the minimum unit. A negative gap falls back to the minimum.
-				total = (parameters.winingBankrollToBeat - parameters.bankroll) / 2;
+				total = (parameters.winningBankrollToBeat - parameters.bankroll) / 2;
 				total -= total % parameters.minimumBet;
 				total = Mathf.Max(total, parameters.minimumBet);
 			}
@@ -305,7 +305,7 @@ public class ComputerPlayer {
 			} else {	
 				UnityEngine.Debug.Log("BL4");
 				
-				total = (parameters.winingBankrollToBeat - parameters.bankroll) / 2;
+				total = (parameters.winningBankrollToBeat - parameters.bankroll) / 2;
 				total -= (total % parameters.minimumBet);
 				total = Mathf.Max(total, parameters.minimumBet);
 			}
@@ -386,7 +386,7 @@ public class ComputerPlayer {
 			} else {
 				UnityEngine.Debug.Log("BL4");
 				
-				total = (parameters.winingBankrollToBeat - parameters.bankroll) / 2;
+				total = (parameters.winningBankrollToBeat - parameters.bankroll) / 2;
 				total -= (total % parameters.minimumBet);
 				total = Mathf.Max(total, parameters.minimumBet);
 			}
