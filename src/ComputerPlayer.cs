@@ -567,7 +567,7 @@ public class ComputerPlayer {
 	
 		// Determine the current hand
 		PlayerHand playerHand = board.GetCurrentHand();
-		PlayerHand dealersUpCard = board.dealerHand;
+		PlayerHand dealerHand = board.dealerHand;
 		
 		// Determine posistion of the current hand
 		// This determines if we can split and/or double
@@ -575,7 +575,7 @@ public class ComputerPlayer {
 		bool isDoubleAllowed = board.CanDouble();
 		
 		// Determine move type
-		MoveType action = GetMoveType(playerHand, dealersUpCard, isSplitAllowed, isDoubleAllowed);
+		MoveType action = GetMoveType(playerHand, dealerHand, isSplitAllowed, isDoubleAllowed);
 		
 		switch(action) {
 			case MoveType.Double:
