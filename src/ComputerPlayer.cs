@@ -26,7 +26,7 @@ public class ComputerPlayer {
 		}
 	}
 	
-	AIMove ConfigValueToMoveType(string value) {
+	AIMove ConfigValueToAIMove(string value) {
 		switch(value) {
 			case "H":
 				return AIMove.Hit;
@@ -87,7 +87,7 @@ public class ComputerPlayer {
         string key = string.Format("{0},{1}", rowKey, colKey);
         // An unknown table cell maps to None, which later converts to MoveType.None and makes
         // GetPlayMove throw.
-        moves[key] = ConfigValueToMoveType(rawValue);
+        moves[key] = ConfigValueToAIMove(rawValue);
       }
     }
 		
