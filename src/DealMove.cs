@@ -18,7 +18,7 @@ public class DealMove : Move {
   [JsonConstructor]
   private DealMove() {}
 
-  public DealMove(int playerCount, Deck deck) : base(0) {
+  public DealMove(int playerCount, Deck deck) : base(DealerPlayerId) {
     type = MoveType.Deal;
     // Two cards per seat, dealt round by round, so index playerCount is the second card of seat 0.
     this.cards = new Card[2 * playerCount];

@@ -56,7 +56,7 @@ public class GameBoard
 		Debug.LogFormat("Creating gameboard with config: {0} ", JsonConvert.SerializeObject(config));
 
 		//setup players
-		Player dealerPlayer = new Player(0, PlayerType.Dealer);
+		Player dealerPlayer = new Player(Move.DealerPlayerId, PlayerType.Dealer);
 		// Seat 0 is the dealer and players use ids 1..maxPlayers, matching their array index.
 		players = new Player[config.maxPlayers+1];
 		players[0] = dealerPlayer;
@@ -240,7 +240,7 @@ public class GameBoard
 	public Player currentPlayer
 	{
 		get{
-			if(currentPlayerId == 0)
+			if(currentPlayerId == Move.DealerPlayerId)
 			{
 				return dealer;
 			}
@@ -623,7 +623,7 @@ public class GameBoard
 		switch(GameBoardManager.activeTurnOrderType)
 		{
 		case TurnOrderType.SeatOrder:
-                currentPlayerId = 0; //dealer
+                currentPlayerId = Move.DealerPlayerId; //dealer
                 // Starts from the dealer and steps forward, so the first non-eliminated player in
                 // seat order is chosen.
                 do
@@ -680,7 +680,7 @@ public class GameBoard
 		{
 			currentPlayerId = (currentPlayerId + 1) % players.Length;
 			if (currentPlayerId == startingPlayerId) {
-				currentPlayerId = 0;
+				currentPlayerId = Move.DealerPlayerId;
 				Debug.LogFormat ("Moved to player turn {0}", currentPlayerId);
 				return;
 			}
@@ -838,7 +838,7 @@ public class GameBoard
 		if (state == GameBoardState.EndRound) {
 			
 			bool doesDealerBust = dealerHand.isBust;
-			move = new EndRoundMove(0);
+			move = new EndRoundMove(Move.DealerPlayerId);
 			move.didDealerBlackjack = dealerHand.isBlackjack;
 			move.didDealerBust = dealerHand.isBust;
 			move.isEliminationRound = IsEliminationRound;
@@ -1133,7 +1133,7 @@ public class GameBoard
 				// Scans seats starting at startingPlayerId itself and wrapping; with 5 seats and
 				// startingPlayerId 3 the order is 3,4,1,2, skipping the dealer at 0.
 				int index = ((i + startingPlayerId) % players.Length);
-				if (index == 0) { continue; /*skip the dealer*/ }
+				if (index == Move.DealerPlayerId) { continue; /*skip the dealer*/ }
 				int cost = insuranceCostForPlayer(players[index]);
 				if (cost > 0) {
 					playerId = index;
@@ -1199,7 +1199,7 @@ public class GameBoard
 			}
 
 			state = GameBoardState.EndRound;
-			currentPlayerId = 0;
+			currentPlayerId = Move.DealerPlayerId;
 		}else if(dealerHand.isBlackjack) {
 			move.handResults = AssignBlackjackResults (0, AssignBlackjackResultType.DealerBlackjack);
 			for (int i = 0; i < move.handResults.Length; i++) {
@@ -1208,7 +1208,7 @@ public class GameBoard
 				players [result.playerId].bankroll += result.amount;
 			}
 			state = GameBoardState.Play;
-			currentPlayerId = 0;
+			currentPlayerId = Move.DealerPlayerId;
 			MoveToNextActiveHand ();
 		}else{
 			move.handResults = AssignBlackjackResults (0, AssignBlackjackResultType.Regular);
@@ -1482,7 +1482,7 @@ public class GameBoard
 
 		if (isDone) {
 			//if current player is dealer we are at the end of the round
-			if(currentPlayerId == 0)
+			if(currentPlayerId == Move.DealerPlayerId)
 			{
 				state = GameBoardState.EndRound;
 			}else{
@@ -1625,7 +1625,7 @@ public class GameBoard
 		// undone.
 		if (CountOfPlayersNotEliminated <= 1 && state != GameBoardState.Finished) {
 			state = GameBoardState.GameOver;
-			currentPlayerId = 0;
+			currentPlayerId = Move.DealerPlayerId;
 		}
 		if (OnMoveApplied != null)
 			OnMoveApplied (move);

@@ -54,7 +54,7 @@ public class Player
     public bool isDealer
     {
         // Player id 0 is the dealer, matching Move.DealerPlayerId.
-        get { return 0 == playerId; }
+        get { return Move.DealerPlayerId == playerId; }
     }
 
     public bool isEliminated
