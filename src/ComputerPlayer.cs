@@ -185,7 +185,7 @@ public class ComputerPlayer {
 				int nextLowestBet = 0;
 				nextLowestBet = parameters.winningNextLowestBankroll - parameters.bankroll;
 				nextLowestBet = Mathf.Max(nextLowestBet, parameters.minimumBet);
-				nextLowestBet = Mathf.CeilToInt((float)nextLowestBet / (float)parameters.minimumBet) * parameters.minimumBet;
+				nextLowestBet = Mathf.CeilToInt((float)nextLowestBet / parameters.minimumBet) * parameters.minimumBet;
 				nextLowestBet -= (nextLowestBet % parameters.minimumBet);
 				
 				// Capped at the bankroll, so the result can be less than the minimum bet.

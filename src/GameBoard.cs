@@ -75,7 +75,7 @@ public class GameBoard
 		if (config.baseMaxBet <= config.baseMinBet) {
 			Debug.LogErrorFormat("Error: game mode '{0}' invalid min and max bets {1} and {2}, setting max to min+1", config.id, config.baseMinBet, config.baseMaxBet);
 			//using int arithm.
-			config.baseMaxBet = (int)(config.baseMinBet + 1);
+			config.baseMaxBet = config.baseMinBet + 1;
 		}
 
 		if(config.baseChips==null || config.baseChips.Length == 0)
@@ -877,11 +877,11 @@ public class GameBoard
 					{
 						result.type = HandResultType.Win;
 						// Pays stake plus an equal win, so a bet of 10 returns 20.
-						result.amount = hand.currentBet + (int)Mathf.Ceil((float)hand.currentBet);
+						result.amount = hand.currentBet + (int)Mathf.Ceil(hand.currentBet);
 					}else if(hand.count > dealerHand.count)
 					{
 						result.type = HandResultType.Win;
-						result.amount = hand.currentBet + (int)Mathf.Ceil((float)hand.currentBet);
+						result.amount = hand.currentBet + (int)Mathf.Ceil(hand.currentBet);
 					}else if(hand.count == dealerHand.count)
 					{
 						result.type = HandResultType.Push;
