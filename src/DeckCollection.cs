@@ -39,15 +39,12 @@ public class DeckCollection : Deck {
   /// Deals from the end of the list, i.e. the top of the shoe.
   /// </summary>
   public override Card DealCard() {
-    Card card = null;
     if (cards.Count == 0) {
       RefillDeck(1);
       Shuffle();
     }
 
-    card = DealCardAtIndex(Count-1);
-
-    return card;
+    return DealCardAtIndex(Count-1);
   }
 
   /// <summary>
