@@ -75,9 +75,9 @@ public class PlayerHand
             else if(isSoft)
             {
                 // Shows count less 10 before count, e.g. a count of 17 shows "7/17".
-                var hardCount = count;
-                var softCount = hardCount - 10;
-                return string.Format( "{0}/{1}", softCount, hardCount );
+                var softCount = count;
+                var hardCount = softCount - 10;
+                return string.Format( "{0}/{1}", hardCount, softCount );
             }
             return count.ToString();
         }
