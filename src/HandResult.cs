@@ -79,7 +79,7 @@ public class HandResult {
 /// <summary>
 /// Returns results in their original order; an empty array if none match.
 /// </summary>
-public static class HandResultExtentions {
+public static class HandResultExtensions {
 	public static HandResult[] ResultsForPlayerId(this HandResult[] results, int playerId) {
 		List<HandResult> handResults = new List<HandResult>();
 		for(int i=0;i<results.Length;i++) {
