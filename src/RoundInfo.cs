@@ -40,9 +40,9 @@ public class RoundInfo
         {
             if(!eliminatedPlayers.Contains( playerId ))
             {
-                int[] newArray = eliminatedPlayers;
-                eliminatedPlayers = new int[newArray.Length + 1];
-                System.Array.Copy( newArray, eliminatedPlayers, newArray.Length );
+                int[] oldArray = eliminatedPlayers;
+                eliminatedPlayers = new int[oldArray.Length + 1];
+                System.Array.Copy( oldArray, eliminatedPlayers, oldArray.Length );
                 eliminatedPlayers[eliminatedPlayers.Length - 1] = playerId;
             }
         }
