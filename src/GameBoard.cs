@@ -1121,11 +1121,11 @@ public class GameBoard
 	bool canMakeInsuranceAvailable
 	{
 		get{
-			return firstInsurancePlayer != -1;
+			return firstInsurancePlayerId != -1;
 		}
 	}
 
-	int firstInsurancePlayer
+	int firstInsurancePlayerId
 	{
 		get{ 
 			int playerId = -1;
@@ -1184,12 +1184,12 @@ public class GameBoard
 			index++;
 		}
 		if (move.insuranceAvailable && canMakeInsuranceAvailable) {
-			int player = firstInsurancePlayer;
+			int playerId = firstInsurancePlayerId;
 			// Blackjacks are flagged with amount 0 here; their payout is settled in the
 			// EndInsuranceMove once the dealer's hand is known.
 			move.handResults = AssignBlackjackResults (0, AssignBlackjackResultType.Insurance);
 			state = GameBoardState.Insurance;
-			currentPlayerId = player;
+			currentPlayerId = playerId;
 		} else if (allPlayerHandsBlackjack) {
 			move.handResults = AssignBlackjackResults (0, AssignBlackjackResultType.Regular);
 			for (int i = 0; i < move.handResults.Length; i++) {
