@@ -83,21 +83,21 @@ public class PlayerHands
     /// </summary>
     public PlayerHand GetBestHand()
     {
-        PlayerHand BestHand = null;
+        PlayerHand bestHand = null;
 
         for ( int i = 0; i < hands.Count; ++i )
         {
             var hand = hands[i];
             if ( ( hand.state & ( PlayerHandState.Open | PlayerHandState.Bust ) ) == 0 )
             {
-                if ( BestHand == null || BestHand.count < hand.count )
+                if ( bestHand == null || bestHand.count < hand.count )
                 {
-                    BestHand = hand;
+                    bestHand = hand;
                 }
             }
         }
 
-        return BestHand;
+        return bestHand;
     }
 
     public void Clear()
