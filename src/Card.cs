@@ -28,7 +28,7 @@ public class Card {
 	/// Shared id counter: seeded once at random, then incremented per new card, so ids within a
 	/// session are unique and consecutive.
 	/// </summary>
-	public static long lastSeed = 0;
+	public static long lastId = 0;
   [JsonProperty]
 	public string id;
   [JsonProperty]
@@ -44,7 +44,7 @@ public class Card {
 
 	public Card() {
 		state = CardState.FaceDown;
-		id = NewGuid();
+		id = NewId();
 	}
 
 	/// <summary>
@@ -101,12 +101,12 @@ public class Card {
 		get { return Mathf.Min(rank, 10); }
 	}
 
-	string NewGuid() {
-		if (Card.lastSeed == 0) {
-			Card.lastSeed = UnityEngine.Random.Range(1, Int32.MaxValue);
+	string NewId() {
+		if (Card.lastId == 0) {
+			Card.lastId = UnityEngine.Random.Range(1, Int32.MaxValue);
 		}
-		Card.lastSeed += 1;
-		return Card.lastSeed.ToString();
+		Card.lastId += 1;
+		return Card.lastId.ToString();
 	}
 
 	public static CardSuitColor ColorForSuit(CardSuit suit) {
