@@ -227,9 +227,9 @@ public class CardController : MonoBehaviour {
     set {
       selected = value;
       if (selected) {
-        cardFace.hilightColor = selectedColor;
+        cardFace.highlightColor = selectedColor;
       } else {
-        cardFace.hilightColor = Color.white;
+        cardFace.highlightColor = Color.white;
       }
     }
   }

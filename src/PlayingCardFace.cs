@@ -11,7 +11,7 @@ public class PlayingCardFace : MonoBehaviour {
   [SerializeField]
   private SpriteRenderer suitImage;
 
-  public Color hilightColor {
+  public Color highlightColor {
     set {
       background.color = value;
     }
