@@ -248,7 +248,7 @@ public class GameBoard
 		}
 	}
 
-	public bool isPlayerturn
+	public bool isPlayerTurn
 	{
 		get{ 
 			return currentPlayer.playerType == PlayerType.Interactive;

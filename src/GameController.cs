@@ -64,7 +64,7 @@ public class GameController : MonoBehaviour {
         if (gameView.ReadyForMove) {
             gameBoard.Tick();
             // Default Move
-            if (gameBoard.isPlayerturn && gameBoard.CurrentTurnTimeExpired && !hasMadeDefaultMove) {
+            if (gameBoard.isPlayerTurn && gameBoard.CurrentTurnTimeExpired && !hasMadeDefaultMove) {
                 hasMadeDefaultMove = true;
                 Debug.Log("Sending default move");
                 HapticEngine.StopHeartBeat();
@@ -198,7 +198,7 @@ public class GameController : MonoBehaviour {
                 yield return null;
             }
 
-            if (gameBoard.isPlayerturn) {
+            if (gameBoard.isPlayerTurn) {
                 hasMadeDefaultMove = false;
                 switch (gameBoard.state) {
                     case GameBoardState.Bet:

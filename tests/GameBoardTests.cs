@@ -24,7 +24,7 @@ public class GameBoardTests : GameTest
     {
         DealerPlayer dealer = DealerPlayer.PlayerForBoard(board);
         var seats = new Dictionary<int, ComputerPlayer>();
-        while (!board.isPlayerturn && board.state != GameBoardState.Bet && board.state != GameBoardState.Finished)
+        while (!board.isPlayerTurn && board.state != GameBoardState.Bet && board.state != GameBoardState.Finished)
         {
             int id = board.currentPlayerId;
             if (id != 0 && !seats.ContainsKey(id)) seats[id] = ComputerPlayer.PlayerForBoard(board);
