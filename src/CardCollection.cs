@@ -294,12 +294,12 @@ public class CardCollection : IEnumerable<Card>, ICollection<Card> {
 	}
 
 	public bool Remove(CardCollection cardsToRemove) {
-		var b = false;
+		var removedAny = false;
 		foreach(var card in cardsToRemove) {
 			// Remove is called before the OR so every card is tried even after one has succeeded.
-			b = Remove(card) || b;
+			removedAny = Remove(card) || removedAny;
 		}
-		return b;
+		return removedAny;
 	}
 
 	public void Reverse() {
