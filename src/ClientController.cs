@@ -409,12 +409,12 @@ public class ClientController : MonoBehaviour
 
         
         move.playerId = playerIndex;
-        sharedController._network.Send(1004, new MoveEnvelope(move, sharedController.moveCounter));
+        sharedController._network.Send(GameServerMsgTypes.ClientMove, new MoveEnvelope(move, sharedController.moveCounter));
     }
 
     public static void SendEmote(EmoteID id)
     {
-        sharedController._network.Send(1006, new EmoteMessage(){emoteID = id, playerID = ClientController.playerIndex});
+        sharedController._network.Send(GameServerMsgTypes.SendEmote, new EmoteMessage(){emoteID = id, playerID = ClientController.playerIndex});
     }
 
     public static bool HasQueuedMoves()
@@ -587,7 +587,7 @@ public class ClientController : MonoBehaviour
         reconnectInfo.Clear();
 
 
-        _network.connection.Send(1012, new EmptyMessage());
+        _network.connection.Send(GameServerMsgTypes.PlayerCancelMatchmaking, new EmptyMessage());
     }
 
     public static void ReconnectToPreviousGame()
@@ -822,13 +822,13 @@ public class ClientController : MonoBehaviour
         _network.RegisterHandler(MsgType.Connect, OnConnected);
         _network.RegisterHandler(MsgType.Error, OnClientNetworkingError);
         _network.RegisterHandler(MsgType.Disconnect, OnClientDisconnect);
-        _network.RegisterHandler(201, OnAuthenticated);
-        _network.RegisterHandler(1008, OnGameStartLoad);
-        _network.RegisterHandler(1001, OnRecievedMove);
-        _network.RegisterHandler(1003, OnRecievedEmote);
-        _network.RegisterHandler(1009, OnRecievedElimination);
-        _network.RegisterHandler(1011, OnClientKicked);
-        _network.RegisterHandler(1013, OnRewarded);
+        _network.RegisterHandler(GameServerMsgTypes.OnAuthenticated, OnAuthenticated);
+        _network.RegisterHandler(GameServerMsgTypes.GameStart, OnGameStartLoad);
+        _network.RegisterHandler(GameServerMsgTypes.ServerMove, OnReceivedMove);
+        _network.RegisterHandler(GameServerMsgTypes.ShowEmote, OnReceivedEmote);
+        _network.RegisterHandler(GameServerMsgTypes.PlayerEliminated, OnReceivedElimination);
+        _network.RegisterHandler(GameServerMsgTypes.Kicked, OnClientKicked);
+        _network.RegisterHandler(GameServerMsgTypes.Rewarded, OnRewarded);
 
         if (isLocalNetwork)
         {
@@ -848,12 +848,12 @@ public class ClientController : MonoBehaviour
     }
 
     // Callback from the Server on move being recieved
-    private void OnRecievedMove(NetworkMessage netMsg)
+    private void OnReceivedMove(NetworkMessage netMsg)
     {
         var message = netMsg.ReadMessage<MoveEnvelope>();
         if (message == null)
         {
-            Debug.LogErrorFormat("NetworkGameBoard.OnRecievedMove: failed to read move from message {0}", netMsg);
+            Debug.LogErrorFormat("NetworkGameBoard.OnReceivedMove: failed to read move from message {0}", netMsg);
             ErrorDialog.Show("Network Error: Please update your app, if the problem persists contact support");
             return;
         }
@@ -871,7 +871,7 @@ public class ClientController : MonoBehaviour
         SaveReconnectInfo();
     }
 
-    private void OnRecievedEmote(NetworkMessage netMsg)
+    private void OnReceivedEmote(NetworkMessage netMsg)
     {
         EmoteMessage emote = netMsg.ReadMessage<EmoteMessage>();
         if (emote == null)
@@ -898,7 +898,7 @@ public class ClientController : MonoBehaviour
         LastReward = reward.value;
     }
 
-    private void OnRecievedElimination(NetworkMessage netMsg)
+    private void OnReceivedElimination(NetworkMessage netMsg)
     {
         IntegerMessage elimination = netMsg.ReadMessage<IntegerMessage>();
         if (elimination == null)
@@ -952,7 +952,7 @@ public class ClientController : MonoBehaviour
 
             currentState = ClientState.WaitingForAuth;
             authenticationSucceeded = false;
-            _network.Send(200,
+            _network.Send(GameServerMsgTypes.Authenticate,
                 new AuthTicketMessage()
                 {
                     PlayFabId = PlayFabManager.PlayFabId,
@@ -1029,7 +1029,7 @@ public class ClientController : MonoBehaviour
     {
         if (isConnected)
         {
-            sharedController._network.Send(1007, new EmptyMessage());
+            sharedController._network.Send(GameServerMsgTypes.ReadyToStart, new EmptyMessage());
         }
         else
         {
@@ -1041,7 +1041,7 @@ public class ClientController : MonoBehaviour
     {
         var error = netMsg.ReadMessage<ErrorMessage>();
         Debug.LogErrorFormat("Oops Something went wrong. ErrorCode:{0}", error.errorCode);
-        var errorText = (NetworkError)error.errorCode;
+        var networkError = (NetworkError)error.errorCode;
 
         if (isReconnect)
         {
@@ -1049,7 +1049,7 @@ public class ClientController : MonoBehaviour
         }
         else if (!initialConnectionSucceeded)
         {
-            AnalyticsManager.Log_Matchmaking_3_ConnectToLobby(Time.unscaledTime - initialConnectTime, errorText.ToString());
+            AnalyticsManager.Log_Matchmaking_3_ConnectToLobby(Time.unscaledTime - initialConnectTime, networkError.ToString());
             InstrumentationManager.Log_Client_FailedToConnectToServer(CurrentURL, CurrentPort, LeagueManager.currentMode, error.errorCode);
         }
         else
