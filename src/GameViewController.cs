@@ -777,13 +777,13 @@ public class GameViewController : MonoBehaviour {
 
             if (move.eliminatedPlayerIds != null && move.eliminatedPlayerIds.Length > 0)
             {
-				bool interativePlayerEliminated = false;
+				bool interactivePlayerEliminated = false;
 				for (int i = 0; i < move.eliminatedPlayerIds.Length; i++) 
 				{
 					int playerId = move.eliminatedPlayerIds [i];
 					if (gameBoard.players [playerId].playerType == PlayerType.Interactive) 
 					{
-						interativePlayerEliminated = true;
+						interactivePlayerEliminated = true;
 						break;
 					}
 				}               
@@ -791,7 +791,7 @@ public class GameViewController : MonoBehaviour {
                 // the level-up check and the elimination dialog; the view stops receiving moves
                 // only when the player leaves for the lobby, so Watch follows the table.
                 // SignalMoveComplete still runs afterwards.
-                if (interativePlayerEliminated && gameBoard.myPlayer.rank > 2)
+                if (interactivePlayerEliminated && gameBoard.myPlayer.rank > 2)
                 {
                     yield return StartCoroutine(AttemptLevelUp());
                     PlayerEliminatedDialog.Show(false, (result) => 
@@ -851,17 +851,17 @@ public class GameViewController : MonoBehaviour {
         
         if (move.eliminatedPlayerIds != null && move.eliminatedPlayerIds.Length > 0)
         {
-			bool interativePlayerEliminated = false;
+			bool interactivePlayerEliminated = false;
 			for (int i = 0; i < move.eliminatedPlayerIds.Length; i++) 
 			{
 				int playerId = move.eliminatedPlayerIds [i];
 				if (gameBoard.players [playerId].playerType == PlayerType.Interactive) 
 				{
-					interativePlayerEliminated = true;
+					interactivePlayerEliminated = true;
 					break;
 				}
 			}
-            if (interativePlayerEliminated && gameBoard.myPlayer.rank > 2)
+            if (interactivePlayerEliminated && gameBoard.myPlayer.rank > 2)
             {
                 yield return StartCoroutine(AttemptLevelUp());
                 PlayerEliminatedDialog.Show(move.isEliminationRound, (result) => 
