@@ -424,12 +424,12 @@ public class GameViewController : MonoBehaviour {
                 playerIds = gameBoard.currentRound.GetPlayersAtStartingRank(2);
                 player2 = gameBoard.players[playerIds[0]];
             }
-            var Profile1 = GetPlayerProfile(player1.playerId);
-            var Profile2 = GetPlayerProfile(player2.playerId);
+            var profile1 = GetPlayerProfile(player1.playerId);
+            var profile2 = GetPlayerProfile(player2.playerId);
             Debug.Log("Showing Elimination Showdown effect");
             return InGameVfxManager.ShowEliminationNotification(player1.playerName, player2.playerName, 
                                               GetMultipliedValue(player1.bankroll), GetMultipliedValue(player2.bankroll), 
-                                              Profile1.GetPicture(), Profile2.GetPicture());
+                                              profile1.GetPicture(), profile2.GetPicture());
         }
         Debug.LogFormat("{0} active players", gameBoard.ActivePlayerCount);
         return null;
