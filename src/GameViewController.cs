@@ -506,7 +506,7 @@ public class GameViewController : MonoBehaviour {
         SignalMoveComplete(move);
     }
 
-    private IEnumerator ShowPlayerCardExperience(Move move)
+    private IEnumerator ShowPlayerHandCounts(Move move)
     {
         // A negative id means there is no local seat, as with spectating. An eliminated local
         // player sees no counts.
@@ -604,7 +604,7 @@ public class GameViewController : MonoBehaviour {
             var hand = GetPlayerHands(playerId).hands[0];
             hand.UpdateCount(player.hands[0].countDisplayString);
         }
-        yield return ShowPlayerCardExperience(move);
+        yield return ShowPlayerHandCounts(move);
         yield return ApplyHandResults(move, move.handResults);
         SignalMoveComplete(move);
     }
@@ -983,7 +983,7 @@ public class GameViewController : MonoBehaviour {
         dest.UpdateCount(gameBoard.players[move.playerId].hands[move.handId].countDisplayString);
         FMODUnity.RuntimeManager.PlayOneShotAttached("event:/InGame/Game_Card_Move", cc.gameObject);
         yield return new WaitForSeconds(1f);
-        yield return ShowPlayerCardExperience(move);
+        yield return ShowPlayerHandCounts(move);
         if (move.handResult != null)
         {
             yield return ApplyHandResults(move, move.handResult);
@@ -1100,7 +1100,7 @@ public class GameViewController : MonoBehaviour {
             }
         }
         yield return new WaitForSeconds(1f);
-        yield return ShowPlayerCardExperience(move);
+        yield return ShowPlayerHandCounts(move);
         yield return ApplyHandResults(move, move.handResults);
         profile.UpdateMoneyLabel(GetMultipliedValue(gameBoard.players[move.playerId].bankroll), true);
         SignalMoveComplete(move);
