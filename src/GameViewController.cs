@@ -74,7 +74,7 @@ public class GameViewController : MonoBehaviour {
         {
             multiplier = LeagueManager.currentBuyin.multiplier; 
         }
-        return Mathf.FloorToInt((float)value * multiplier);
+        return Mathf.FloorToInt(value * multiplier);
     }
     /// <summary>
     /// Binds this view to a board and brings every label, hand and notice up to date. ReadyForMove
@@ -573,8 +573,7 @@ public class GameViewController : MonoBehaviour {
                 cc.transform.localRotation = referencePositions.dealLocation.localRotation;
                 cc.localScale = referencePositions.dealLocation.localScale;
                 
-                int playerId = (player + 1) % gameBoard.players.Length;
-                var dest = GetPlayerHands(playerId);
+                var dest = GetPlayerHands(playerIndex);
                 dest.hands[0].AddInPlace(cc, dealDuration);
                 yield return new WaitForSeconds(0.1f);
             }
