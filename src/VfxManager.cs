@@ -12,22 +12,22 @@ public class VfxManager : MonoBehaviour
 	/// </summary>
 	protected static T CreateEffect<T>(T prefab, Action handler = null) where T : VisualEffect
 	{
-		T state = Instantiate(prefab);
+		T effect = Instantiate(prefab);
 
-		state.handler = handler;
+		effect.handler = handler;
 
-		return state;
+		return effect;
 	}
 
 	protected T CreateEffect<T>(T prefab, Vector3 position, Action handler) where T : VisualEffect
 	{
-		T state = Instantiate(prefab);
+		T effect = Instantiate(prefab);
 
-		state.handler = handler;
+		effect.handler = handler;
 
-		state.transform.position = position;
+		effect.transform.position = position;
 
-		return state;
+		return effect;
 	}
 
 	/// <summary>
@@ -36,22 +36,22 @@ public class VfxManager : MonoBehaviour
 	/// </summary>
 	protected T CreateEffect<T>(T prefab, Vector3 position, Canvas canvas, Action handler) where T : VisualEffect
 	{
-		T state = Instantiate(prefab, canvas.transform);
+		T effect = Instantiate(prefab, canvas.transform);
 
-		state.handler = handler;
+		effect.handler = handler;
 
-		state.transform.position = position;
+		effect.transform.position = position;
 
-		return state;
+		return effect;
 	}
 
 	protected T CreateEffect<T>(T prefab, Canvas canvas, Action handler) where T : VisualEffect
 	{
-		T state = Instantiate(prefab, canvas.transform);
+		T effect = Instantiate(prefab, canvas.transform);
 
-		state.handler = handler;
+		effect.handler = handler;
 
-		return state;
+		return effect;
 	}
 
 	/// <summary>
