@@ -8,7 +8,7 @@ using FMODUnity;
 /// </summary>
 public class BetDropLocation : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPointerExitHandler
 {
-	Image hilightImage;
+	Image highlightImage;
 
 	[SerializeField]
 	private StudioEventEmitter HoverSound;
@@ -17,7 +17,7 @@ public class BetDropLocation : MonoBehaviour, IDropHandler, IPointerEnterHandler
 
 	void Awake()
 	{
-		hilightImage = GetComponent<Image>();
+		highlightImage = GetComponent<Image>();
 		// Starts cleared so the highlight shows only during a hover.
 		highlighted = false;
 	}
@@ -26,25 +26,25 @@ public class BetDropLocation : MonoBehaviour, IDropHandler, IPointerEnterHandler
 	{
 		set
 		{
-			hilightImage.color = value ? Color.yellow : Color.clear;
+			highlightImage.color = value ? Color.yellow : Color.clear;
 		}
 	}
 
 	public void OnDrop(PointerEventData eventData)
 	{
-		BetButton display = GetDropButton(eventData);
+		BetButton betButton = GetDropButton(eventData);
 
-		if (display != null)
+		if (betButton != null)
 		{
-			display.PlaceBet();
+			betButton.PlaceBet();
 		}
 	}
 
 	public void OnPointerEnter(PointerEventData data)
 	{
-		BetButton display = GetDropButton(data);
+		BetButton betButton = GetDropButton(data);
 
-		if (display != null && display.interactable)
+		if (betButton != null && betButton.interactable)
 		{
 			HoverSound.Play();
 			highlighted = true;
