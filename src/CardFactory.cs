@@ -118,8 +118,7 @@ public class CardFactory : MonoBehaviour {
   /// Sets the card before BringToFront, so the new card is drawn above all earlier ones.
   /// </summary>
   CardController createControllerForCard(Card card) {
-    var prefab = cardPrefab;
-    var go = GameObject.Instantiate(prefab) as GameObject;
+    var go = GameObject.Instantiate(cardPrefab);
     CardController controller = go.GetComponent<CardController>();
     controller.Card = card;
     controller.BringToFront();
