@@ -285,23 +285,23 @@ public class CardController : MonoBehaviour {
   /// </summary>
   private IEnumerator AnimatedFlip(float duration) {
     PlayMoveSound();
-    var hDuration = duration/2;
+    var halfDuration = duration/2;
     if (card.state == CardState.FaceUp) {
       card.state = CardState.FaceDown;
-      iTween.RotateTo(container.gameObject, new Vector3(0f, 90f, 0f), hDuration);
-      yield return new WaitForSeconds(hDuration);
+      iTween.RotateTo(container.gameObject, new Vector3(0f, 90f, 0f), halfDuration);
+      yield return new WaitForSeconds(halfDuration);
       cardBack.gameObject.SetActive(true);
       cardFace.gameObject.SetActive(false);
       CardStateUpdated();
-      iTween.RotateTo(container.gameObject, new Vector3(0f, 180f, 0f), hDuration);
+      iTween.RotateTo(container.gameObject, new Vector3(0f, 180f, 0f), halfDuration);
     } else {
       card.state = CardState.FaceUp;
-      iTween.RotateTo(container.gameObject, new Vector3(0f, 90f, 0f), hDuration);
-      yield return new WaitForSeconds(hDuration);
+      iTween.RotateTo(container.gameObject, new Vector3(0f, 90f, 0f), halfDuration);
+      yield return new WaitForSeconds(halfDuration);
       CardStateUpdated();
       cardBack.gameObject.SetActive(false);
       cardFace.gameObject.SetActive(true);
-      iTween.RotateTo(container.gameObject, new Vector3(0f, 0f, 0f), hDuration);
+      iTween.RotateTo(container.gameObject, new Vector3(0f, 0f, 0f), halfDuration);
     }
   }
 
