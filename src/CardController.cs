@@ -374,8 +374,7 @@ public class CardController : MonoBehaviour {
   /// Sets the base scale; hover and drag factors are applied on top of it.
   /// </summary>
   public void SetScale(float scale) {
-    var s = Vector3.one * scale;
-    defaultScale = s;
+    defaultScale = Vector3.one * scale;
     InteractionStateUpdated();
   }
 
