@@ -134,7 +134,7 @@ public class GameOverDialog : PresentableGameObject
           MasteryManager.GetMasteryLevel(), GetComponent<Canvas>(), null);
       }
       // Read before the reload, comparing the points still needed with the points just won.
-      bool MasteryLeveledUp = MasteryManager.GetNextMasteryLevelRemainingPoints() <= mastery;
+      bool masteryLeveledUp = MasteryManager.GetNextMasteryLevelRemainingPoints() <= mastery;
 
       // Get the user data after the rewards were reseted, to make sure if we have items left, we can
       // do the level up we haven't finished yet.
@@ -155,7 +155,7 @@ public class GameOverDialog : PresentableGameObject
         yield return null;
       }
 
-      if (MasteryLeveledUp)
+      if (masteryLeveledUp)
       {
         done = false;
         // The ring dialog must close before the continue button shows.
@@ -207,7 +207,7 @@ public class GameOverDialog : PresentableGameObject
   public void HideCenterProfile()
   {
     var centerPlayerProfile = gameView.GetCenterPlayerProfile();
-    Animator m_centerPlayerAnimator = centerPlayerProfile.GetComponent<Animator>();
-    m_centerPlayerAnimator.SetTrigger("Trig-DismissPlayerProfile");
+    Animator centerPlayerAnimator = centerPlayerProfile.GetComponent<Animator>();
+    centerPlayerAnimator.SetTrigger("Trig-DismissPlayerProfile");
   }
 }
