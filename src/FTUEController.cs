@@ -185,12 +185,12 @@ public class FTUEController : MonoBehaviour {
     void OnRoundCompleted(Notification n) {
         // Round-completed data is the round number; only rounds 4 and 5 are logged here, the
         // rest in Start.
-        int i = (int)n.data;
+        int round = (int)n.data;
         int rank = GameBoardManager.gameBoard.myRank;
-        if (i == 4) {
+        if (round == 4) {
             AnalyticsManager.Log_FTUE_PlayerFourthRoundComplete(rank);
         }
-        else if (i == 5) {
+        else if (round == 5) {
             AnalyticsManager.Log_FTUE_PlayerFifthRoundComplete(rank);
         }
     }
