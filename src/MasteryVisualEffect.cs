@@ -85,22 +85,22 @@ public class MasteryVisualEffect : VisualEffect
 		float startingPercent = (float)startingValue / maxValue;
 		float endingPercent = (float)endingValue / maxValue;
 
-		float TotalTime = 0;
+		float totalTime = 0;
 
 		slider.value = startingPercent;
 
-		while (TotalTime < duration)
+		while (totalTime < duration)
 		{
 			// The text jumps to the end value once labelUpdateTime passes, not in step with the
 			// bar.
-			if (TotalTime >= labelUpdateTime)
+			if (totalTime >= labelUpdateTime)
 			{
 				UpdateLabel(endingValue);
 			}
 
-			TotalTime += Time.deltaTime;
+			totalTime += Time.deltaTime;
 
-			var newValue = Mathf.Lerp(startingPercent, endingPercent, TotalTime / duration);
+			var newValue = Mathf.Lerp(startingPercent, endingPercent, totalTime / duration);
 			// Past a full bar the fill wraps around; for example 1.25 shows as 0.25, which
 			// suggests a bar refilling after a ring.
 			if(newValue > 1.0f && endingValue >= maxValue)
