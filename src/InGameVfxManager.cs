@@ -410,10 +410,10 @@ public class InGameVfxManager : VfxManager
 		WaitForEffectCompletion waitForEffectCompletion = new WaitForEffectCompletion();
 		VisualEffect visualEffect = this.CreateEffect(prefab, position, handler);
 		visualEffect.wait = waitForEffectCompletion;
-		Animator component = visualEffect.GetComponent<Animator>();
-		if (component != null)
+		Animator animator = visualEffect.GetComponent<Animator>();
+		if (animator != null)
 		{
-			component.SetInteger(animatorIntParam, animatorParamValue);
+			animator.SetInteger(animatorIntParam, animatorParamValue);
 		}
 		else
 		{
