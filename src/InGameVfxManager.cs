@@ -417,7 +417,7 @@ public class InGameVfxManager : VfxManager
 		}
 		else
 		{
-			Debug.LogErrorFormat("Visual effect Prefab {0} does not have an animator", new object[] { prefab.name });
+			Debug.LogErrorFormat("Visual effect Prefab {0} does not have an animator", prefab.name);
 		}
 		return waitForEffectCompletion;
 	}
