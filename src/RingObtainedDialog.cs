@@ -39,10 +39,10 @@ public class RingObtainedDialog : PresentableGameObject {
         BuyinDefinition[] unlockedBuyins = ProgressionManager.UnlockedBuyins;
         // Search begins just after the current buy-in. If it is not in the list, IndexOf gives -1,
         // so the search starts at 0.
-        int rankIndex = Mathf.Max(Array.IndexOf(unlockedBuyins, LeagueManager.currentBuyin) + 1, 0);
+        int startIndex = Mathf.Max(Array.IndexOf(unlockedBuyins, LeagueManager.currentBuyin) + 1, 0);
         // Falls back to the current buy-in when no later unlocked location has mastery level 0.
         NextBuyin = LeagueManager.currentBuyin;
-        for (int i = rankIndex; i < unlockedBuyins.Length; ++i) {
+        for (int i = startIndex; i < unlockedBuyins.Length; ++i) {
             BuyinDefinition buyin = unlockedBuyins[i];
             if (MasteryManager.GetMasteryLevel(buyin.location) == 0) {
                 NextBuyin = buyin;
