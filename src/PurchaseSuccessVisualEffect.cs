@@ -24,11 +24,7 @@ public class PurchaseSuccessVisualEffect : VisualEffect
 	{
 		particleSystem.gameObject.transform.position = Vector3.zero;
 
-		var manipulators = particleSystem.manipulators;
-
-		var manipulator = manipulators[0];
-
-		manipulator.transform.position = targetPosition;
+		particleSystem.manipulators[0].transform.position = targetPosition;
 
 		// Completion is fixed by duration, not by when the particles arrive.
 		yield return new WaitForSeconds(duration);
