@@ -46,6 +46,6 @@ public class DraggingBetChip : MonoBehaviour
 		// Destroyed shortly before the 0.5 s tween ends, so it vanishes just short of the target.
 		yield return new WaitForSeconds(0.45f);
 
-		Destroy(gameObject.gameObject);
+		Destroy(gameObject);
 	}
 }
