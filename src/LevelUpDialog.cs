@@ -14,7 +14,7 @@ public class LevelUpDialog : PresentableGameObject {
     private TextMeshProUGUI levelField;
     [SerializeField]
     private TextMeshProUGUI currencyAmountField;
-    public static WaitForEffectCompletion Show(int Level, int softCurrencyAmount, Action handler = null) {
+    public static WaitForEffectCompletion Show(int level, int softCurrencyAmount, Action handler = null) {
         Debug.Log("LevelUpDialog.Show");
 
         LevelUpDialog dialog = LoadPrefab<LevelUpDialog>();
@@ -22,7 +22,7 @@ public class LevelUpDialog : PresentableGameObject {
         dialog.waiter = new WaitForEffectCompletion();
 
         // Level is shown one higher than passed, so a caller passing 4 displays 5.
-        dialog.levelField.text = (Level + 1).ToStringLoc("N0");
+        dialog.levelField.text = (level + 1).ToStringLoc("N0");
         dialog.currencyAmountField.text = LocalizationManager.GetLocalizedString("STRING_CURRENCY_ICON", softCurrencyAmount.ToStringC());
 
         return dialog.waiter;
