@@ -246,12 +246,12 @@ public class BetButton : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
 		{
 			return;
 		}
-		RectTransform rt = draggingObject.GetComponent<RectTransform>();
+		RectTransform rectTransform = draggingObject.GetComponent<RectTransform>();
 
-		Vector3 pw;
-		if (RectTransformUtility.ScreenPointToWorldPointInRectangle(transform.parent as RectTransform, eventData.position, eventData.pressEventCamera, out pw))
+		Vector3 worldPoint;
+		if (RectTransformUtility.ScreenPointToWorldPointInRectangle(transform.parent as RectTransform, eventData.position, eventData.pressEventCamera, out worldPoint))
 		{
-			rt.position = pw;
+			rectTransform.position = worldPoint;
 		}
 	}
 
