@@ -12,7 +12,7 @@ public class ChipStackController : MonoBehaviour
 	[SerializeField]
 	private GameObject stackAnimHolder;
 
-	ReferencePositions referencePostions;
+	ReferencePositions referencePositions;
 
 	private const int maxAnim = 9;
 	private const string betParam = "INT-Bet";
