@@ -56,11 +56,11 @@ public class BankrollLabel : MonoBehaviour
 	{
 		// Per-second rate, e.g. 0 to 300 over 1.5 s gives 200 per second.
 		float speed = ((float)(finalValue - curValue)) / updateDuration;
-		float duration = 0;
+		float elapsed = 0;
 		int value = curValue;
-		while (duration < updateDuration)
+		while (elapsed < updateDuration)
 		{
-			duration += Time.deltaTime;
+			elapsed += Time.deltaTime;
 			// Rounding up each frame can overshoot; the final set after the loop lands on the
 			// exact value.
 			value += Mathf.CeilToInt(speed * Time.deltaTime);
