@@ -18,7 +18,7 @@ public class GameController : MonoBehaviour {
     public const string HitButtonTapped = "GameController.HitButtonTapped";
     public const string HitMoveApplied = "GameController.HitMoveApplied";
     public const string StandButtonTappedNotification = "GameController.StandButtonTappedNotification";
-    public const string NextMoveNotificaiton = "GameController.NextMoveNotificaiton";
+    public const string NextMoveNotification = "GameController.NextMoveNotificaiton";
     public const string RoundCompletedNotification = "GameController.RoundCompletedNotification";
     public const string GameOverNotification = "GameController.GameOverNotification";
     public const string PlayerBetAmountChangedNotification = "PlayerBetAmountChangedNotification";
@@ -104,7 +104,7 @@ public class GameController : MonoBehaviour {
     /// </summary>
     void OnNextTurn(Player nextPlayer) {      
         if (nextPlayer != null) Debug.LogFormat("Next Turn player {0} type is {1}", nextPlayer.playerId, nextPlayer.playerType);
-        NotificationManager.PostNotification(NextMoveNotificaiton);
+        NotificationManager.PostNotification(NextMoveNotification);
 
         // Only a local player gets controls. For any other player the bar is idled and betting
         // hidden.
