@@ -74,7 +74,7 @@ public class GameViewController : MonoBehaviour {
         {
             multiplier = LeagueManager.currentBuyin.multiplier; 
         }
-        return Mathf.FloorToInt((float)value * multiplier);
+        return Mathf.FloorToInt(value * multiplier);
     }
     /// <summary>
     /// Binds this view to a board and brings every label, hand and notice up to date. ReadyForMove
@@ -424,12 +424,12 @@ public class GameViewController : MonoBehaviour {
                 playerIds = gameBoard.currentRound.GetPlayersAtStartingRank(2);
                 player2 = gameBoard.players[playerIds[0]];
             }
-            var Profile1 = GetPlayerProfile(player1.playerId);
-            var Profile2 = GetPlayerProfile(player2.playerId);
+            var profile1 = GetPlayerProfile(player1.playerId);
+            var profile2 = GetPlayerProfile(player2.playerId);
             Debug.Log("Showing Elimination Showdown effect");
             return InGameVfxManager.ShowEliminationNotification(player1.playerName, player2.playerName, 
                                               GetMultipliedValue(player1.bankroll), GetMultipliedValue(player2.bankroll), 
-                                              Profile1.GetPicture(), Profile2.GetPicture());
+                                              profile1.GetPicture(), profile2.GetPicture());
         }
         Debug.LogFormat("{0} active players", gameBoard.ActivePlayerCount);
         return null;
@@ -506,7 +506,7 @@ public class GameViewController : MonoBehaviour {
         SignalMoveComplete(move);
     }
 
-    private IEnumerator ShowPlayerCardExperience(Move move)
+    private IEnumerator ShowPlayerHandCounts(Move move)
     {
         // A negative id means there is no local seat, as with spectating. An eliminated local
         // player sees no counts.
@@ -573,8 +573,7 @@ public class GameViewController : MonoBehaviour {
                 cc.transform.localRotation = referencePositions.dealLocation.localRotation;
                 cc.localScale = referencePositions.dealLocation.localScale;
                 
-                int playerId = (player + 1) % gameBoard.players.Length;
-                var dest = GetPlayerHands(playerId);
+                var dest = GetPlayerHands(playerIndex);
                 dest.hands[0].AddInPlace(cc, dealDuration);
                 yield return new WaitForSeconds(0.1f);
             }
@@ -604,7 +603,7 @@ public class GameViewController : MonoBehaviour {
             var hand = GetPlayerHands(playerId).hands[0];
             hand.UpdateCount(player.hands[0].countDisplayString);
         }
-        yield return ShowPlayerCardExperience(move);
+        yield return ShowPlayerHandCounts(move);
         yield return ApplyHandResults(move, move.handResults);
         SignalMoveComplete(move);
     }
@@ -777,13 +776,13 @@ public class GameViewController : MonoBehaviour {
 
             if (move.eliminatedPlayerIds != null && move.eliminatedPlayerIds.Length > 0)
             {
-				bool interativePlayerEliminated = false;
+				bool interactivePlayerEliminated = false;
 				for (int i = 0; i < move.eliminatedPlayerIds.Length; i++) 
 				{
 					int playerId = move.eliminatedPlayerIds [i];
 					if (gameBoard.players [playerId].playerType == PlayerType.Interactive) 
 					{
-						interativePlayerEliminated = true;
+						interactivePlayerEliminated = true;
 						break;
 					}
 				}               
@@ -791,7 +790,7 @@ public class GameViewController : MonoBehaviour {
                 // the level-up check and the elimination dialog; the view stops receiving moves
                 // only when the player leaves for the lobby, so Watch follows the table.
                 // SignalMoveComplete still runs afterwards.
-                if (interativePlayerEliminated && gameBoard.myPlayer.rank > 2)
+                if (interactivePlayerEliminated && gameBoard.myPlayer.rank > 2)
                 {
                     yield return StartCoroutine(AttemptLevelUp());
                     PlayerEliminatedDialog.Show(false, (result) => 
@@ -851,17 +850,17 @@ public class GameViewController : MonoBehaviour {
         
         if (move.eliminatedPlayerIds != null && move.eliminatedPlayerIds.Length > 0)
         {
-			bool interativePlayerEliminated = false;
+			bool interactivePlayerEliminated = false;
 			for (int i = 0; i < move.eliminatedPlayerIds.Length; i++) 
 			{
 				int playerId = move.eliminatedPlayerIds [i];
 				if (gameBoard.players [playerId].playerType == PlayerType.Interactive) 
 				{
-					interativePlayerEliminated = true;
+					interactivePlayerEliminated = true;
 					break;
 				}
 			}
-            if (interativePlayerEliminated && gameBoard.myPlayer.rank > 2)
+            if (interactivePlayerEliminated && gameBoard.myPlayer.rank > 2)
             {
                 yield return StartCoroutine(AttemptLevelUp());
                 PlayerEliminatedDialog.Show(move.isEliminationRound, (result) => 
@@ -983,7 +982,7 @@ public class GameViewController : MonoBehaviour {
         dest.UpdateCount(gameBoard.players[move.playerId].hands[move.handId].countDisplayString);
         FMODUnity.RuntimeManager.PlayOneShotAttached("event:/InGame/Game_Card_Move", cc.gameObject);
         yield return new WaitForSeconds(1f);
-        yield return ShowPlayerCardExperience(move);
+        yield return ShowPlayerHandCounts(move);
         if (move.handResult != null)
         {
             yield return ApplyHandResults(move, move.handResult);
@@ -1100,7 +1099,7 @@ public class GameViewController : MonoBehaviour {
             }
         }
         yield return new WaitForSeconds(1f);
-        yield return ShowPlayerCardExperience(move);
+        yield return ShowPlayerHandCounts(move);
         yield return ApplyHandResults(move, move.handResults);
         profile.UpdateMoneyLabel(GetMultipliedValue(gameBoard.players[move.playerId].bankroll), true);
         SignalMoveComplete(move);

@@ -410,14 +410,14 @@ public class InGameVfxManager : VfxManager
 		WaitForEffectCompletion waitForEffectCompletion = new WaitForEffectCompletion();
 		VisualEffect visualEffect = this.CreateEffect(prefab, position, handler);
 		visualEffect.wait = waitForEffectCompletion;
-		Animator component = visualEffect.GetComponent<Animator>();
-		if (component != null)
+		Animator animator = visualEffect.GetComponent<Animator>();
+		if (animator != null)
 		{
-			component.SetInteger(animatorIntParam, animatorParamValue);
+			animator.SetInteger(animatorIntParam, animatorParamValue);
 		}
 		else
 		{
-			Debug.LogErrorFormat("Visual effect Prefab {0} does not have an animator", new object[] { prefab.name });
+			Debug.LogErrorFormat("Visual effect Prefab {0} does not have an animator", prefab.name);
 		}
 		return waitForEffectCompletion;
 	}
